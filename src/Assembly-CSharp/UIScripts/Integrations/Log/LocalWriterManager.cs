@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class LocalWriterManager : MonoBehaviour
+{
+    private void Update()
+    {
+        LogOld.UpdateLocalWriter();
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace Conditions {
+	public class SiegeAura : Condition {
+		private float damageMultiplier;
+		
+		public SiegeAura(float damageMultiplier) : base( ConditionType.SIEGE_AURA, 0f, 1, 1 ) {
+			this.IsPositive = true;
+			this.CannotBeDispelled = true;
+			this.damageMultiplier = damageMultiplier;
+		}
+
+		public override bool Expired {
+			get { return false; }
+		}
+		
+		public override void Update(Unit affected) {
+			base.Update(affected);
+	        
+			foreach( Unit unit in (affected.IsFriendly? UnitManager.Instance.GetTeamFriendly: UnitManager.Instance.GetTeamNotFriendly)) {
+				if( unit is HeroUnit ) {
+                    unit.ApplyCondition(new SiegeAuraEffect(this.damageMultiplier, 1f));
+				}
+			}
+		}
+	}    
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Storyboards.System
+{
+    class Storyboard_Delay
+    {
+    }
+}

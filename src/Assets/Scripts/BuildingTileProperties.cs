@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BuildingTileProperties : MonoBehaviour
+{
+    public int PosX;
+    public int PosY;
+    public float addToSort;
+}

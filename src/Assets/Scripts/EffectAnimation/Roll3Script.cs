@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Roll3Script : MonoBehaviour {
+
+	public ParticleColorScript[] particles;
+
+}

@@ -1,0 +1,5 @@
+using SmartLocalization;
+
+
+
+public class FakeTranslate {}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class Clickable3DObjectScript : MonoBehaviour
+{
+	public abstract void OnClick();
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class QuestHall : Building
+{
+	public QuestHall () : base(3,3, -1, -1) { }
+	
+	public QuestHall (int x, int y, int level) : base(x, y, 3, 3, -1, -1, level) { }
+
+	protected override void Initialize ()
+	{
+		base.Initialize();
+	}
+
+	protected override void OnBuild ()
+	{
+		base.OnBuild();
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class UnitInfoWindowOpen : ButtonScript
+{
+    public HireWindow hireWindow;
+
+    public override void Start()
+    {
+        OnClickMethod = delegate
+        {
+            UnitInfoWindow.unitTypeInfo = hireWindow.selectedUnit.unitType;
+            WindowManager.OpenWindow(WindowType.UNITINFO, true);
+        };
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitSpawnerReferenceScript : MonoBehaviour
+{
+    public GameObject ShaderClippingArea;
+    public GameObject Container;
+}

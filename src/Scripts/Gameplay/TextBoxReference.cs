@@ -1,0 +1,7 @@
+using UnityEngine;
+using CatlikeCoding.TextBox;
+
+public class TextBoxReference : MonoBehaviour
+{
+    public TextBox textbox;
+}

@@ -1,0 +1,4 @@
+public class BonusRotationPair {
+	public Building.BUILDING_TYPE BuildingType;
+	public WindowType WindowType;
+}

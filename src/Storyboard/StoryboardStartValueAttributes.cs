@@ -1,0 +1,12 @@
+using UnityEngine;
+using System;
+
+using StoryboardSystem.Common;
+
+namespace StoryboardSystem.Storyboards.Transform
+{
+  public abstract class Storyboard_StartValue_Attribute : System.Attribute
+  {
+    public abstract object CopyValue(GameObject t_Master);
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Super mono behaviour.
+/// </summary>
+public abstract class SuperMonoBehaviour : MonoBehaviour
+{	
+
+}

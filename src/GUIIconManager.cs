@@ -60,7 +60,7 @@ public class GUIIconManager : MonoBehaviour
             return;
         }
 
-        if (CoreScript.NewSecondStarted && WindowManager.CurrentWindow == Window.OBJECT_LIBRARY)
+        if (CoreScript.NewSecondStarted && WindowManager.CurrentWindow == WindowType.NONE)
         {
             Refresh();
         }

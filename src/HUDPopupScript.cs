@@ -58,7 +58,7 @@ public class HUDPopupScript : MonoBehaviour
 
     void Update()
     {
-        if (gameObject.activeInHierarchy && WindowManager.CurrentWindow != Window.OBJECT_LIBRARY)
+        if (gameObject.activeInHierarchy && WindowManager.CurrentWindow != WindowType.NONE)
         {
             CloseDetailBox();
         }

@@ -1,6 +1,5 @@
 using System.Collections;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using UnityEngine;
 
 public class LORLEZAHelperDeepLinking : MonoBehaviour {

@@ -617,7 +617,7 @@ public class WindowManager : MonoBehaviour
 			{
 			case WindowType.TASK_DESCRIPTION:
 				TaskDetailsScript scriptInstance = ElementManager.Get<TaskDetailsScript>("WindowType." + WindowType.TASK_DESCRIPTION);
-				GameTask originTask = TasksManager.GetTaskByID(scriptInstance.Task.taskID);
+				TasksManager.AbstractTask originTask = TasksManager.GetTaskByID(scriptInstance.Task.taskID);
 				if(originTask.status == TasksManager.TaskState.DONE)
 				{
 					oldWindowType = WindowType.TASKS;

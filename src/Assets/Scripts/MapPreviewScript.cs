@@ -1,5 +1,4 @@
 using System;
-using Assets.NotInAssets;
 using UnityEngine;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
-using MarkLight;
-using P31.RankingSystem;
 using System.Linq;
 using Debug = UnityEngine.Debug;
 

@@ -5,7 +5,6 @@ using GameSparks.Api.Responses;
 using Facebook.Unity;
 using GameSparks.Api.Requests;
 using GameSparks.Core;
-using Json = Facebook.MiniJSON.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Gameplay;
 using System;
 using System.Collections.Generic;
 using System.Linq;

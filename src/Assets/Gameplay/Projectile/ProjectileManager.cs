@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Assets.Scripts.Managers;
 using System.Linq;
 
 public class ProjectileManager{

@@ -1,5 +1,4 @@
 #region USING_DIRECTIVES
-using Assets.Script.Constants;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

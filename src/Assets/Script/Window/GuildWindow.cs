@@ -1,6 +1,5 @@
 using CatlikeCoding.TextBox;
 using GameSparks.Core;
-using Stronghold.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

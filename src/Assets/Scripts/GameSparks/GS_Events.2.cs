@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Extensions;
 using GameSparks;
 using GameSparks.Api;
 using GameSparks.Api.Requests;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Scripts.Managers;
 
 public class ChainFrostProjectile : Projectile
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Facebook.MiniJSON;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
 

@@ -102,7 +102,7 @@ public class HeroPlatform : BuildingWithHero
 				ShowRespawnBar(newHero.totalRespawnTime);
 				SetRespawnTime(newHero.respawnTime, newHero.totalRespawnTime);
 			}
-			if (WindowManager.CurrentWindow != WindowManager.Window.HOME && originalHeroId != id || forceSpawnEffect )
+			if (WindowManager.CurrentWindow != WindowType.NONE && originalHeroId != id || forceSpawnEffect )
 				createSpawnEffect = true;
 		}
 		if (HeroManager.DictionaryOfHeroes.ContainsKey(id))
@@ -117,7 +117,7 @@ public class HeroPlatform : BuildingWithHero
 	public override void Update()
 	{
 		base.Update();
-		if (createSpawnEffect && WindowManager.CurrentWindow == WindowManager.Window.HOME)
+		if (createSpawnEffect && WindowManager.CurrentWindow == WindowType.NONE)
 			CreateSpawnEffect();
 	}
 

@@ -129,7 +129,7 @@ public class DefenseDetailsWindow : MonoBehaviour
 
 		if (TasksManager.ContainsTask(TasksManager.TaskID.TASK35))
 		{
-			Task taskByID = TasksManager.GetTaskByID(TasksManager.TaskID.TASK35);
+			TasksManager.AbstractTask taskByID = TasksManager.GetTaskByID(TasksManager.TaskID.TASK35);
 			Int32 worldInTask = int.Parse(taskByID.parameters[1]) - 1;
 			if (worldInTask == worldStart / 8)
 			{

@@ -119,7 +119,7 @@ public class DefenseMapWindow : GenericWindow
 
         if (TasksManager.ContainsTask(TasksManager.TaskID.TASK35))
         {
-            Task taskByID = TasksManager.GetTaskByID(TasksManager.TaskID.TASK35);
+            TasksManager.AbstractTask taskByID = TasksManager.GetTaskByID(TasksManager.TaskID.TASK35);
             Int32 worldInTask = int.Parse(taskByID.parameters[1]) - 1;
             if (worldInTask == worldNumber - 1)
             {

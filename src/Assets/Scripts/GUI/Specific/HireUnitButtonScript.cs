@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using GameDataEditor;
 
 /// <summary>
 /// Control the hire unit button

@@ -475,7 +475,7 @@ public class AdWindow : GenericWindow {
 	}
 
 	public void Resize() {
-		Vector3 v = GUICamera.GetWidthHeight;
+		Vector3 v = CameraElement.GUICamera.GetWidthHeight;
 		v.x = (v.x + 1) * 100f / transform.localScale.x;
 		v.y *= 100f / transform.localScale.y;
 		v.z = 1;

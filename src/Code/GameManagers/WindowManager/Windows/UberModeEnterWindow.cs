@@ -2,7 +2,6 @@ using GameSparks.Api.Requests;
 using GameSparks.Core;
 using System;
 using UnityEngine;
-using CielaSpike;
 
 public class UberModeEnterWindow : GenericWindow
 {

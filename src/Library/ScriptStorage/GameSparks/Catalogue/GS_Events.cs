@@ -322,6 +322,129 @@ public partial class GS_Events
 		}
 	}
 
+	/// <summary>
+	/// Applies the answer of GAME_LOAD: the player's data, then the village, heroes and spells, then the limits, mails, bottles,
+	/// items, quests, attendance and dungeons, a frame apart; the other requests wait meanwhile (isAsyncLoading).
+	/// </summary>
+	static System.Collections.IEnumerator LoadGameCoroutine(GameSparks.Api.Responses.LogEventResponse response)
+	{
+		instance.isAsyncLoading = true;
+		GameSparks.Core.GSData success = response.ScriptData.GetObject("DATA").GetObject("Success");
+		long serverTime = success.GetLong("ServerTime").Value;
+
+		GameData.LoadPlayerPrimary(success.GetInt("Primary").Value);
+		GameData.LoadPlayerSecondary(success.GetInt("Secondary").Value);
+		GameData.SetPlayerPrimaryLimit(success.GetInt("MaxPrimary").Value);
+		GameData.SetPlayerSecondaryLimit(success.GetInt("MaxSecondary").Value);
+		GameData.LoadPremium(success.GetInt("Premium").Value);
+		GameData.SetTrophies(success.GetInt("Trophies").Value);
+		GameData.LoadExperiencePool(success.GetInt("Knowledge").Value);
+		GameData.SetMight(success.GetInt("Might").Value, success.GetInt("MaxMight").Value);
+		GameData.Payer = success.GetBoolean("Payer").Value;
+		GameData.SubscriptionLeft = success.GetInt("SubscriptionLeft").Value;
+		GameData.SubscriptionDuration = success.GetInt("SubscriptionDuration").Value;
+		GameData.PremiumLotteryMode = success.GetInt("PremiumLotteryMode").Value;
+		GameData.TrophiesLotteryMode = success.GetInt("TrophiesLotteryMode").Value;
+		GameData.Created = success.GetLong("Created").Value;
+		GameData.UsingSeedForUnits = success.GetBoolean("UsingSeedForUnits").Value;
+
+		GameData.WorkerLimit = success.GetInt("Workers").Value;
+		GameData.AvailableWorkers = success.GetInt("AvailableWorkers").Value;
+		GameData.HeroSlots = success.GetInt("HeroSlots").Value;
+		GameData.HeroSlotsMax = success.GetInt("HeroSlotsMax").Value;
+		GameData.MaxCrafters = success.GetInt("MaxCrafters").Value;
+		GameData.CraftingArray.Clear();
+		foreach (GameSparks.Core.GSData recipe in success.GetObjectList("Crafting"))
+		{
+			GameData.CraftingArray.Add(new GameData.CraftingRecipe
+			{
+				RecipeUID = recipe.GetInt("UID").Value,
+				TimeLeft = recipe.GetFloat("TimeLeft").Value,
+				RecipeCNT = recipe.GetInt("Count").Value
+			});
+		}
+
+		GameData.DailyReward = success.GetInt("DailyReward").Value;
+		GameData.DailyLeft = success.GetInt("DailyLeft").Value;
+		GameData.DailyTaken = success.GetBoolean("DailyTaken").Value;
+
+		// no guild: no GuildID, rank NONE
+		GameData.GuildID = success.GetString("GuildID");
+		GameData.GuildName = success.GetString("GuildName");
+		GameData.GuildRank = SpecialMath.ToEnum<GUILD_RANK>(success.GetString("GuildRank"));
+		GameData.GuildApplications = success.GetInt("GuildApplications").Value;
+		GS_Events.LoadGuildPoints(success);
+		GS_Events.LoadGuildUpgrades(success, true);
+
+		foreach (System.Collections.Generic.KeyValuePair<string, object> unlock in success.GetObject("ModeUnlocks").BaseData)
+		{
+			GameData.ModeUnlocks[unlock.Key] = SpecialMath.ToInt(unlock.Value);
+		}
+		foreach (System.Collections.Generic.KeyValuePair<string, object> cost in success.GetObject("UberEntryCost").BaseData)
+		{
+			GameData.UberEntryCost[SpecialMath.ToEnum<DungeonHelper.MapName>(cost.Key)] = SpecialMath.ToInt(cost.Value);
+		}
+		GameData.UnlockedDefenseLevels = success.GetInt("UnlockedDefenseLevels").Value;
+		foreach (System.Collections.Generic.KeyValuePair<string, object> boss in success.GetObject("Bosses").BaseData)
+		{
+			GameSparks.Core.GSData bossData = (GameSparks.Core.GSData)boss.Value;
+			GameData.SetBossChances(SpecialMath.ToEnum<DungeonHelper.MapName>(boss.Key), bossData.GetInt("Chances").Value);
+			GameData.SetBossCleared(SpecialMath.ToEnum<DungeonHelper.MapName>(boss.Key), bossData.GetBoolean("Cleared").Value);
+		}
+		GameData.UltraBossCounter = success.GetInt("UltraBossCounter").Value;
+		foreach (System.Collections.Generic.KeyValuePair<string, object> plant in success.GetObject("PlantValues").BaseData)
+		{
+			GameSparks.Core.GSData plantData = (GameSparks.Core.GSData)plant.Value;
+			GameData.PlantValues[plant.Key] = new FarmResourcesConfig(plantData.GetInt("Cost").Value, plantData.GetInt("Production").Value, plantData.GetInt("GrowthTime").Value, plantData.GetBoolean("UseWorker").Value);
+		}
+		foreach (System.Collections.Generic.KeyValuePair<string, object> unlock in success.GetObject("PlantingUnlocks").BaseData)
+		{
+			GameData.ResourcesPlantingUnlocks[unlock.Key] = SpecialMath.ToInt(unlock.Value);
+		}
+		foreach (System.Collections.Generic.KeyValuePair<string, object> misc in success.GetObject("Misc").BaseData)
+		{
+			GameData.miscData[misc.Key] = misc.Value;
+		}
+
+		foreach (System.Collections.Generic.KeyValuePair<string, object> skin in success.GetObject("UnitSkins").BaseData)
+		{
+			GameData.ActiveUnitSkins[SpecialMath.ToEnum<Unit.UnitType>(skin.Key)] = skin.Value.ToString();
+		}
+		foreach (string skin in success.GetStringList("BoughtUnitSkins"))
+		{
+			GameData.BoughtUnitSkins[skin] = true;
+		}
+		GameData.AvatarArray.Clear();
+		GameData.AvatarArray.AddRange(success.GetStringList("Avatars"));
+		GameData.CurrentAvatar = success.GetString("AvKey");
+		GameData.FreeNickChange = success.GetBoolean("FreeNickChange").Value;
+		yield return null;
+
+		GS_Events.LoadVillage(success.BaseData, serverTime);
+		yield return null;
+
+		GS_Events.LoadHeroesTextures(success.BaseData);
+		GS_Events.LoadHeroes(success.BaseData, serverTime, false, true, false);
+		GameData.Magic.magicShopLevel = success.GetInt("MagicShopLvl").Value;
+		GS_Events.LoadMagic(success);
+		yield return null;
+
+		LimitManager.Load(success.GetObject("Limits"), serverTime);
+		GS_Events.LoadMails(success, serverTime);
+		BottleManager.GameSparks.LoadBottles(success.GetObject("Bottles").BaseData, success.GetInt("BottleSlots").Value);
+		BottleManager.LoadNewItems(new System.Collections.Generic.List<object>((System.Collections.Generic.IEnumerable<object>)success.BaseData["NewItems"]));
+		BottleManager.LoadNewStones(new System.Collections.Generic.List<object>((System.Collections.Generic.IEnumerable<object>)success.BaseData["NewStones"]));
+		ItemManager.LoadAll(success.GetObject("Items").BaseData);
+		QuestManager.LoadQuestsData(success.GetObject("Quests").BaseData, serverTime);
+		AttendanceManager.Load(success.GetObject("Attendance").BaseData);
+		DungeonHelper.Load(success.GetObject("Dungeons").BaseData);
+
+		instance.isAsyncLoading = false;
+		Main.OnGameLoadCompleted();
+		ElementManager.Get("SyncEventShield").GetComponent<ServerSyncScript>().Hide();
+		Main.Loading = false;
+	}
+
 	public static void BarracksSetUnit()
 	{
 		Unit.UnitType unitType = GS_Events.GetParam<Unit.UnitType>(0, new object[0]);

@@ -1,5 +1,3 @@
-using Elements.UI;
-using Services.Api;
 using UnityEngine;
 
 public class DailyRewardButtonScript : ButtonScript

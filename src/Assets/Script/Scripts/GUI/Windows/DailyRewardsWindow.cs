@@ -1,12 +1,8 @@
-using Elements.UI;
-using Services.DebugConsole;
-using Services.Api;
 using SmartLocalization;
 using System.Text;
 using UnityEngine;
 using System.Collections.Generic;
 using CatlikeCoding.TextBox;
-using Services.Analytics;
 
 public class DailyRewardsWindow : GenericWindow
 {

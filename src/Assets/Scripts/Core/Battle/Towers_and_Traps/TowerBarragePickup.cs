@@ -1,5 +1,4 @@
 using UnityEngine;
-using FullInspector;
 using System;
 
 public class TowerBarragePickup : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using StoryboardSystem;
-using StoryboardSystem.Storyboards.Sprite;
 using StoryboardSystem.Storyboards.Transform;
 
 [RequireComponent(typeof(BoxCollider2D))]

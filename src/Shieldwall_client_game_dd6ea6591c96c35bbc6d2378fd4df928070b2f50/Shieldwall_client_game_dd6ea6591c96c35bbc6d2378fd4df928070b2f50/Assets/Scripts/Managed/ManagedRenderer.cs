@@ -1,5 +1,4 @@
 using UnityEngine;
-using SgLib;
 
 [RequireComponent(typeof(SpriteRenderer))]
 public class ManagedRenderer : MonoBehaviour

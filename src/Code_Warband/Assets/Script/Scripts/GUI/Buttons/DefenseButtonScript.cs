@@ -1,6 +1,3 @@
-using Elements.UI;
-using Services.Analytics;
-using Services.Api;
 using UnityEngine;
 
 public class DefenseButtonScript : ButtonScript

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows a [Flags] enum field in the inspector as a mask, so that several values can be ticked.
+/// </summary>
+public class EnumFlagAttribute : PropertyAttribute
+{
+}

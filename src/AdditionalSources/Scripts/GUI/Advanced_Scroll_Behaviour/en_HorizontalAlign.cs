@@ -1,0 +1,9 @@
+/// <summary>
+/// Where an element sits along the horizontal axis of its area.
+/// </summary>
+public enum en_HorizontalAlign
+{
+    LEFT,
+    MIDDLE,
+    RIGHT
+}

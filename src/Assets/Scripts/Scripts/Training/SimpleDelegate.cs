@@ -1,0 +1,4 @@
+/// <summary>
+/// An action without arguments: the callbacks of buttons, dialogs and requests.
+/// </summary>
+public delegate void SimpleDelegate();

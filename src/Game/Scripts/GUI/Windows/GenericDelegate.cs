@@ -1,0 +1,4 @@
+/// <summary>
+/// A callback given one value.
+/// </summary>
+public delegate void GenericDelegate<T>(T value);

@@ -1,0 +1,4 @@
+/// <summary>
+/// A callback given a text.
+/// </summary>
+public delegate void StringDelegate(string text);

@@ -151,7 +151,7 @@ public static class SpecialMath
     /// <summary>
     /// Format integer to format [DD days]:HH:MM:SS
     /// </summary>
-    public static string Format(int time)
+    public static string Format(this int time)
     {
         TimeSpan timeSpan = new TimeSpan(0, 0, time);
 
@@ -173,7 +173,7 @@ public static class SpecialMath
     }
 
     // Don't write 0s (0 Days 0 Hours) -> Write (Days Hours)
-    public static string FormatNoZeros(int time)
+    public static string FormatNoZeros(this int time)
     {
         string result = string.Empty;
         TimeSpan timeSpan = new TimeSpan(0, 0, time);
@@ -227,7 +227,7 @@ public static class SpecialMath
     /// <summary>
     /// Tries to parse object to typeof(T) enum
     /// </summary>
-    public static T ToEnum<T>(object value)
+    public static T ToEnum<T>(this object value)
     {
         // Fuck Bottles
         if (typeof (T) == typeof (Bottle))
@@ -255,7 +255,7 @@ public static class SpecialMath
         return (T)allEnums[name][type];
     }
 
-	public static ReferenceDictionary.REFERENCE_KEY ToReferenceKey(object value)
+	public static ReferenceDictionary.REFERENCE_KEY ToReferenceKey(this object value)
 	{
 		try
 		{
@@ -271,7 +271,7 @@ public static class SpecialMath
     /// <summary>
     /// Tries to parse object to typeof(T) enum with default value
     /// </summary>
-    public static T ToEnum<T>(object value, T defaultValue)
+    public static T ToEnum<T>(this object value, T defaultValue)
     {
         try
         {
@@ -328,7 +328,7 @@ public static class SpecialMath
     /// <summary>
     /// Safe version of ToInt. Returns default value if it fails
     /// </summary>
-    public static int TryToInt(object value, int defaultValue)
+    public static int TryToInt(this object value, int defaultValue)
     {
         try
         {
@@ -343,7 +343,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to int
     /// </summary>
-    public static int ToInt(object value, int defaultValue = 0)
+    public static int ToInt(this object value, int defaultValue = 0)
     {
         if (value is double)
             return Convert.ToInt32((double) value);
@@ -355,7 +355,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to float
     /// </summary>
-    public static float ToFloat(object value)
+    public static float ToFloat(this object value)
     {
         if (value is double)
             return Convert.ToSingle((double) value);
@@ -365,7 +365,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to float with default value
     /// </summary>
-    public static float ToFloat(object value, float defaultValue)
+    public static float ToFloat(this object value, float defaultValue)
     {
         if (value is double)
             return Convert.ToSingle((double) value);
@@ -389,7 +389,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to double
     /// </summary>
-    public static double ToDouble(object value)
+    public static double ToDouble(this object value)
     {
         if (value is double)
             return (double) value;
@@ -397,7 +397,7 @@ public static class SpecialMath
         return double.Parse(value.ToString());
     }
 
-    public static double ToDouble(object value, double defaultValue)
+    public static double ToDouble(this object value, double defaultValue)
     {
         if (value is double)
             return Convert.ToDouble((double) value);
@@ -409,7 +409,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to long
     /// </summary>
-    public static long ToLong(object value)
+    public static long ToLong(this object value)
     {
         if (value is double)
             return Convert.ToInt64((double) value);
@@ -431,7 +431,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to uint
     /// </summary>
-    public static uint ToUInt(object value)
+    public static uint ToUInt(this object value)
     {
         if (value is double)
             return Convert.ToUInt32((double) value);
@@ -464,7 +464,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts an object to bool
     /// </summary>
-    public static bool ToBool(object value)
+    public static bool ToBool(this object value)
     {
         return bool.Parse(value.ToString());
     }
@@ -503,7 +503,7 @@ public static class SpecialMath
     /// <summary>
     /// Extracts dictionary value, if not entry it, returns 0
     /// </summary>
-    public static int ExtractInt(IDictionary<string, object> json, string key)
+    public static int ExtractInt(this IDictionary<string, object> json, string key)
     {
         return json.ContainsKey(key) ? ToInt(json[key], 0) : 0;
     }
@@ -701,7 +701,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts all array data to integers.
     /// </summary>
-    public static List<int> ToIntList(object array)
+    public static List<int> ToIntList(this object array)
     {
         List<int> intList = new List<int>();
         foreach (object o in ((IEnumerable<object>)array))
@@ -714,7 +714,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts all array data to integers.
     /// </summary>
-    public static int[] ToIntArray(object array)
+    public static int[] ToIntArray(this object array)
     {
         List<int> intList = new List<int>();
         foreach (object o in ((IEnumerable<object>)array))
@@ -727,7 +727,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts all array data to float.
     /// </summary>
-    public static float[] ToFloatArray(object array)
+    public static float[] ToFloatArray(this object array)
     {
         List<float> floatList = new List<float>();
         foreach (object o in ((IEnumerable<object>)array))
@@ -740,7 +740,7 @@ public static class SpecialMath
     /// <summary>
     /// Converts all array data to strings.
     /// </summary>
-    public static string[] ToStringArray(object array)
+    public static string[] ToStringArray(this object array)
     {
         List<string> strList = new List<string>();
         foreach (object o in ((IEnumerable<object>)array))
@@ -773,7 +773,7 @@ public static class SpecialMath
     /// <summary>
     /// Formats integer to format 12 345
     /// </summary>
-    public static string FormatNumber(int number)
+    public static string FormatNumber(this int number)
     {
         string negative = string.Empty;
         if (number < 0)
@@ -789,7 +789,7 @@ public static class SpecialMath
     /// <summary>
     /// Formats longint to format 12 345
     /// </summary>
-    public static string FormatNumber(long number)
+    public static string FormatNumber(this long number)
     {
         string negative = string.Empty;
 		if (number < 0)
@@ -805,7 +805,7 @@ public static class SpecialMath
     /// <summary>
     /// Makes big numbers shorter: 100 000 -> 100k
     /// </summary>
-    public static string ShortenedNumberNotation(long number)
+    public static string ShortenedNumberNotation(this long number)
 	{
 		if (number >= 1000000000000) // Trillion
 		{
@@ -883,7 +883,7 @@ public static class SpecialMath
         return timeStart.AddMilliseconds(jsTime);
     }
 
-    public static string DateTimeToLocalString(DateTime input, bool fullDate)
+    public static string DateTimeToLocalString(this DateTime input, bool fullDate)
     {
         DateTime result = input.ToLocalTime();
         return result.ToString(fullDate ? "G" : "T", GlobalController.CurrentCultureInfo);
@@ -922,7 +922,7 @@ public static class SpecialMath
         return Translate.Simple("Time.DaysAgo" + diff.Days);
     }
 
-    public static T OpenDictionary<T>(object dictionary, string key)
+    public static T OpenDictionary<T>(this object dictionary, string key)
     {
         IDictionary<string, object> usableDictionary;
         if (dictionary.GetType() == typeof(GameSparks.Core.GSData))
@@ -979,7 +979,7 @@ public static class SpecialMath
     /// <summary>
     /// Sets child and parent's SpriteRenderers material to material
     /// </summary>
-    public static void SetChildAndParentMaterials(GameObject parent, Material spriteMaterial)
+    public static void SetChildAndParentMaterials(this GameObject parent, Material spriteMaterial)
     {
         SpriteRenderer spriteRenderer = parent.GetComponent<SpriteRenderer>();
         if (spriteRenderer != null)
@@ -993,7 +993,7 @@ public static class SpecialMath
     /// <summary>
     /// Sets child and parent's SpriteRenderers and TextMeshes material
     /// </summary>
-    public static void SetChildMaterials(Transform parent, Material spriteMaterial, Material fontMaterial)
+    public static void SetChildMaterials(this Transform parent, Material spriteMaterial, Material fontMaterial)
     {
         if (parent.childCount == 0) return; // Child check
 
@@ -1013,7 +1013,7 @@ public static class SpecialMath
     }
 
     // Sets sharedMaterial
-    public static void SetChildMaterials(Transform parent, Material spriteMaterial)
+    public static void SetChildMaterials(this Transform parent, Material spriteMaterial)
     {
         if (parent.childCount == 0 || parent.GetComponent<AutoPanel>() != null) return; // Child check
 
@@ -1032,7 +1032,7 @@ public static class SpecialMath
     /// Only function which recreates material references for single parent 
     /// and it's childrens recursively without some checks and additional collection creation.
     /// </summary>
-    public static void SetMaterialQuick<T>(Transform parent, Material material) where T : Renderer
+    public static void SetMaterialQuick<T>(this Transform parent, Material material) where T : Renderer
     {
         int childCount = parent.childCount;
         // Check if there is any child
@@ -1059,7 +1059,7 @@ public static class SpecialMath
     }
 
 	// Sets SpriteRenderer's color
-	public static void SetChildAndParentColor(GameObject parent, Color color)
+	public static void SetChildAndParentColor(this GameObject parent, Color color)
 	{
 		SpriteRenderer spriteRenderer = parent.GetComponent<SpriteRenderer>();
 		if (spriteRenderer != null)
@@ -1101,7 +1101,7 @@ public static class SpecialMath
 		}
 	}
 
-	public static Renderer FindTextBoxRenderer(CatlikeCoding.TextBox.TextBox textBox, string style)
+	public static Renderer FindTextBoxRenderer(this CatlikeCoding.TextBox.TextBox textBox, string style)
 	{
 		Regex regex = new Regex(style, RegexOptions.IgnoreCase);
 		for (int i = 0; i < textBox.TextRendererCount; i++)
@@ -1138,7 +1138,7 @@ public static class SpecialMath
 		}
 	}
 
-	public static void SetPropertyToTextBox(CatlikeCoding.TextBox.TextBox textBox, string style, string property, float value)
+	public static void SetPropertyToTextBox(this CatlikeCoding.TextBox.TextBox textBox, string style, string property, float value)
 	{
 		if (textBox == null)
 		{
@@ -1202,7 +1202,7 @@ public static class SpecialMath
         }
     }
 
-    public static string ToRoman(int number)
+    public static string ToRoman(this int number)
     {
         if (CatlikeCoding.TextBox.TextBox.AssumeArabic)
         {
@@ -1224,7 +1224,7 @@ public static class SpecialMath
     }
 
     // Recursive transformation search
-    public static void DeepSearch(Transform root, TransformDelegate action)
+    public static void DeepSearch(this Transform root, TransformDelegate action)
     {
         foreach (Transform child in root)
         {
@@ -1385,17 +1385,17 @@ public static class SpecialMath
 		}
 	}
 
-	public static bool ContainsFlag(int flagCollection, int flag)
+	public static bool ContainsFlag(this int flagCollection, int flag)
 	{
 		return (flagCollection & flag) != 0;
 	}
 
-	public static bool ContainsFlag(Unit.DAMAGE_SOURCE_FLAG flagCollection, Unit.DAMAGE_SOURCE_FLAG flag)
+	public static bool ContainsFlag(this Unit.DAMAGE_SOURCE_FLAG flagCollection, Unit.DAMAGE_SOURCE_FLAG flag)
 	{
 		return (flagCollection & flag) != 0;
 	}
 
-	public static void ActivateAndDestroyTrash(Transform root)
+	public static void ActivateAndDestroyTrash(this Transform root)
 	{
 		// Destroy stupid old bar...
 		if (root.name == "Simple Health Bar")

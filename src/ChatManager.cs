@@ -116,7 +116,7 @@ public class ChatManager {
                         RecieveChatMessage(messageData, channelID, historic: true);
                     }
                     instance.channels[channelID].newMessages.Clear();
-                    ChatWindow chatWindow = ElementManager.Get<ChatWindow>(WindowType.CHAT);
+                    ChatWindow chatWindow = ElementManager.Get<ChatWindow>("WindowType." + WindowType.CHAT);
                     if (chatWindow.LastLoadedChannel == channelID) {
                         chatWindow.OnChatHistoryReload();
                     }
@@ -197,7 +197,7 @@ public class ChatManager {
             }
         }
 
-        ChatWindow chatWindow = ElementManager.Get<ChatWindow>(WindowType.CHAT);
+        ChatWindow chatWindow = ElementManager.Get<ChatWindow>("WindowType." + WindowType.CHAT);
         chatWindow.RefreshMessageButtonsState();
     }
     

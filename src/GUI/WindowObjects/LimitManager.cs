@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using GameSparks.Core;
 using UnityEngine;
@@ -7,7 +6,7 @@ using UnityEngine;
 /// The player's entries (energy) that bosses, arena, wild hunt, defense and dungeons cost, as the server's "Limits" tell:
 /// "Entries", "Max", "Regen" (ms for one entry to come back), "Next" (server time of the next one, ms),
 /// "Cost" (entries each mode costs, by key) and "Tasks" (the tasks that count the entries spent).
-/// Entries come back with time until the maximum.
+/// Entries come back with time, up to the maximum; each time some do, the server's count is asked for (RELOAD_LIMIT).
 /// </summary>
 public class LimitManager
 {
@@ -25,8 +24,9 @@ public class LimitManager
         IDictionary<string, object> data = limits.BaseData;
         entries = SpecialMath.ToIntExists(data, "Entries", entries);
         maxEntries = SpecialMath.ToIntExists(data, "Max", maxEntries);
-        regenTime = SpecialMath.ToLongExists(data, "Regen", 0) / 1000f;
-        nextEntryAt = Time.realtimeSinceStartup + Mathf.Max(0f, (SpecialMath.ToLongExists(data, "Next", serverTime) - serverTime) / 1000f);
+        long regen = SpecialMath.ToLongExists(data, "Regen", 0);
+        regenTime = regen / 1000f;
+        nextEntryAt = Time.realtimeSinceStartup + Mathf.Max(0f, (SpecialMath.ToLongExists(data, "Next", serverTime + regen) - serverTime) / 1000f);
 
         if (data.ContainsKey("Cost"))
         {
@@ -96,10 +96,16 @@ public class LimitManager
             return;
         }
         float now = Time.realtimeSinceStartup;
+        if (nextEntryAt > now)
+        {
+            return;
+        }
         while (entries < maxEntries && nextEntryAt <= now)
         {
             entries++;
             nextEntryAt += regenTime;
         }
+        // the server's count is the one that holds
+        GS_Events.RequestEvent(GS_Events.ReloadLimit);
     }
 }

@@ -141,7 +141,7 @@ public class TaskDetailsScript : GenericWindow
 		if ( !Task.isDaily )
 			TaskCategory.SetBindingSource( ((TasksManager.Task) Task).category );
 
-        listRewards.ItemsSource.ReplaceWithBinding( SpecialOfferRewardSlot.GetRewards(Task.Rewards, en_ClipTypes.None), BottleSlotPrefab, GUIItemsSource.en_DestroyAction.SetNullSource);
+        listRewards.ItemsSource.ReplaceWithBinding<SpecialOfferRewardSlot>( SpecialOfferRewardSlot.GetRewards(Task.Rewards, en_ClipTypes.None), BottleSlotPrefab, GUIItemsSource.en_DestroyAction.SetNullSource);
 		
 	}
 	

@@ -101,7 +101,7 @@ public static class CyclicEventManager {
 
     public class CyclicData {
         public CyclicData(IDictionary<string, object> json, long serverTime) {
-            _id = (json.OpenDictionary("_id")["$oid"]).ToString();
+            _id = (json.OpenDictionary<IDictionary<string, object>>("_id")["$oid"]).ToString();
 
             Name = json["Name"].ToEnum(RankingWindow.MiscType.NONE);
             Start = json["Start"].ToLong();

@@ -164,7 +164,7 @@ public class GUIIconManager : MonoBehaviour
     {
         VillageConditionalScript vcs = ElementManager.GetIfContains<VillageConditionalScript>("ConditionalLayer.Village");
 
-        AutoUpdateByDelegate.Create((iteration) =>
+        AutoUpdateByDelegate.Create(() =>
             {
                 if (TutorialManager.GetProgress(TutorialType.MAIL) == 0 && tutorialArrow == null && Main.IsWorldVisible && vcs != null && !vcs.IsEventTutorialActive())
                 {

@@ -141,7 +141,7 @@ public class GlobalEventTimer : ProgressBarShaderScript, IOnScreenSnap
         CyclicEventManager.CyclicData editable = CyclicEventManager.FindCurrentEvent();
         if (editable != null)
         {
-            RankingWindow.Open(editable.Name, reloadAsDefualt: true, checkLastTime: true);
+            RankingWindow.Open(editable.Name, true, false);
         }
     }
 

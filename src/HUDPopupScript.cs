@@ -33,8 +33,8 @@ public class HUDPopupScript : MonoBehaviour
             }
 		}
 		generation = (int)(generation * GameData.Player.GetGuildMod (generatorType == Building.BUILDING_TYPE.PRIMARY_RESOURCE_GENERATOR ?
-            GuildUpgradeConfig.GUILD_UPGRADE.GOLD_PLANTATION :
-            GuildUpgradeConfig.GUILD_UPGRADE.IMPERATORIUM));
+            GuildUpgradeConfig.GUILD_UPGRADE.GUILD_PRIMARY_GENERATOR :
+            GuildUpgradeConfig.GUILD_UPGRADE.GUILD_SECONDARY_GENERATOR));
 
 		string info = Translate.Simple("Production") + ": " + SpecialMath.FormatNumber (generation) + " / h ";
         int max = generatorType == Building.BUILDING_TYPE.PRIMARY_RESOURCE_GENERATOR ? GameData.Player.PrimaryLimit : GameData.Player.SecondaryLimit;

@@ -47,6 +47,12 @@ public abstract class Building
 		TRAINING_POUCH = 27,
 		FARM = 30,
 	}
+
+	// Z offsets from the building's position, for what is drawn over it (see BuildingVector)
+	public enum BUILDING_SORTING_ORDER
+	{
+		HERO_TARGET_SHIELD = -5
+	}
 	
 	public static bool DisableHitFX = false;
 

@@ -138,7 +138,7 @@ public partial class GS_Events
 					case BottleType.HERO:				// hero				
 						break;
 					case BottleType.BUILDING_TIME:		// building time	
-						ElementManager.Get<BuildingTimeBottleDialog>("BuildingTimeBottleDialog").Hide();
+						ElementManager.Get<BuildingTimeBottleDialog>("BuildingTimeBottleDialog").Hide(false);
 
                         // check if upgraded
                         if (r.success.ContainsKey("Upgraded")) {                            
@@ -717,7 +717,7 @@ public partial class GS_Events
 			}
 
 			// get respawn time
-			float respawnTime = (int)((SP.ToLongExists(item, "RespawnTime") - serverTime) / 1000f);			
+			float respawnTime = (int)((SP.ToLongExists(item, "RespawnTime", 0) - serverTime) / 1000f);			
 			int totalRespawnTime = SP.ToIntExists(item, "TotalRespawnTime", 0);			
 			h.respawnTime = totalRespawnTime - respawnTime;
 			h.totalRespawnTime = totalRespawnTime;

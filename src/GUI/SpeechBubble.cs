@@ -157,7 +157,7 @@ public class SpeechBubble : MonoBehaviour, IAutoUpdatable
         instance.taptap.GetComponent<SpriteRenderer>().color = new Color(0f, 0f, 0f, alpha);
     }
 
-    public static void ShowHelper(string selectedHelper, bool showOnLeftSide = false, float darkness = 0.5f, Material customMaterial = null)
+    public static void ShowHelper(string selectedHelper = null, bool showOnLeftSide = false, float darkness = 0.5f, Material customMaterial = null)
     {
         if (Tutorial.isTutorial)
         {

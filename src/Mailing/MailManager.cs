@@ -600,7 +600,7 @@ public class MailManager
 		MailManager.instance.refreshNotificationsTimer = 1f;
 		MailManager.UpdateNotification(QuestManager.CanCollectAny(), MailManager.NotificationType.QUEST);
 		bool anyRecipeReady = false;
-		GameData.CraftingRecipe[] craftingArray = GameData.CraftingArray;
+		GameData.CraftingRecipe[] craftingArray = GameData.CraftingArray.ToArray();
 		for (int j = 0; j < craftingArray.Length; j++)
 		{
 			GameData.CraftingRecipe craftingRecipe = craftingArray[j];

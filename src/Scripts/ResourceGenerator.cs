@@ -172,7 +172,7 @@ public abstract class ResourceGenerator : UpdatableBuilding {
   }
 
   public void RefreshResourceGain() {
-    resourceGainPerHour = (int)(((GeneratorUpgradeConfig)this.buildingConfig.Upgrades[this.buildingLevel - 1]).resourceGen * GameData.Player.GetGuildMod(this.Type == BUILDING_TYPE.PRIMARY_RESOURCE_GENERATOR ? GuildUpgradeConfig.GUILD_UPGRADE.PRIMARY_RESOURCE_GENERATION : GuildUpgradeConfig.GUILD_UPGRADE.SECONDARY_RESOURCE_GENERATION));
+    resourceGainPerHour = (int)(((GeneratorUpgradeConfig)this.buildingConfig.Upgrades[this.buildingLevel - 1]).resourceGen * GameData.Player.GetGuildMod(this.Type == BUILDING_TYPE.PRIMARY_RESOURCE_GENERATOR ? GuildUpgradeConfig.GUILD_UPGRADE.GUILD_PRIMARY_GENERATOR : GuildUpgradeConfig.GUILD_UPGRADE.GUILD_SECONDARY_GENERATOR));
   }
 
   /// <summary>

@@ -242,7 +242,7 @@ public abstract class TowerBuilding : Building {
   protected override void SetPropertiesToLevel() {
     base.SetPropertiesToLevel();
     this.damage = ((TowerUpgradeConfig)this.buildingConfig.Upgrades[this.buildingLevel - 1]).damage;
-    this.damage = (int)ScalingManager.GetScaledBuildingDamage(this.damage, !Unit.CheckIfCanAttackBuildings());
+    this.damage = (int)ScalingManager.GetScaledBuildingDamage(this.damage, !Unit.CheckIfCanAttackBuildings(true));
     this.range = SpecialMath.PixelsSizeToUnity(((TowerUpgradeConfig)this.buildingConfig.Upgrades[this.buildingLevel - 1]).range);
     this.ScaleOval();
   }

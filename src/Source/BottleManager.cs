@@ -427,7 +427,7 @@ public class BottleManager
                     {
                         WindowManager.OpenWindow(WindowType.INFLUENCES);
 
-                        GS_Events.RequestEvent(GS_Events.GenericFakeEventFunction, delegate()
+                        GS_Events.RequestEvent(GS_Events.GenericFakeEventFunction, (SimpleDelegate)delegate()
                         {
                             li.Release();
 

@@ -3,7 +3,7 @@ using StoryboardSystem.Common;
 
 namespace StoryboardSystem.Storyboards.Transform
 {
-  [System.Serializable]
+  [global::System.Serializable]
   [StoryboardUpdateType(en_StoryboardUpdateType.LateUpdate)]
   [VoxelBusters.RuntimeSerialization.RuntimeSerializable(typeof(Storyboard_Transform) , true, false)]
 	public class Storyboard_Scale : Storyboard_Transform

@@ -135,7 +135,7 @@ public class CheatDetectionManager
 
                 c.spawnData.Clear();
 
-                GS_Events.RequestEvent(delegate { GS_Events.AnalyseSpawnData(cToSend); });
+                GS_Events.RequestEvent(GS_Events.AnalyseSpawnData, cToSend);
             }
 
             if (numTroopTypes <= 4)

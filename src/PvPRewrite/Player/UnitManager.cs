@@ -416,7 +416,7 @@ public class UnitManager
                             unit.Destroy();
                             if (unit.Type == Unit.UnitType.HERO && Main.gameplayType == GameplayType.Combat)
                             {
-                                AttackConditionalScript.Instance.HeroOrderMachine.RemoveSelectedTargetForHeroesAfterFinish();
+                                AttackConditionalScript.Instance.HeroOrderMachine.RemoveSelectedTargetForHeroesAfterFinish(false, true);
                             }
                             teamFriendly.RemoveAt(u);
                         }
@@ -463,13 +463,13 @@ public class UnitManager
                                 {
                                     if (Main.gameplayType == GameplayType.Combat)
                                     {
-                                        if (Main.selectedType == Main.COMBAT_TYPE.RANDOM || Main.selectedType == Main.COMBAT_TYPE.DEFAULT)
+                                        if (Main.selectedType == Main.COMBAT_TYPE.RANDOM || Main.selectedType == Main.COMBAT_TYPE.WILD_HUNT)
                                         {
                                             TasksManager.IncreaseProgressIfContains(TasksManager.TaskID.TASK55, 1);
                                         }
                                     }
                                     int hID = ((HeroUnit)unit).Hero.Id;
-                                    if (Main.gameplayType == GameplayType.Combat && Main.selectedType != Main.COMBAT_TYPE.DEFAULT && Main.selectedType != Main.COMBAT_TYPE.DUNGEON && !Main.IsFake && hID != -1 && hID != -10000 && !Tutorial.isTutorial && Main.gameplayType != GameplayType.Arena)
+                                    if (Main.gameplayType == GameplayType.Combat && Main.selectedType != Main.COMBAT_TYPE.WILD_HUNT && Main.selectedType != Main.COMBAT_TYPE.DUNGEON && !Main.IsFake && hID != -1 && hID != -10000 && !Tutorial.isTutorial && Main.gameplayType != GameplayType.Arena)
                                     {
                                         GS_Events.RequestEvent(GS_Events.HeroDeath, hID, Main.PlayerID);
                                     }
@@ -1369,7 +1369,7 @@ public class UnitManager
     }
 
     public List<Unit> GetSomeRandomUnitInRange(int numberOfUnits, Vector2 rangeCenter, float range, bool friendly,
-        Unit.UnitType uType)
+        Unit.UnitType uType = Unit.UnitType.UNKNOWN)
     {
         if (friendly)
         {
@@ -1522,7 +1522,7 @@ public class UnitManager
     {
         if (Main.gameplayType == GameplayType.Combat)
         {
-            if (Main.selectedType == Main.COMBAT_TYPE.RANDOM || Main.selectedType == Main.COMBAT_TYPE.DEFAULT)
+            if (Main.selectedType == Main.COMBAT_TYPE.RANDOM || Main.selectedType == Main.COMBAT_TYPE.WILD_HUNT)
             {
                 if (TasksManager.ContainsTask(TasksManager.TaskID.TASK48) && isWin) //Используйте %% раза %%
                 {

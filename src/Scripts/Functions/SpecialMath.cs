@@ -830,6 +830,11 @@ public static class SpecialMath
 		return number.ToString();
 	}
 
+	public static string ShortenedNumberNotation(this int number)
+	{
+		return ShortenedNumberNotation((long)number);
+	}
+
 	private static double FloorNumberTo2Decimal(double number)
 	{
 		return (Math.Floor(number * 100) / 100);
@@ -937,7 +942,7 @@ public static class SpecialMath
         return (T) usableDictionary[key];
     }
 
-    public static IDictionary<string, object> CastToDictionary(object dictionary)
+    public static IDictionary<string, object> CastToDictionary(this object dictionary)
     {
         if (dictionary == null)
         {

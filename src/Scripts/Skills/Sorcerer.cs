@@ -28,7 +28,7 @@ namespace Skills
             xffect.transform.localPosition = new Vector3(position.x, position.y, -5);
 
             List<Unit> list = Skill.GetUnitsInRadius(position, !self.IsFriendly, Radius, Targets);
-            int damage = Skill.Multiply(Damage, baseDamage);
+            int damage = Multiply(Damage, baseDamage);
             foreach (Unit u in list)
             {
                 if (u.IsAlive)

@@ -132,7 +132,7 @@ public class InfluencesWindow : GenericWindow
         refreshTimer = REFRESH_TIME;
 
 
-        List<Building> trainings = Map.FindAllBuildingsByType(Building.BUILDING_TYPE.TRAINING_CAMP);
+        Dictionary<int, Building> trainings = Map.FindAllBuildingsByType(Building.BUILDING_TYPE.TRAINING_CAMP);
         bool somethingOnMap = false;
         if (trainings.Count > 0) {
             somethingOnMap = true;

@@ -123,7 +123,7 @@ public class BuildingUpgradeWindow : GenericWindow
 			currentIcon.Destroy();
 		}
 		currentIcon=new BuildingPrefab(config.buildingType,selected.UpgradeLevel+1,transform,true);
-		currentIcon.GetTransform().position=iconPosition+currentIcon.GetTransform().GetComponent<BuildingPrefabProperties>().shopOffset;
+		currentIcon.GetTransform().position=iconPosition+(Vector3)currentIcon.GetTransform().GetComponent<BuildingPrefabProperties>().shopOffset;
 		currentIcon.GetTransform().localScale=new Vector3(0.75f,0.75f,0.75f);
 		shaderRequired=new List<ISetShaderProperties>();
 
@@ -148,7 +148,7 @@ public class BuildingUpgradeWindow : GenericWindow
 			HashSet<Unit.UnitType> unlocked=new HashSet<Unit.UnitType>();
 			foreach(Unit.UnitType type in Enum.GetValues(typeof(Unit.UnitType)))
 			{
-				if(type==Unit.UnitType.NONE || type==Unit.UnitType.HERO)
+				if(type==Unit.UnitType.UNKNOWN || type==Unit.UnitType.HERO)
 				{
 					continue;
 				}
@@ -226,7 +226,7 @@ public class BuildingUpgradeWindow : GenericWindow
 			HashSet<MagicConfig> foundMagic=new HashSet<MagicConfig>();
 			foreach(MagicManager.MAGIC_TYPE magic in Enum.GetValues(typeof(MagicManager.MAGIC_TYPE)))
 			{
-				if(magic==MagicManager.MAGIC_TYPE.NONE)
+				if(magic==MagicManager.MAGIC_TYPE.UNKNOWN)
 				{
 					continue;
 				}
@@ -346,7 +346,7 @@ public class BuildingUpgradeWindow : GenericWindow
 			statValueTxt += "\n";
 			foreach (Farm.resourceType resourceType in Enum.GetValues(typeof(Farm.resourceType)))
 			{
-				if(resourceType == Farm.resourceType.NONE)
+				if(resourceType == Farm.resourceType.NOTHING)
 				{
 					continue;
 				}

@@ -388,7 +388,7 @@ public class Projectile : Element
 
     private bool CheckIfCanHitBuilding(Building.BUILDING_TYPE targetTypeBuilding)
     {
-        return !Assets.Scripts.Managers.CombatLogic.GetUnDestroBuilding.Contains(targetTypeBuilding);
+        return !CombatLogic.GetUnDestroBuilding.Contains(targetTypeBuilding);
     }
 
     public void UnregisterXffect()

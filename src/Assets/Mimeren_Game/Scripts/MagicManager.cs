@@ -223,7 +223,7 @@ public class MagicManager
         return magicLevels[type];
     }
 
-    public void StartUpgrade(MagicConfig mc, bool ignoreCost, bool onLoad)
+    public void StartUpgrade(MagicConfig mc, bool ignoreCost, bool onLoad = false)
     {
         if (!ignoreCost)
         {

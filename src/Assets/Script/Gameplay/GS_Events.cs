@@ -10,6 +10,8 @@ using Device = StaticDefinition;
 
 public partial class GS_Events {
 
+    // Another version's Segment and OnReceiveStruct: the build uses those of Scripts/Processes/GS_Events.cs.
+#if false
     /// 
     /// Segment that the game is in that can impact GS_Events
     /// 
@@ -39,6 +41,7 @@ public partial class GS_Events {
     }
 
     #endregion
+#endif
 
     #region InvaderGive
     public static void InvaderGive() {
@@ -96,7 +99,7 @@ public partial class GS_Events {
 
                     InvadersManager.Instance.LoadInfluenceData(
                         onResp.success.GetString("PID"),
-                        (long)onResp.success.GetInt("Time"),
+                        (int)onResp.success.GetInt("Time"),
                         (int)onResp.success.GetInt("Defenses")
                     );
                 }

@@ -1,3 +1,4 @@
+using CatlikeCoding.TextBox;
 using UnityEngine;
 
 public class AndroidPermissionsDialogWindow : MonoBehaviour {

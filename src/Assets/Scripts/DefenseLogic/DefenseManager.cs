@@ -380,11 +380,11 @@ public class DefenseManager
                         
                         case Unit.UnitType.HERO:
                             WaveHeroUnitConfig whuc = (WaveHeroUnitConfig)wuc;
-                            Hero hero = new Hero(-666, whuc.heroType, whuc.level, exp: 0, 
+                            Hero hero = new Hero(-666, whuc.heroType, whuc.level, experience: 0, 
 									talent: whuc.talent != null ? Talent.Create(whuc.talent.Value, whuc.talentLevel) : Talent.CreateRandom(whuc.talentLevel),
-									skillLvl: whuc.skillLevel - 1, skillKills: 0,
-                                               isCurrent: false,
-									rarity: whuc.rarity, killsNum: 100, passiveLevel: whuc.stars);
+									skillLevel: whuc.skillLevel - 1, skillExperience: 0,
+                                               isFriendly: false,
+									overrideRarity: whuc.rarity, stars: whuc.stars);
 
 
 							Unit heroUnit = null;

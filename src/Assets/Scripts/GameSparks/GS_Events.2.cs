@@ -191,7 +191,7 @@ public partial class GS_Events
 			if (onReceive.noErrors) {
 				ElementManager.Get<AdWindow> ("WindowType." + WindowType.AD.ToString ()).sync = false;
 
-				AdManager.Load ((onReceive.success != null && onReceive.success.BaseData.ContainsKey ("CD") ? onReceive.success.GetLong ("CD") / 1000f : (float?)null));
+				AdManager.Load ((onReceive.success != null && onReceive.success.BaseData.ContainsKey ("CD") ? onReceive.success.GetLong ("CD") / 1000f : (float?)null), null);
 
 				TasksManager.IncreaseProgressLocalyIfContains (TasksManager.TaskID.TASK23, 1);
 			}
@@ -645,7 +645,7 @@ public partial class GS_Events
 					DialogWindow.AddTranslatedMessage ("InvaderRequest.Error." + errorCode + ".Title"
 						, "InvaderRequest.Error." + errorCode + ".Body");
 				} else {
-					ChatManager.SelectChannel ("GUILD");
+					ChatManager.SelectChannel ("GUILD", null);
 					WindowManager.OpenWindow (WindowType.CHAT);
 					TasksManager.IncreaseProgressLocalyIfContains (TasksManager.TaskID.TASK137, 1);
 				}

@@ -21,7 +21,7 @@ public class DungeonRendererScript : MonoBehaviour
 		notifyPath = Path.Combine(Path.GetTempPath(), "wc_notify.tmp");
 		filePath = Path.Combine(Path.GetTempPath(), "wc_preview.json");
 
-		CameraElement.Create(forceRebuild: false);
+		CameraElement.Create(false);
 		GS_Events.CreateInstance();
 		LockManager.CreateLocks();
 		AchievementManager.CreateInstance();
@@ -87,7 +87,7 @@ public class DungeonRendererScript : MonoBehaviour
 		{
 			switch ((Unit.UnitType)unitType)
 			{
-				case Unit.UnitType.NONE: continue;
+				case Unit.UnitType.UNKNOWN: continue;
 				case Unit.UnitType.HERO: continue;
 			}
 			CacheManager.DeserializeCache((Unit.UnitType)unitType);
@@ -96,7 +96,7 @@ public class DungeonRendererScript : MonoBehaviour
 		{
 			switch ((Building.BUILDING_TYPE)buldingType)
 			{
-				case Building.BUILDING_TYPE.NONE: continue;
+				case Building.BUILDING_TYPE.UNKNOWN: continue;
 			}
 			CacheManager.DeserializeCache((Building.BUILDING_TYPE)buldingType);
 		}
@@ -111,7 +111,7 @@ public class DungeonRendererScript : MonoBehaviour
 		{
 			switch ((MagicManager.MAGIC_TYPE)magicType)
 			{
-				case MagicManager.MAGIC_TYPE.None: continue;
+				case MagicManager.MAGIC_TYPE.UNKNOWN: continue;
 			}
 			CacheManager.DeserializeCache((MagicManager.MAGIC_TYPE)magicType);
 		}

@@ -16,7 +16,7 @@ public class Translate
 		second = Translate.Simple("Info.Second" ,false);
 	}
 	
-	public static string Simple(string key, bool skipDebug = false)
+	public static string Simple(string key, bool skipDebug = false, bool loadAllTranslations = false)
 	{
 		return GlobalController._DontUseThisMethod(key);
 	}

@@ -8,7 +8,6 @@ using System.Linq;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
-using GameSparks.RT;
 
 public partial class GS_Events {
 

@@ -76,7 +76,7 @@ public class XffectManager
     {
         return GetXffect(type, resourcePath, parent, position, rotation);
     }
-    public static XffectElementScript GetXffect(string resourcePath, XffectType type, Transform parent)
+    public static XffectElementScript GetXffect(string resourcePath, XffectType type, Transform parent = null)
     {
         return GetXffect(type, resourcePath, parent);
     }

@@ -428,7 +428,7 @@ public class MightPanelScript : MonoBehaviour
 			if (currReward.isItem) {
 				string overrideName = null;
 				Bottle? bType = null;
-				if (currReward.resourceType == SpecialOfferReward_Resource.en_ResourcesTypes.Bottle) {
+				if (currReward.resourceType == SpecialOfferReward_Resource.en_ResourcesTypes.Unknown) {
 					bType = BottleManager.ParseBottle(currReward.type);
 					//Special case for hero cards
 					if (bType != null) {
@@ -453,7 +453,7 @@ public class MightPanelScript : MonoBehaviour
 				newReward.transform.localPosition = new Vector3(0, 0, -0.01f);
 				newReward.transform.localScale = new Vector3(1.6f, 1.6f, 1f);
 				SpecialOfferRewardSlot newReward2 = newReward.GetComponent<SpecialOfferRewardSlot>();
-				if (currReward.resourceType == SpecialOfferReward_Resource.en_ResourcesTypes.Bottle) {
+				if (currReward.resourceType == SpecialOfferReward_Resource.en_ResourcesTypes.Unknown) {
 					newReward2.SetBinding(new SpecialOfferReward_Bottle() { Type = bType.Value, Count = currReward.amount, ClipType = en_ClipTypes.Horizontal, DisplayBackground = false }); 
 				} else {
 					newReward2.SetBinding(new SpecialOfferReward_Resource() { Type = currReward.resourceType, Count = currReward.amount, ClipType = en_ClipTypes.Horizontal, DisplayBackground = false }); 

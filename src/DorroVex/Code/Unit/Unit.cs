@@ -42,7 +42,21 @@ public abstract partial class Unit : BetterObjectForUnit {
         PROJECTILE = 1 << 6,
         DEBUFF = 1 << 7,
         TRUE_DAMAGE = 1 << 8,
-        BOSS = 1 << 9
+        BOSS = 1 << 9,
+        SKILL = 1 << 10,
+        CONCENTRATED_ATTACK = 1 << 11,
+        DROP_TO_NORMAL = 1 << 12,
+        AOE = AREA_OF_EFFECT,
+        EXPLOSIVE_ATTACK = AREA_OF_EFFECT,
+        REFLECTED_ATTACK = REFLECT,
+        RANGED_ATTACK = PROJECTILE,
+        SINGLE_TARGET = 1 << 13,
+        MAGICAL = 1 << 14,
+        ABILITY = SKILL,
+        SPLASH = AREA_OF_EFFECT,
+        BUILDING = TOWER,
+        DOT = DEBUFF,
+        ARMOR_IGNORED = TRUE_DAMAGE
     }
 
     public const float DIRECTIONAL_SPEED = 0.707106769f;                    // Speed on 45 degree.
@@ -345,7 +359,9 @@ public abstract partial class Unit : BetterObjectForUnit {
         NATURAL,
         HEL,
         DELLING,
-        MYSTIC
+        MYSTIC,
+        CHURCH = NATURAL,
+        PLAYER = NATURAL
     }
 
     public SPAWN_SOURCE SpawnSource;
@@ -1182,7 +1198,7 @@ public abstract partial class Unit : BetterObjectForUnit {
 
             if (!atarget.IsDestroyed) {
 				BeforeSpawningBasicProjectile();
-				ProjectileManager.AddProjectile(new Projectile(this, atarget, dmgMod, unitSoundPlayer, deathAfter: true));
+				ProjectileManager.AddProjectile(new Projectile(this, atarget, dmgMod, unitSoundPlayer));
 			}
 
         }

@@ -17,7 +17,7 @@ public class Valkyrie : Unit
 
     public override void Update()
 	{
-		if (Main.gameplayType == Main.GameplayType.CAMPAIGN_MISSION)
+		if (Main.gameplayType == GameplayType.Campaign)
 		{
 			braveryTimer -= Time.deltaTime;
 			if (braveryTimer < 0.0f)

@@ -19,6 +19,8 @@ public class HeroForRunesWindow : GenericWindow
 	{
 		PREMIUM, TROPHIES
 	}
+	// The roll the hero shop opened this window for
+	public ROLL_TYPE currentRollType;
 	
 	public const int premiumCost = 100;
 	public const int trophiesCost = 300;

@@ -53,7 +53,7 @@ public class MagicWindow : GenericWindow
         int index = 0;
         foreach (MagicManager.MAGIC_TYPE spell in Enum.GetValues(typeof(MagicManager.MAGIC_TYPE)))
         {
-            if (spell == MagicManager.MAGIC_TYPE.NONE)
+            if (spell == MagicManager.MAGIC_TYPE.UNKNOWN)
             {
                 continue;
             }
@@ -253,7 +253,7 @@ public class MagicWindow : GenericWindow
             this.timeLabel.gameObject.SetActive(false);
             this.timeLabelBG.SetActive(false);
             this.lockIcon.OnClickMethod = delegate {
-                DialogWindow.AddMessage(Translate.Simple("MagicWindow.LockInfoTitle", false), Translate.Var("MagicWindow.LockInfoBody", new string[] { this.unlockLevel.ToString() }), null, false, null, null, null);
+                DialogWindow.AddMessage(Translate.Simple("MagicWindow.LockInfoTitle", false), Translate.Var("MagicWindow.LockInfoBody", this.unlockLevel.ToString()), null, false, null, null, null);
             };
         }
 

@@ -355,7 +355,7 @@ public partial class GS_Events
                 {
                     if (primary ? GameData.Player.Primary == GameData.Player.PrimaryLimit : GameData.Player.Secondary == GameData.Player.SecondaryLimit)
                     {
-                        Building toFocus = Map.FindLowestBuildingByType(primary ? Building.BUILDING_TYPE.PRIMARY_STORAGE : Building.BUILDING_TYPE.SECONDARY_STORAGE);
+                        Building toFocus = Map.FindLowestBuildingByType(primary ? Building.BUILDING_TYPE.PRIMARY_RESOURCE_STORAGE : Building.BUILDING_TYPE.SECONDARY_RESOURCE_STORAGE);
                         if (toFocus == null) Log.Error("GS_Event, CollectResourceID, building to focus is null. Impossible!");
                         else
                         {
@@ -454,7 +454,7 @@ public partial class GS_Events
             List<object> temp = new List<object>();
             foreach (MagicManager.MAGIC_TYPE m in Enum.GetValues(typeof(MagicManager.MAGIC_TYPE)))
             {
-                if (m == MagicManager.MAGIC_TYPE.NONE) continue;
+                if (m == MagicManager.MAGIC_TYPE.UNKNOWN) continue;
                 MagicConfig cfg = MagicConfig.Load(m);
                 if (cfg.levels[0].unlockLevel <= GameData.Magic.magicShopLevel) temp.Add(m);
             }

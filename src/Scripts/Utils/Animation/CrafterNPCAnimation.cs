@@ -59,11 +59,11 @@ public class CrafterNPCAnimation : NPCAnimation
 
             GameData.IsCrafterDailyCollected = true;
 
-            GS_Events.RequestEvent(() => GS_Events.CrafterReward(delegate()
+            GS_Events.RequestEvent(GS_Events.CrafterReward, (SimpleDelegate)delegate()
             {
                 SetDailyCollected(true);
                 particleEmission.enabled = false;
-            }, new Vector3(0, 0, -22.5f)));
+            }, new Vector3(0, 0, -22.5f));
         }
     }
 

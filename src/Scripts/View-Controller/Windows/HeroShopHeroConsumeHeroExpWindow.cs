@@ -63,12 +63,12 @@ public class HeroShopHeroConsumeHeroExpWindow : GenericWindow
 		nextHero.OnClickMethod = delegate
 		{
 			heroDetailsWindow.SetNextHero();
-			WindowManager.OpenWindow(WindowType.HERO_SHOP_HERO_CONSUME_HERO_EXP, openMask: false);
+			WindowManager.OpenWindow(WindowType.HERO_SHOP_HERO_CONSUME_HERO_EXP, false);
 		};
 		prevHero.OnClickMethod = delegate
 		{
 			heroDetailsWindow.SetPreviousHero();
-			WindowManager.OpenWindow(WindowType.HERO_SHOP_HERO_CONSUME_HERO_EXP, openMask: false);
+			WindowManager.OpenWindow(WindowType.HERO_SHOP_HERO_CONSUME_HERO_EXP, false);
 		};
 		buttons = new List<ConsumeButton>();
 		selectedBottles = new List<ConsumeButton>();
@@ -218,7 +218,7 @@ public class HeroShopHeroConsumeHeroExpWindow : GenericWindow
 
 	public override void BeforeWindowIsShown()
 	{
-		Title = GlobalController.GetTextTranslate("Building." + Building.BUILDING_TYPE.HERO_SHOP);
+		Title = Translate.Simple("Building." + Building.BUILDING_TYPE.HERO_SHOP);
 		bool hasSeveralHeroes = HeroManager.DictionaryOfHeroes.Count > 1;
 		nextHero.gameObject.SetActive(hasSeveralHeroes);
 		prevHero.gameObject.SetActive(hasSeveralHeroes);
@@ -348,7 +348,7 @@ public class HeroShopHeroConsumeHeroExpWindow : GenericWindow
 		string text = string.Empty;
 		if (lvl >= hero.MaxLevel)
 		{
-			text = GlobalController.GetTextTranslate("Max");
+			text = Translate.Simple("Max");
 			levelPrgoressBar.GainPercent = 1f;
 			levelPrgoressBar.Percent = ((gain == 0) ? 1 : 0);
 		}

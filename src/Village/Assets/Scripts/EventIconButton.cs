@@ -15,7 +15,7 @@ public class EventIconButton : MonoBehaviour
 
             foreach (RankingWindow.MiscType miscType in Enum.GetValues(typeof(RankingWindow.MiscType)))
             {
-                if (miscType == RankingWindow.MiscType.CURRENT)
+                if (miscType == RankingWindow.MiscType.NONE)
                 {
                     continue;
                 }

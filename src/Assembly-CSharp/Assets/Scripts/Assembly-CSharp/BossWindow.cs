@@ -95,7 +95,7 @@ public class BossWindow : GenericWindow
       }
     }
     if (!flag)
-      DialogWindow.AddMessage(Translate.Simple("BossInfo.NoHeroesTitle"), Translate.Simple("BossInfo.NoHeroesDesc"), (SimpleDelegate) null, false, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
+      DialogWindow.AddMessage(Translate.Simple("BossInfo.NoHeroesTitle"), Translate.Simple("BossInfo.NoHeroesDesc"), (SimpleDelegate) null, false, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
     return flag;
   }
 
@@ -115,7 +115,7 @@ public class BossWindow : GenericWindow
                 }
                 else
                 {
-                    SpeechBubble.ShowHelper((DelayDelegate) null, false, 0.5f, (SimpleDelegate) null);
+                    SpeechBubble.ShowHelper((string) null, false, 0.5f, (Material) null);
                     SpeechBubble.AddBubble(Translate.Simple("Limit.Boss"), false);
                     SpeechBubble.HideHelper(false);
                 }
@@ -131,7 +131,7 @@ public class BossWindow : GenericWindow
                 {
                     AnalyticsManager.LogBattleNextChance(premiumCost, BossWindow.selectedBoss.ToString());
                     this.AttackBoss(BossWindow.selectedBoss, true);
-                }), true, (SimpleDelegate)null, (SimpleDelegate)null, new Bottle?());
+                }), true, (SimpleDelegate)null, (DialogSliderConfig)null, new Bottle?());
             }
             else
                 DialogWindow.AddMessage(Translate.Simple("Dialog.NotEnough"), Translate.Simple("Dialog.VisitShop"), (SimpleDelegate)(() =>
@@ -142,7 +142,7 @@ public class BossWindow : GenericWindow
                         this.attackPremium.OnClickMethod();
                     });
                     WindowManager.OpenShopAtPremium();
-                }), true, (SimpleDelegate)null, (SimpleDelegate)null, new Bottle?());
+                }), true, (SimpleDelegate)null, (DialogSliderConfig)null, new Bottle?());
         });
     this.resurrectButton.OnClickMethod = (SimpleDelegate) (() =>
     {
@@ -159,7 +159,7 @@ public class BossWindow : GenericWindow
             this.resurrectButton.OnClickMethod();
           });
           WindowManager.OpenShopAtPremium();
-        }), true, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
+        }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
       }
       else
         DialogWindow.AddMessage(Translate.Simple("Dialog.ResurrectBossTitle"), Translate.Var("Dialog.ResurrectBossBody", SpecialIcons.GetPremium(cost)), (SimpleDelegate) (() =>
@@ -175,8 +175,8 @@ public class BossWindow : GenericWindow
             GS_Events.RequestEvent(new SimpleDelegate(GS_Events.BossResurrect), new object[1]{ (object) BossWindow.selectedBoss.ToString() });
           }
           else
-            DialogWindow.AddMessage(Translate.Simple("Dialog.HackedPremiumTitle"), Translate.Multiline("Dialog.HackedPremiumBody", "\n"), (SimpleDelegate) null, false, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
-        }), true, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
+            DialogWindow.AddMessage(Translate.Simple("Dialog.HackedPremiumTitle"), Translate.Multiline("Dialog.HackedPremiumBody", "\n"), (SimpleDelegate) null, false, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
+        }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
     });
     this.attackUltraBoss.OnClickMethod = (SimpleDelegate) (() =>
     {
@@ -258,13 +258,13 @@ public class BossWindow : GenericWindow
           this.OnClickBlitz();
         });
         WindowManager.OpenShopAtPremium();
-      }), true, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
+      }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
     }
     else if (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST || EntryLimiter.AllowEntry("BOSS", 1))
-      DialogWindow.AddMessage(Translate.Simple("Blitz.ConfirmTitle"), Translate.WithParams("Blitz.ConfirmBody", (object) (this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty), (object) (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"]))), new SimpleDelegate(this.OnBlitzConfirmed), true, (SimpleDelegate) null, (SimpleDelegate) null, new Bottle?());
+      DialogWindow.AddMessage(Translate.Simple("Blitz.ConfirmTitle"), Translate.WithParams("Blitz.ConfirmBody", (object) (this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty), (object) (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"]))), new SimpleDelegate(this.OnBlitzConfirmed), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
     else
     {
-      SpeechBubble.ShowHelper((DelayDelegate) null, false, 0.5f, (SimpleDelegate) null);
+      SpeechBubble.ShowHelper((string) null, false, 0.5f, (Material) null);
       SpeechBubble.AddBubble(Translate.Simple("Limit.Boss"), false);
       SpeechBubble.HideHelper(false);
     }

@@ -55,7 +55,7 @@ public class BuyEntryButtonScript : ButtonScript, IAutoUpdatable
 		{
 			if(!IsDisabled)
 			{
-				Disable(Color.white, null);
+				Disable(Color.white);
 				GetComponent<SpriteRenderer>().sprite = disabledSprite;
 			}
 		}

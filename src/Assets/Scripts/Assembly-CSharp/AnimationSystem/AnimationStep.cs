@@ -144,7 +144,7 @@ namespace AnimationSystem
 
             if (uAnim != null)
             {
-                uAnim.CurrentAnimationState = stepCollection.Count > 0 && stepCollection.Peek() is AnimationSystem.AnimationStepWalk ? AUnitsAnimation.State.WALK : AUnitsAnimation.State.IDLE;
+                uAnim.CurrentAnimationState = stepCollection.Count > 0 && stepCollection.Peek() is AnimationSystem.AnimationStepWalk ? AUnitsAnimation.State.Move : AUnitsAnimation.State.Idle;
                 uAnim.Animate();
             }
 

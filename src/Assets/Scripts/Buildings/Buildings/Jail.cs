@@ -5,7 +5,7 @@ public class Jail : Building {
 
     public List<JailUnit> jailedUnits = null;
 
-    public Jail() : base(3, 3) {
+    public Jail() : base(3, 3, -1, -1) {
     }
 
     public Jail(int x, int y, int level) : base(x, y, 3, 3, -1, -1, level) {
@@ -26,11 +26,11 @@ public class Jail : Building {
             {
                 if (ju.isHeroic)
                 {
-                    unit = HeroUnit.Create(posX, posY, true, new Hero(-1, ju.hType, ju.level, 0, Talent.Create(ju.talentType, ju.talentLevel - 1), ju.skillLevel - 1));
+                    unit = HeroUnit.Create(posX, posY, true, new Hero(-1, ju.hType, ju.level, 0, Talent.Create(ju.talentType, ju.talentLevel - 1), ju.skillLevel - 1, 0, true));
                 }
                 else
                 {
-                    unit = Unit.Create(ju.type, posX, posY, ju.levels);
+                    unit = Unit.Create(ju.type, posX, posY, ju.levels, true);
                 }
 
                 UnitManager.Instance.Add(unit);

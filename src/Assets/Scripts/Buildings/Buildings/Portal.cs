@@ -6,7 +6,7 @@ public class Portal : Building {
 
     private GameObject portalAnim;
 
-    public Portal() : base(3, 3) {
+    public Portal() : base(3, 3, -1, -1) {
     }
 
     public Portal(int x, int y, int level) : base(x, y, 3, 3, -1, -1, level) {

@@ -8,11 +8,11 @@ public class TrainingCamp : BuildingWithHero
     private bool needRefreshToolTip = false;
     private TrainingHallMarkerScript marker = null;
 
-    public TrainingCamp() : base(3, 3)
+    public TrainingCamp() : base(3, 3, -1, -1)
     {
     }
 
-    public TrainingCamp(int x, int y, int level) : base(x, y, 3, 3, -1, -1, level)
+    public TrainingCamp(int x, int y, int level) : base(x, y, 3, 3, -1, -1, level, -1)
     {
     }
 

@@ -28,7 +28,7 @@ public class MultipartUnitSegment : Unit
 
         //If the segments are further apart than the follow distance they should move, otherwise stand still.
         isWalking = SpecialMath.DistanceSquared(position, unitToFollow.position) > followDistance;
-        unitsAnimation.CurrentAnimationState = isWalking ? AUnitsAnimation.State.STATE_WALKING : AUnitsAnimation.State.STATE_IDLE;
+        unitsAnimation.CurrentAnimationState = isWalking ? AUnitsAnimation.State.Move : AUnitsAnimation.State.Idle;
         if(isWalking)
         {
             cwpScreenView = Isometric.MapToScreen(cwp);

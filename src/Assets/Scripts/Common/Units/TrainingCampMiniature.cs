@@ -1,4 +1,5 @@
 using System.Linq;
+using CatlikeCoding.TextBox;
 using UnityEngine;
 
 public class TrainingCampMiniature : ButtonScript

@@ -48,7 +48,7 @@ public class HireWindow : GenericWindow {
         buttonContainer.LockRefreshFromEvents = true;
         for (int i = unitValues.Length - 1; i >= 0; i--) {
             // Avoid some of them!
-            if (unitValues[i] == Unit.UnitType.NONE || unitValues[i] == Unit.UnitType.HERO)
+            if (unitValues[i] == Unit.UnitType.UNKNOWN || unitValues[i] == Unit.UnitType.HERO)
 				continue;
 			
 			// Create
@@ -125,7 +125,7 @@ public class HireWindow : GenericWindow {
     /// <param name="unitType">Unit type.</param>
     private void OnSelectUnit(Unit.UnitType unitType)
     {
-		if (unitType == Unit.UnitType.NONE) { // If no unit type is selected, ignore all
+		if (unitType == Unit.UnitType.UNKNOWN) { // If no unit type is selected, ignore all
 			return;
 		}
 

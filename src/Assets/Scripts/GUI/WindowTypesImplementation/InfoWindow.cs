@@ -84,7 +84,7 @@ public class InfoWindow : GenericWindow
 
 		currentIcon = new BuildingPrefab(Map.GetSelectedBuildingInfo().Type, Map.GetSelectedBuildingInfo().CurrentUpgradeLevel, base.transform);
 
-        currentIcon.GetTransform().position = iconPosition + currentIcon.GetTransform().GetComponent<BuildingPrefabProperties>().shopOffset;
+        currentIcon.GetTransform().position = iconPosition + (Vector3)currentIcon.GetTransform().GetComponent<BuildingPrefabProperties>().shopOffset;
 
         currentIcon.GetTransform().localScale = new Vector3(0.75f, 0.75f, 0.75f);
 
@@ -259,7 +259,7 @@ public class InfoWindow : GenericWindow
 				Farm farm = (Farm) Map.GetSelectedBuildingInfo().GetBuilding;
 				statNames = statNames + Translate.Simple("BuildingInfo.planted") + ":";
 				statNames = statNames + "\n" + Translate.Simple("BuildingInfo.harvestInTime");
-				if (farm.GatheredResource == Farm.resourceType.NONE)
+				if (farm.GatheredResource == Farm.resourceType.NOTHING)
 				{
 					statValues += Translate.Simple("FARM.NOTHING");
 				}
@@ -268,7 +268,7 @@ public class InfoWindow : GenericWindow
 
 				foreach (Farm.resourceType name in Enum.GetValues(typeof(Farm.resourceType)))
 				{
-					if (name == Farm.resourceType.NONE) continue;
+					if (name == Farm.resourceType.NOTHING) continue;
 					int baseValue = GameData.PlantValues[name.ToString()].production;
 					float percent =  ((FarmUpgradeConfig)BuildingConfig.Load(Building.BUILDING_TYPE.FARM).Upgrades[farm.UpgradeLevel-1]).getResourceByFarmLevel(name)/ 100f;
 					float guildBonus = GameData.Player.GetGuildMod(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_PRIMARY_GENERATOR);

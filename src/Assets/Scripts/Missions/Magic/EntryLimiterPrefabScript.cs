@@ -1,4 +1,5 @@
 using UnityEngine;
+using CatlikeCoding.TextBox;
 
 class EntryLimiterPrefabScript : MonoBehaviour
 {

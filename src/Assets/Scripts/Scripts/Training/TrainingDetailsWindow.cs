@@ -32,7 +32,7 @@ public class TrainingDetailsWindow : GenericWindow
 
 		set
 		{
-            if (activeUnit != Unit.UnitType.NONE)
+            if (activeUnit != Unit.UnitType.UNKNOWN)
             {
                 // remove highlight from old unit
                 GlowScript.DeleteGlow(miniatures[(int)(activeUnit - 1)].frame.gameObject);
@@ -40,7 +40,7 @@ public class TrainingDetailsWindow : GenericWindow
 			
 			activeUnit = value;
 
-            if (activeUnit != Unit.UnitType.NONE)
+            if (activeUnit != Unit.UnitType.UNKNOWN)
             {
                 // highlight selected unit
                 GlowScript.CreateGlow(miniatures[(int)(activeUnit - 1)].frame.gameObject, GlowScript.GLOW_TYPE.MINIATURE, null);
@@ -269,7 +269,7 @@ public class TrainingDetailsWindow : GenericWindow
     /// Identifier of unit.
     /// </summary>
     [HideInInspector]
-    private Unit.UnitType activeUnit = Unit.UnitType.NONE;
+    private Unit.UnitType activeUnit = Unit.UnitType.UNKNOWN;
     #endregion
 
     private const float slotSize = 1.5f;
@@ -555,7 +555,7 @@ public class TrainingDetailsWindow : GenericWindow
 			lastIndex = TrainingManager.Instance.trainingUpgradeID;
 		}
 
-        if (ActiveUnit == Unit.UnitType.NONE) //none is not preffered to use as a value of ActiveUnit
+        if (ActiveUnit == Unit.UnitType.UNKNOWN) //none is not preffered to use as a value of ActiveUnit
         {
             ActiveUnit = (Unit.UnitType)PlayerPrefs.GetInt(PLAYER_PREFS_KEY, (int)Unit.UnitType.VIKING); //Default is viking
             lastIndex = -1;
@@ -1259,7 +1259,7 @@ public class TrainingDetailsWindow : GenericWindow
         dialogOld.SetText(oldValue);
         dialogCurrOnMax.SetText(oldValue);
 
-		if (TrainingManager.Instance.trainingUnit == Unit.UnitType.NONE && !lockUpgrade)
+		if (TrainingManager.Instance.trainingUnit == Unit.UnitType.UNKNOWN && !lockUpgrade)
 		{
             dialogUpgrade.Enable();
             dialogUpgrade.GetComponent<Renderer>().sharedMaterial = ReferenceDictionary.GetMaterial(ReferenceDictionary.MATERIAL_KEY.DEFAULT);

@@ -1,3 +1,4 @@
+using CatlikeCoding.TextBox;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

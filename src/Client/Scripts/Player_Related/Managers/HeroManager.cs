@@ -205,7 +205,7 @@ public class HeroManager
         }
         else
         {
-            GS_Events.RequestEvent(GS_Events.BuyHeroForRunes, ammount, rollType.ToString(), rollType == HeroForRunesWindow.ROLL_TYPE.REGULAR_ROLL ? GameData.PremiumLotteryMode : GameData.TrophiesLotteryMode);
+            GS_Events.RequestEvent(GS_Events.BuyHeroForRunes, ammount, rollType.ToString(), rollType == HeroForRunesWindow.ROLL_TYPE.PREMIUM ? GameData.PremiumLotteryMode : GameData.TrophiesLotteryMode);
         }
     }
 

@@ -2,6 +2,7 @@ using GameSparks.Api.Requests;
 using GameSparks.Core;
 using System;
 using UnityEngine;
+using CatlikeCoding.TextBox;
 
 public class UberModeEnterWindow : GenericWindow
 {
@@ -33,12 +34,12 @@ public class UberModeEnterWindow : GenericWindow
 
       for (int i = 0; i < HeroManager.HeroPartyUber.Length; i++)
       {
-        if (HeroManager.HeroPartyUber[i] == null || !HeroManager.DictionaryOfHeroes.ContainsKey((long)HeroManager.HeroPartyUber[i]))
+        if (HeroManager.HeroPartyUber[i] == null || !HeroManager.DictionaryOfHeroes.ContainsKey((int)HeroManager.HeroPartyUber[i]))
         {
           empty = true;
           invalidCounter++;
         }
-        else if (HeroManager.DictionaryOfHeroes[(long)HeroManager.HeroPartyUber[i]].IsRespawning)
+        else if (HeroManager.DictionaryOfHeroes[(int)HeroManager.HeroPartyUber[i]].IsRespawning)
         {
           knockedOut = true;
           invalidCounter++;

@@ -1,6 +1,7 @@
 using GameSparks.Api.Requests;
 using GameSparks.Core;
 using UnityEngine;
+using CatlikeCoding.TextBox;
 
 public class UberModeSelectWindow : GenericWindow 
 {

@@ -407,7 +407,7 @@ public class HeroShopHeroConsumeSkillExpWindow : GenericWindow
 		ManagedAtlas.LoadAtlas(ManagedAtlas.AtlasName.HeroIcons);
 
 		// set title
-		Title = GlobalController.GetTextTranslate("Building." + Building.BUILDING_TYPE.HERO_SHOP);
+		Title = Translate.Simple("Building." + Building.BUILDING_TYPE.HERO_SHOP);
 		DisplayArrows();
 		SetUpScroll();
 		hero = HeroManager.DictionaryOfHeroes[heroDetailsWindow.HeroId];
@@ -577,7 +577,7 @@ public class HeroShopHeroConsumeSkillExpWindow : GenericWindow
 		if (hero.Skill.Level < 6) {
 			string str = string.Empty;
 			if (val == limit) {
-				str = GlobalController.GetTextTranslate("Max");
+				str = Translate.Simple("Max");
 				skillPrgoressBar.GainPercent = 1;
 				skillPrgoressBar.Percent = 0;
 			}
@@ -593,7 +593,7 @@ public class HeroShopHeroConsumeSkillExpWindow : GenericWindow
 
 			skillXPProgressLabel.SetText(str);
 		} else {
-			skillXPProgressLabel.SetText(GlobalController.GetTextTranslate("Max"));
+			skillXPProgressLabel.SetText(Translate.Simple("Max"));
 		}
 	}
 

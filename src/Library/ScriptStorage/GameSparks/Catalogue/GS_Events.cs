@@ -1,5 +1,13 @@
 public partial class GS_Events
 {
+	/// <summary>
+	/// GetParam as this part calls it, with an empty params array.
+	/// </summary>
+	private static T GetParam<T>(int num, params object[] args)
+	{
+		return GS_Events.GetParam<T>(num);
+	}
+
 	public static void DevUnshield()
 	{
 		GameSparks.Api.Requests.LogEventRequest_DEV_UNSHIELD logEventRequest_DEV_UNSHIELD = new GameSparks.Api.Requests.LogEventRequest_DEV_UNSHIELD();

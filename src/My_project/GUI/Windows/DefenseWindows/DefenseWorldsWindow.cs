@@ -69,7 +69,7 @@ public class DefenseWorldsWindow : GenericWindow
 
 		Title = Translate.Simple("Defense");
 		
-		EntryLimiter.Show("DEFENSE", canMove: true);
+		EntryLimiter.Show("DEFENSE", true);
 		scrollManagerX.UpdateShaderProperties(ReferenceDictionary.MATERIAL_KEY.CLIP_X);
 		scrollManagerX.UpdateShaderProperties(ReferenceDictionary.MATERIAL_KEY.TEXTBOX_CLIP_X);
 		scrollManagerX.UpdateShaderProperties(ReferenceDictionary.MATERIAL_KEY.DESATURATION_CLIP_X);
@@ -81,7 +81,7 @@ public class DefenseWorldsWindow : GenericWindow
 		
 		if (TasksManager.LastSelectedTask == TasksManager.TaskID.TASK75)
 		{
-			ArrowManager.ShowArrow(allButtons[0].gameObject, ArrowManager.ParentType.ELEMENT, 1.1f, size: 2f, material: ReferenceDictionary.MATERIAL_KEY.CLIP_X, offsetX: -0.2f, offsetY: -0.5f);
+			ArrowManager.ShowArrow(allButtons[0].gameObject, ArrowManager.ParentType.ELEMENT, posOffsetX: -0.2f, posOffsetY: -0.5f, scale: 2f, material: ReferenceDictionary.MATERIAL_KEY.CLIP_X);
 		}
 	}
 

@@ -47,7 +47,7 @@ public class RandomHeroScript : MonoBehaviour
     void ShowHero(Bottle bottle)
     {
         //animate
-        BottleInShopScript bss = BottleInShopScript.CreateBottle(bottle);
+        BottleInShopScript bss = BottleInShopScript.CreateBottle(bottle, 1);
         bss.transform.parent = heroSlot.gameObject.transform;
         bss.transform.localScale = new Vector3(0, 0, 1);
         bss.transform.localPosition = new Vector3(0, 1.3f, -0.01f);

@@ -290,7 +290,7 @@ public class InvadersManager
 			HeroManager.DictionaryOfHeroes.Remove(-10000);
 			Instance.InvaderID = null;
 			ElementManager.Get<InfluencesWindow>("WindowType." + WindowType.INFLUENCES).RemoveInfluence(-10000);
-			((MainBuilding)BarracksManager.GetOtherBuildingByID(0)).AssignHero(true);
+			((MainBuilding)BarracksManager.GetOtherBuildingByID(0)).AssignHero(true, null);
 		}
 	}
 

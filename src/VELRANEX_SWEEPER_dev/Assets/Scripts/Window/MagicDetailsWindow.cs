@@ -79,7 +79,7 @@ upgradeButton.OnClickMethod = delegate ()
 		
 		foreach(MagicManager.MAGIC_TYPE mType in Enum.GetValues(typeof(MagicManager.MAGIC_TYPE)))
 		{
-			if(mType == MagicManager.MAGIC_TYPE.NO_BUILDING_SELECTED)
+			if(mType == MagicManager.MAGIC_TYPE.UNKNOWN)
 				continue;
 			
 			magicSlots[iconCounter] = ((GameObject) Instantiate((GameObject) magicSlotTemplate)).GetComponent<MagicSlotScript>();
@@ -312,7 +312,7 @@ offenseCat.OnClickMethod = delegate ()
             statValuesLabel.RenderText();
 
 			if(GameData.Magic.GetMagicLevel(mc.magicType) == mc.levels.Length || 
-				(GameData.Magic.GetUpgradeType != mc.magicType && GameData.Magic.GetUpgradeType != MagicManager.MAGIC_TYPE.NO_BUILDING_SELECTED))
+				(GameData.Magic.GetUpgradeType != mc.magicType && GameData.Magic.GetUpgradeType != MagicManager.MAGIC_TYPE.UNKNOWN))
 			{
 				// spell is max level, or another spell is upgrading
 				upgradeLabel.gameObject.SetActive(false);

@@ -129,10 +129,10 @@ public class HeroShopWindow : GenericWindow
         //Trophies
         trophiesTxt.SetText(SpecialIcons.GetTrophies(GameData.Trophies));
         trophiesTxt.RenderText();
-        Title = GlobalController.GetTextTranslate("Building." + Building.BUILDING_TYPE.HERO_SHOP);
+        Title = Translate.Simple("Building." + Building.BUILDING_TYPE.HERO_SHOP);
 
-        premiumInfo.SetText(GlobalController.GetTextTranslate("HeroShop.HireWith") + " <symbols>$</>");
-        trophiesInfo.SetText(GlobalController.GetTextTranslate("HeroShop.HireWith") + " <symbols>C</>");
+        premiumInfo.SetText(Translate.Simple("HeroShop.HireWith") + " <symbols>$</>");
+        trophiesInfo.SetText(Translate.Simple("HeroShop.HireWith") + " <symbols>C</>");
 
         RefreshHeroSlots();
 
@@ -142,22 +142,22 @@ public class HeroShopWindow : GenericWindow
         {
             case DISPLAY_MODE.HERO_XP:
                 selectHeroInfo.gameObject.SetActive(true);
-                selectHeroInfo.SetText(GlobalController.GetTextTranslate("HeroShop.SelectHeroXPInfo"));
+                selectHeroInfo.SetText(Translate.Simple("HeroShop.SelectHeroXPInfo"));
                 bottomButtons.SetActive(false);
                 break;
             case DISPLAY_MODE.SKILL_XP:
                 selectHeroInfo.gameObject.SetActive(true);
-                selectHeroInfo.SetText(GlobalController.GetTextTranslate("HeroShop.SelectHeroSkillInfo"));
+                selectHeroInfo.SetText(Translate.Simple("HeroShop.SelectHeroSkillInfo"));
                 bottomButtons.SetActive(false);
                 break;
             case DISPLAY_MODE.TALENT:
                 selectHeroInfo.gameObject.SetActive(true);
-                selectHeroInfo.SetText(GlobalController.GetTextTranslate("HeroShop.SelectHeroTalentInfo"));
+                selectHeroInfo.SetText(Translate.Simple("HeroShop.SelectHeroTalentInfo"));
                 bottomButtons.SetActive(false);
                 break;
             case DISPLAY_MODE.EVO_STONE:
                 selectHeroInfo.gameObject.SetActive(true);
-                selectHeroInfo.SetText(GlobalController.GetTextTranslate("HeroShop.SelectHeroEvoInfo"));
+                selectHeroInfo.SetText(Translate.Simple("HeroShop.SelectHeroEvoInfo"));
                 bottomButtons.SetActive(false);
                 break;
             case DISPLAY_MODE.DEFAULT:

@@ -132,7 +132,7 @@ public class TaskItemScript : GUIBinder<TasksManager.AbstractTask>
             Background.panelMaterial = AutoPanel.PanelMaterial.DEFAULT;
 
             goRewards.SetActive(true);
-            IEnumerable<SpecialOfferRewardSlot> allRewards = from r in SpecialOfferRewardSlot.GetRewards(Source.Rewards, en_ClipTypes.None) select r;
+            IEnumerable<SpecialOfferReward> allRewards = from SpecialOfferReward r in SpecialOfferRewardSlot.GetRewards(Source.Rewards, en_ClipTypes.None) select r;
             listRewards.ItemsSource.ReplaceWithBinding<SpecialOfferRewardSlot>(allRewards.Take(2), "GUI/Prefabs/BindableBottleSlot", GUIItemsSource.en_DestroyAction.Destroy);
             goMoreRewards.SetActive(allRewards.Count() > 2);
         }

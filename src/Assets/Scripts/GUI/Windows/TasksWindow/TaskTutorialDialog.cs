@@ -82,7 +82,7 @@ public class TaskTutorialDialog : MonoBehaviour
         spSteps.LockRefreshFromEvents = false;
         spSteps.Refresh();
 
-        StepsStory.PlayIfNotNull(this, StoryboardSystem.en_OverridePlayMode.ResetStoryboard);
+        StepsStory.Play(this, StoryboardSystem.en_OverridePlayMode.ResetStoryboard);
         StepsStory.StoryboardInstance.DurationMS = (steps.Length / 2.0f) * 1500;
     }
 

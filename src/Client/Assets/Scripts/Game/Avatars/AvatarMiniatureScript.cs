@@ -59,7 +59,7 @@ public class AvatarMiniatureScript : ButtonScript, ISetShaderProperties {
 		upgradeIcon.SetActive(show);
 	}
 
-	public void SetAvatar(HeroType heroType, Rarity? rarity, int? starCount)
+	public void SetAvatar(HeroType heroType, Rarity? rarity = null, int? starCount = null)
 	{
 		this.heroType = heroType;
 		SetAvatar(heroType.ToEnum<CommonReferences.EAvatar>(), rarity);

@@ -82,6 +82,15 @@ public class CommonReferences : MonoBehaviour {
 		return null;
 	}
 
+	public static Sprite FindAvatar(EAvatar eAvatar) {
+		foreach (SpritePseudoDictionary spritePseudoDictionary in Get.SpriteReferences) {
+			if(spritePseudoDictionary.key == eAvatar) {
+				return spritePseudoDictionary.avatar;
+			}
+		}
+		return null;
+	}
+
 	#endregion
 
 	#region Subclasses
@@ -91,6 +100,7 @@ public class CommonReferences : MonoBehaviour {
 		//This behaves like key/value would have.
 		public EAvatar key;
 		public Sprite miniature;
+		public Sprite avatar;
 	}
 	
 	[System.Serializable]

@@ -42,7 +42,7 @@ public class ChestRewardScript : ButtonScript
         Refresh();
         if(anim != AnimationState.None)
         {
-            if (WindowManager.IsLoadingFinished && WindowManager.CurrentWindow == WindowManager.WINDOW.MAP)
+            if (WindowManager.IsLoadingFinished && WindowManager.CurrentWindow == WindowType.NONE)
             {
                 Animate();
                 anim = AnimationState.None;

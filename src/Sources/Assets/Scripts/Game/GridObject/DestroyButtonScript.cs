@@ -24,7 +24,7 @@ public class DestroyButtonScript : BBSButton, IAutoUpdatable {
             BuildingConfig buildingConfig = BuildingConfig.Load(Map.GetSelectedBuildingInfo().Type);
             if (prevCost != upgradeCost || prevCostType != buildingConfig.costType)
             {
-                if (buildingConfig.costType == Building.COST_TYPE.PRIMARY)
+                if (buildingConfig.costType == Building.COST_TYPE.PRIMARY_RESOURCE)
                 {
                     costLabel.SetText(SpecialIcons.GetPrimary(upgradeCost));
                 }

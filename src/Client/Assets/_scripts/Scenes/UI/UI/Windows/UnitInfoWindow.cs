@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UnitInfoWindow : GenericWindow
 {
-    public static Unit.UnitType unitTypeInfo = Unit.UnitType.DEFAULT;
+    public static Unit.UnitType unitTypeInfo = Unit.UnitType.UNKNOWN;
 
     public CatlikeCoding.TextBox.TextBox infoTitles, infoValues, nameTxt;
     public TextBoxWidthScript levelTxt;

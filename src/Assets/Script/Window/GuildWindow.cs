@@ -1178,11 +1178,11 @@ public class GuildWindow : GenericWindow
             if (info.ContainsKey("GuildCompletedMaps"))
             {
                 GameData.GuildCompletedMaps.Clear();
-                Dictionary<String, Object> guildCompletedMaps = (Dictionary<String, Object>)info["GuildCompletedMaps"];
+                Dictionary<String, object> guildCompletedMaps = (Dictionary<String, object>)info["GuildCompletedMaps"];
 
                 if (guildCompletedMaps != null)
                 {
-                    foreach (KeyValuePair<String, Object> mapInfo in guildCompletedMaps)
+                    foreach (KeyValuePair<String, object> mapInfo in guildCompletedMaps)
                     {
                         if (GameData.GuildCompletedMaps.ContainsKey(mapInfo.Key))
                         {

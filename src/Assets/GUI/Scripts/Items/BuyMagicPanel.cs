@@ -162,7 +162,7 @@ public class BuyMagicPanel : MonoBehaviour {
 				changedIconToInfo = false;
 			}
 
-			if (GameData.Magic.GetUpgradeType == MagicManager.MAGIC_TYPE.NULL)
+			if (GameData.Magic.GetUpgradeType == MagicManager.MAGIC_TYPE.UNKNOWN)
 			{
 				if(upgradeFx == null)
 				{

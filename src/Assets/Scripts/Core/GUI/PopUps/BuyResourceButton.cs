@@ -35,7 +35,7 @@ public class BuyResourceButton : BuyStuffButton {
 		
 		isPrimary = parsedItem.isPrimary;
 		
-		resourceIcon.sprite = ReferenceDictionary.GetSprite(isPrimary ? ReferenceDictionary.REFERENCE_KEY.PRIMARY_RESOURCE : ReferenceDictionary.REFERENCE_KEY.SECONDARY_RESOURCE);
+		resourceIcon.sprite = ReferenceDictionary.GetSprite(isPrimary ? ReferenceDictionary.REFERENCE_KEY.ICON_PRIMARY : ReferenceDictionary.REFERENCE_KEY.ICON_SECONDARY);
 
 		value = parsedItem.value / 100f;
 
@@ -60,7 +60,7 @@ public class BuyResourceButton : BuyStuffButton {
 						
 						int backupGain = rawGain;
 						
-						GS_Events.RequestEvent(GS_Events.BuyResourcePack, this.packID, GameData.Premium, delegate {
+						GS_Events.RequestEvent(GS_Events.BuyResourcePack, this.packID, GameData.Premium, (SimpleDelegate)delegate {
 							if(isPrimary) {
 								GameData.AddPrimary(backupGain);
 								AnalyticsManager.LogBuyItem(Building.COST_TYPE.PRIMARY_RESOURCE.ToString() + "_" + parsedItem.value, rawCost);

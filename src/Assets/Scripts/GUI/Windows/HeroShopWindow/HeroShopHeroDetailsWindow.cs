@@ -110,14 +110,14 @@ public class HeroShopHeroDetailsWindow : GenericWindow
                 hero.storeXP = false;
                 GS_Events.RequestEvent(GS_Events.HeroSetStoreXP, hero.Id, false);
 
-                DialogWindow.AddMessage(GlobalController.GetTextTranslate("Dialog.StoreXPTitle"), GlobalController.GetTextTranslate("Dialog.StoreXPOffBody"));
+                DialogWindow.AddMessage(Translate.Simple("Dialog.StoreXPTitle"), Translate.Simple("Dialog.StoreXPOffBody"));
             }
             else
             {
                 hero.storeXP = true;
                 GS_Events.RequestEvent(GS_Events.HeroSetStoreXP, hero.Id, true);
 
-                DialogWindow.AddMessage(GlobalController.GetTextTranslate("Dialog.StoreXPTitle"), GlobalController.GetTextTranslate("Dialog.StoreXPOnBody"));
+                DialogWindow.AddMessage(Translate.Simple("Dialog.StoreXPTitle"), Translate.Simple("Dialog.StoreXPOnBody"));
             }
 
             SetStoreXP();
@@ -136,7 +136,7 @@ public class HeroShopHeroDetailsWindow : GenericWindow
     public override void BeforeWindowIsShown()
     {
         ManagedAtlas.LoadAtlas(ManagedAtlas.AtlasName.HeroIcons);
-        Title = GlobalController.GetTextTranslate("Building." + Building.BUILDING_TYPE.HERO_SHOP);
+        Title = Translate.Simple("Building." + Building.BUILDING_TYPE.HERO_SHOP);
 
         bool anyHeroes = HeroManager.DictionaryOfHeroes.Count > 1;
         nextHero.gameObject.SetActive(anyHeroes);
@@ -180,7 +180,7 @@ public class HeroShopHeroDetailsWindow : GenericWindow
 
         if (this.hero.Level >= this.hero.MaxLevel)
         {
-            heroXP.SetText(GlobalController.GetTextTranslate("Max"));
+            heroXP.SetText(Translate.Simple("Max"));
             XPProgressBar.Percent = 1;
         }
         else

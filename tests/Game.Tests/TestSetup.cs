@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using GameSparks;
+using UnityEngine;
+using Xunit;
+
+// The engine and the game keep their state in statics: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// A fresh engine, server stand-in and player data file for each test.
+public abstract class GameTest : IDisposable
+{
+	protected GameTest()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+		Directory.CreateDirectory(dir);
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Path.Combine(dir, Guid.NewGuid() + ".json"));
+		EngineLoop.Reset();
+		GameSparksServer.Reset();
+	}
+
+	protected static void RunFrames(int count, float delta = 1f / 30f)
+	{
+		for (int i = 0; i < count; i++)
+			EngineLoop.RunFrame(delta);
+	}
+
+	public virtual void Dispose()
+	{
+		EngineLoop.Reset();
+	}
+}

@@ -1880,7 +1880,7 @@ public abstract class Building
             if (Unit.CheckIfCanAttackBuildings(true))
                 someRandomUnits = UnitManager.Instance.GetSomeRandomUnitInRange(int.MaxValue, Isometric.MapToScreen(targetWall.savedPosition), timeToCall, true);
             else
-                someRandomUnits = UnitManager.Instance.GetSomeRandomUnitInRange(int.MaxValue, Isometric.MapToScreen(targetWall.savedPosition), timeToCall);
+                someRandomUnits = UnitManager.Instance.GetSomeRandomUnitInRange(int.MaxValue, Isometric.MapToScreen(targetWall.savedPosition), timeToCall, false);
             foreach (Unit u in someRandomUnits)
             {
                 if (u.Target == null && !u.IsCalledToAttackWall && u.TargetBuilding != targetWall)

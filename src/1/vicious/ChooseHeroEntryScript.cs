@@ -69,7 +69,7 @@ public class ChooseHeroEntryScript : MonoBehaviour
 
         GS_Events.RequestEvent(GS_Events.CreateHero,
             SpecialMath.ToEnum<Bottle>("C_" + targetHero),
-            lockItem, Tutorial.OnHeroIsChoosen, 0 ,0);
+            lockItem, (SimpleDelegate)Tutorial.OnHeroIsChoosen, 0 ,0);
 
         SoundManager.PlaySound(SoundName.HERO_FORGE);
 

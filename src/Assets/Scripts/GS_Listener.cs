@@ -469,7 +469,7 @@ public class GS_Listener {
 
 				DialogWindow.AddMessage(Translate.Simple("CallbackRewardTitle"), Translate.WithParams("CallbackRewardBody", SpecialIcons.GetPremium(amount)));
 
-				AnalyticsManager.LogAdvert(amount);
+				AnalyticsManager.LogAdvert(amount, false, false);
 				break;
 			}
 
@@ -629,7 +629,7 @@ public class GS_Listener {
 				{
 					//Zbierz otrzymane nagrody
 					var rewards = RewardsUtil.ParseGS((IDictionary<string, object>)body["Data"], "Rewards");
-					RewardsUtil.Collect(rewards);
+					RewardsUtil.Collect(rewards, null, null);
 				}
 				break;
 

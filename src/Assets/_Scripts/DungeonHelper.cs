@@ -325,7 +325,7 @@ public class DungeonHelper
                 if (unit is HeroUnit)
                 {
                     //data transfer ignore players heroes
-                    if (unit.SpawnSource != Unit.SPAWN_SOURCE.UBER)
+                    if (unit.SpawnSource != Unit.SPAWN_SOURCE.NATURAL)
                         continue;
 
                     var heroData = new Dictionary<string, object>();

@@ -236,7 +236,7 @@ public class UpgradeButtonScript : BBSButton, IAutoUpdatable
 		int level = Mathf.RoundToInt(num / (float)num2);
 		if (Map.GetSelectedBuildingInfo().CostType == Building.COST_TYPE.PRIMARY_RESOURCE)
 		{
-			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, num2, realcost, (resourceTMP != 0) ? new int?(resourceTMP) : null);
+			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, num2, realcost, (resourceTMP != 0) ? new int?(resourceTMP) : null, null);
 		}
 		else
 		{

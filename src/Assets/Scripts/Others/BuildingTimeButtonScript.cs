@@ -48,7 +48,7 @@ public class BuildingTimeButtonScript : MonoBehaviour {
         buildingName.RenderText();
 
         buildingIcon = new BuildingPrefab(building.Type, building.UpgradeLevel, this.transform, true);
-        buildingIcon.GetTransform().position += ((BuildingPrefabProperties) buildingIcon.GetTransform().GetComponent("BuildingPrefabProperties")).shopOffset + new Vector3(0.0f, -0.4f, -1.5f);
+        buildingIcon.GetTransform().position += (Vector3)((BuildingPrefabProperties) buildingIcon.GetTransform().GetComponent("BuildingPrefabProperties")).shopOffset + new Vector3(0.0f, -0.4f, -1.5f);
         buildingIcon.GetTransform().localScale = new Vector3(0.28f, 0.28f, 1.0f);
 
         if (building.Type == Building.BUILDING_TYPE.FARM)

@@ -47,7 +47,7 @@ public class AttackEndBattleButton : ButtonScript {
 				GS_Events.RequestEvent(delegate { GS_Events.WildHuntSurrender(); });
 			} else {
 				ElementManager.Get("SyncEventShield").GetComponent<ServerSyncScript>().Show();
-				GS_Events.RequestEvent(delegate { GS_Events.ChangeGameplayType(GameplayType.Village); });
+				GS_Events.RequestEvent(GS_Events.ChangeGameplayType, GameplayType.Village);
 			}
 
 		} else {

@@ -168,7 +168,7 @@ public class BenchmarkConditionalScript : AbstractConditionalScript {
 	private void ClickExit() {
 		var syncScript = ElementManager.GetIfContains<ServerSyncScript>("SyncEventShield");
 		if(syncScript != null) syncScript.GetComponent<ServerSyncScript>().Show();
-		GS_Events.RequestEvent(delegate { GS_Events.ChangeGameplayType(GameplayType.Village); });
+		GS_Events.RequestEvent(GS_Events.ChangeGameplayType, GameplayType.Village);
 	}
 
 	/// <summary>

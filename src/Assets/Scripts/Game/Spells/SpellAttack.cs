@@ -17,7 +17,7 @@ public class SpellAttack : SpellItem
 
     protected override void JustBeforeStart()
     {
-        attackIndex = effect[currentLevel - 1];
+        attackIndex = this.effect[currentLevel - 1];
 
         magicSoundPlayer = gameObject.GetComponent<MagicSoundPlayer>();
         magicSoundPlayer.TypedKey = magicType.ToString();

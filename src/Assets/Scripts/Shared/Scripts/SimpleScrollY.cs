@@ -147,7 +147,7 @@ public class SimpleScrollY : MonoBehaviour
     private void OnChildAdd(Transform child)
     {
         LinkedList<ButtonScript> linkedList = new LinkedList<ButtonScript>();
-        SpecialMath.ListComponents(ref linkedList, child, deep: true);
+        SpecialMath.ListComponents(ref linkedList, child, deepSearch: true);
         if (buttonsInChildren.ContainsKey(child))
         {
             buttonsInChildren[child] = linkedList;

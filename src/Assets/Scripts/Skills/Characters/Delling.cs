@@ -30,7 +30,7 @@ namespace Skills
             {
                 if (((allIllusions.Count + IllusionPerCast) - i) > IllusionCount)
                 {
-                    allIllusions[i].Hit(allIllusions[i].CurrentHealth);
+                    allIllusions[i].Hit(allIllusions[i].CurrentHealth, null, Unit.DAMAGE_SOURCE_FLAG.NONE);
                 }
                 else
                 {

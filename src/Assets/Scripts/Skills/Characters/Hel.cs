@@ -40,7 +40,7 @@ namespace Skills
             {
                 if (!unit.IsGhost || (Main.gameplayType == GameplayType.Defence && DefenseManager.IsValhallaMode))
                 {
-                    if (!(unit is BossUnit) && unit.SpawnSource == Unit.SPAWN_SOURCE.NORMAL)
+                    if (!(unit is BossUnit) && unit.SpawnSource == Unit.SPAWN_SOURCE.NATURAL)
                     {
                         unit.ApplyCondition(new Conditions.Judgement(Duration, ResurrectChance, ResurrectedHealth, self.GetCurrentAttributeValue(AttributeType.Attribute1), self));
 

@@ -1236,7 +1236,7 @@ public class SummaryWindow: GenericWindow {
 					AnalyticsManager.LogRecoveredTributes(knowledgePoints);
 				}
 				
-				AnalyticsManager.LogBattleVictory(primary, secondary, trophies);
+				AnalyticsManager.LogBattleVictory(primary, secondary, trophies, Mathf.Max(knowledgePoints, 0));
 
 				winningObject = Instantiate (Resources.Load<GameObject>("GUI/Prefabs/victory_flags")) as GameObject;
 				winningShadowObject = Instantiate (Resources.Load<GameObject>("GUI/Prefabs/victory_shadow_flags")) as GameObject;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameSparks.RT;
 using GameSparks.Api.Messages;
 
 public abstract class BuildingHoldingUnits : Building

@@ -38,8 +38,6 @@ public class SaveData {
                             }
                             break;
 
-                        case Main.COMBAT_TYPE.CLAN_WAR:
-                        case Main.COMBAT_TYPE.GLORY_HUNT:						
                         default:
                             {
                                 GS_Events.RequestEvent(GS_Events.AttackPlayer, Main.PlayerID);

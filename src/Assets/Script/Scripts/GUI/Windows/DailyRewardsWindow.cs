@@ -82,7 +82,7 @@ public class DailyRewardsWindow : GenericWindow
 
 				dailyRewards[i].transform.localScale = baseScale;
 				dailyRewards[i].id = i;
-				dailyRewards[i].ManualStart("DailyReward.Day".ParamsTranslation(i + 1));
+				dailyRewards[i].ManualStart(Translate.WithParams("DailyReward.Day", i + 1));
 			}
 			float containerSpace = 0;
 			if (dailyRewards.Length > 0)
@@ -254,7 +254,7 @@ public class DailyRewardsWindow : GenericWindow
 
 	public override void BeforeWindowIsShown()
 	{
-		Title = "DailyRewardsWindow.Title".Translation();
+		Title = Translate.Simple("DailyRewardsWindow.Title");
 
 		RefreshRewardsButtons();
 
@@ -341,11 +341,11 @@ public class DailyRewardsWindow : GenericWindow
 
 		if (selectedReward.id >= currentReward && !isTheLastThatHasBeenAssigned)
 		{
-			collectLabel.SetText("DailyRewardsWindow.Collect".Translation());
+			collectLabel.SetText(Translate.Simple("DailyRewardsWindow.Collect"));
 		}
 		else
 		{
-			collectLabel.SetText("DailyRewardsWindow.Collected".Translation());
+			collectLabel.SetText(Translate.Simple("DailyRewardsWindow.Collected"));
 		}
 		collectLabel.RenderText();
 		premiumReward.SetText(label.ToString());

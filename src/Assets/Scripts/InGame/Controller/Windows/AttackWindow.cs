@@ -246,7 +246,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.AddBubble (Translate.Simple ("DefenseInfo2"));
 		SpeechBubble.AddBubble (Translate.Simple ("DefenseInfo3"));
 		SpeechBubble.AddBubble (Translate.Simple ("DefenseInfo4"));
-		SpeechBubble.AddBubble (Translate.Simple ("DefenseInfo5"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("DefenseInfo5"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 
@@ -258,7 +258,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.AddBubble (Translate.Simple ("WildHuntInfo2"));
 		SpeechBubble.AddBubble (Translate.Simple ("WildHuntInfo3"));
 		SpeechBubble.AddBubble (Translate.Simple ("WildHuntInfo4"));
-		SpeechBubble.AddBubble (Translate.Simple ("WildHuntInfo5"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("WildHuntInfo5"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 
@@ -269,7 +269,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.AddBubble (Translate.Simple ("HeroDungeonInfo1"));
 		SpeechBubble.AddBubble (Translate.Simple ("HeroDungeonInfo2"));
 		SpeechBubble.AddBubble (Translate.Simple ("HeroDungeonInfo3"));
-		SpeechBubble.AddBubble (Translate.Simple ("HeroDungeonInfo4"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("HeroDungeonInfo4"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 
@@ -280,7 +280,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.AddBubble (Translate.Simple ("AttackInfo1"));
 		SpeechBubble.AddBubble (Translate.Simple ("AttackInfo2"));
 		SpeechBubble.AddBubble (Translate.Simple ("AttackInfo3"));
-		SpeechBubble.AddBubble (Translate.Simple ("AttackInfo4"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("AttackInfo4"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 
@@ -291,7 +291,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.AddBubble (Translate.Simple ("BossInfo1"));
 		SpeechBubble.AddBubble (Translate.Simple ("BossInfo2"));
 		SpeechBubble.AddBubble (Translate.Simple ("BossInfo3"));
-		SpeechBubble.AddBubble (Translate.Simple ("BossInfo4"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("BossInfo4"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 
@@ -301,7 +301,7 @@ public class AttackWindow : GenericWindow
 		SpeechBubble.ShowHelper (null);
 		SpeechBubble.AddBubble (Translate.Simple ("ArenaInfo1"));
 		SpeechBubble.AddBubble (Translate.Simple ("ArenaInfo2"));
-		SpeechBubble.AddBubble (Translate.Simple ("ArenaInfo3"),action);
+		SpeechBubble.AddBubble (Translate.Simple ("ArenaInfo3"), false, action);
 		SpeechBubble.HideHelper ();
 	}
 

@@ -13,7 +13,7 @@ public class Barracks : BuildingHoldingUnits
 	public Barracks (int x, int y, int level, Unit.UnitType? unitType = null)
 		: base(x, y, 4, 4, -1, -2, level)
 	{
-		if (unitType.HasValue && Main.gameplayType == GameplayType.Input && Main.selectedType != Main.COMBAT_TYPE.NONE && Main.selectedType != Main.COMBAT_TYPE.DUNGEON)
+		if (unitType.HasValue && Main.gameplayType == GameplayType.Input && Main.selectedType != Main.COMBAT_TYPE.DUNGEON)
 		{
 			AttackConditionalScript.Instance.BattleTime = 0;
 		}

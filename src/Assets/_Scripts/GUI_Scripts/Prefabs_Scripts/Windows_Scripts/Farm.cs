@@ -76,7 +76,7 @@ public class Farm : UpdatableBuilding
 
 	public long TimeLeft {
 		get {
-			return endTime - DateTime.UtcNow.TotalSeconds ();
+			return endTime - (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 		}
 	}
 
@@ -507,7 +507,7 @@ public class Farm : UpdatableBuilding
 		{
 			if(farmMarker == null) 
 			{
-				farmMarker = ((GameObject) Instantiate(Resources.Load("GUI/Prefabs/FarmHarvestMarker"), new Vector3(0, 0, -1.1f), Quaternion.Euler(Vector2.zero))).GetComponent<FarmHarvestMarkerScript>(); 
+				farmMarker = ((GameObject) UnityEngine.Object.Instantiate(Resources.Load("GUI/Prefabs/FarmHarvestMarker"), new Vector3(0, 0, -1.1f), Quaternion.Euler(Vector2.zero))).GetComponent<FarmHarvestMarkerScript>(); 
 				farmMarker.gameObject.transform.parent = ElementManager.Get("WorldGUI").GetTransform;
 				farmMarker.setMyFarm(this);
 				MoveMarker(Isometric.MapToScreen(posX,posY));

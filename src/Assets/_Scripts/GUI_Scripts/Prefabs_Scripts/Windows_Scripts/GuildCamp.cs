@@ -70,7 +70,7 @@ public class GuildCamp : Building
 			}else{
 				if(guildMarker == null) 
 				{
-					guildMarker = ((GameObject) Instantiate(Resources.Load("GUI/Prefabs/GuildMarker"), new Vector3(0, 0, -1.1f), Quaternion.Euler(Vector2.zero))).GetComponent<GuildMarkerScript>(); 
+					guildMarker = ((GameObject) UnityEngine.Object.Instantiate(Resources.Load("GUI/Prefabs/GuildMarker"), new Vector3(0, 0, -1.1f), Quaternion.Euler(Vector2.zero))).GetComponent<GuildMarkerScript>(); 
 					guildMarker.gameObject.transform.parent = ElementManager.Get("WorldGUI").GetTransform;
                     MoveMarker(Isometric.MapToScreen(posX, posY));
 				}

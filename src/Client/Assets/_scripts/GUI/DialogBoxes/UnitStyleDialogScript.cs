@@ -146,9 +146,7 @@ public class UnitStyleDialogScript : MonoBehaviour
     {
         LockItem lockItem = GlobalLock.Create();
         lockItem.minimalTime = 0.0f;
-        GS_Events.RequestEvent(()=>
-        {
-            GS_Events.ApplyUnitSkin(selectedStyle.UnitType.ToString().ToUpper(), selectedStyle.skinID, ()=>
+        GS_Events.RequestEvent(GS_Events.ApplyUnitSkin, selectedStyle.UnitType.ToString().ToUpper(), selectedStyle.skinID, new SimpleDelegate(()=>
             {
                 PayCost(selectedStyle.UnitType, selectedStyle.skinID);
 
@@ -183,7 +181,6 @@ public class UnitStyleDialogScript : MonoBehaviour
 
                 lockItem.Release();
                 OnClickCancel();
-            });                
-        });
+            }));
     }
 }

@@ -37,7 +37,7 @@ public class FarmHarvestMarkerScript : MonoBehaviour
     {
         if (myFarm != null)
         {
-            if (myFarm.TimeLeft <= 0 && myFarm.GatheredResource != Farm.resourceType.NONE)
+            if (myFarm.TimeLeft <= 0 && myFarm.GatheredResource != Farm.resourceType.NOTHING)
             {
                 ShowIcon(myFarm.GatheredResource);
             }

@@ -601,7 +601,7 @@ public class HeroUnit : Unit {
       ownerTextBox.SetText(nick);
       ownerTextBox.RenderText();
 
-      float len = SpecialMath.FindTextBoxRenderer(ownerTextBox).bounds.size.x;
+      float len = SpecialMath.FindTextBoxRenderer(ownerTextBox, "main").bounds.size.x;
 
       if(heroLevelLabel != null) {
         heroLevelLabel.gameObject.transform.localPosition = new Vector3(-len / 2f - 0.4f,

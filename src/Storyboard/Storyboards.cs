@@ -102,6 +102,8 @@ namespace StoryboardSystem
 
     static private void AddStoryboard (Storyboard t_Storyboard)
 		{
+      // the core whose Update and LateUpdate run the storyboards is made with the first one
+      _ = Instance;
       Storyboards.Add(t_Storyboard);     
 
       var l_UpdateType = en_StoryboardUpdateType.None;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GameSparks;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,13 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Path.Combine(dir, Guid.NewGuid() + ".json"));
 		EngineLoop.Reset();
 		GameSparksServer.Reset();
+		// GS_Events keeps its request queue in statics, across scenes: each test starts with it empty.
+		foreach (string queue in new[] { "events", "parameters" })
+		{
+			object list = typeof(GS_Events).GetField(queue, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			list.GetType().GetMethod("Clear").Invoke(list, null);
+		}
+		GS_Events.requesting = false;
 	}
 
 	protected static void RunFrames(int count, float delta = 1f / 30f)

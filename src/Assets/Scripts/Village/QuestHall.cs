@@ -8,6 +8,7 @@ public class QuestHall : Building
 
 	protected override void Initialize ()
 	{
+		buildingConfig = BuildingConfig.Load(Building.BUILDING_TYPE.QUESTHALL);
 		base.Initialize();
 	}
 

@@ -125,6 +125,9 @@ public class GameData
 			if (recipe.TimeLeft > 0)
 				recipe.TimeLeft = Mathf.Max(0f, recipe.TimeLeft - CoreScript.DynamicDelta);
 		}
+
+		// the spell upgrade's timer and the defense spells' clock
+		instance.magic.Update();
 	}
 
 	#region Players

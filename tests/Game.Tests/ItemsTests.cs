@@ -1,0 +1,428 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameSparks;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// Items and the economy: bottles, bottle slots, crafting, spells, daily rewards, premium.
+public class ItemsTests : GameTest
+{
+	public ItemsTests()
+	{
+		// What the loading scene and the village's core and GUI set up: the controller that ticks the server events, the lock.
+		ElementManager.Create();
+		AutoUpdater.Create();
+		new GameObject("GlobalController").AddComponent<GlobalController>();
+		new GameObject("GlobalLock").AddComponent<GlobalLock>().Init();
+		TasksManager.CreateInstance();
+		LockManager.CreateLocks();
+		GameData.CreateInstance(true);
+		Map.CreateInstance(40, 40);
+		dialog = CreateDialogWindow();
+		new GameObject("WindowManager").AddComponent<WindowManager>();
+		RunFrames(3);
+		GameSparksServer.Requests.Clear();
+	}
+
+	readonly DialogWindow dialog;
+
+	static T Child<T>(GameObject parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// The dialog window as its prefab holds it: the texts, the button groups, the slider, one accept and one cancel button.
+	static DialogWindow CreateDialogWindow()
+	{
+		GameObject go = new GameObject("DialogWindow");
+		go.SetActive(false);
+		DialogWindow window = go.AddComponent<DialogWindow>();
+		window.title = Child<TextBoxWidthScript>(go);
+		window.title.TextBox = Child<CatlikeCoding.TextBox.TextBox>(go);
+		window.bodyTextNormal = Child<CatlikeCoding.TextBox.TextBox>(go);
+		window.buttonsNormalOk = new GameObject("buttonsNormalOk");
+		window.buttonsNormalCancelable = new GameObject("buttonsNormalCancelable");
+		window.buttonsSliderOk = new GameObject("buttonsSliderOk");
+		window.buttonsSliderCancelable = new GameObject("buttonsSliderCancelable");
+		window.bodyNormal = new GameObject("bodyNormal");
+		window.bodySlider = new GameObject("bodySlider");
+		window.bodyItem = new GameObject("bodyItem");
+		window.bodyPassword = new GameObject("bodyPassword");
+		window.slider = Child<SliderScript>(go);
+		window.accept = new[] { Child<ButtonScript>(go) };
+		window.cancel = new[] { Child<ButtonScript>(go) };
+		window.misc = new ButtonScript[0];
+		go.SetActive(true);
+		return window;
+	}
+
+	// Shows the next message, as the window does on its update, and gives its title.
+	string NextMessage()
+	{
+		dialog.AutoUpdate();
+		return DialogWindow.ShowingMessage ? dialog.title.TextBox.GetCurrentText() : null;
+	}
+
+	void Accept()
+	{
+		dialog.accept[0].OnClickMethod();
+	}
+
+	void Cancel()
+	{
+		dialog.cancel[0].OnClickMethod();
+	}
+
+	// Runs frames until the server has received a request with this eventKey, then one more for its answer.
+	static GSData Sent(string eventKey)
+	{
+		for (int i = 0; i < 300 && !GameSparksServer.Requests.Any(r => r.GetString("eventKey") == eventKey); i++)
+			RunFrames(1);
+		RunFrames(1);
+		return GameSparksServer.Requests.Single(r => r.GetString("eventKey") == eventKey);
+	}
+
+	// The server's metadata as the game stores it in its cache: {"KEY": data}.
+	static void Cache(string json)
+	{
+		CacheManager.CreateInstance();
+		CacheManager.PreSave();
+		CacheManager.SaveConfigCache(json.toJsonDict(), true);
+		CacheManager.PostSave();
+	}
+
+	// The spells' levels (all alike) and the achievement a new level counts for: upgrading from level 1 costs 300 secondary and takes an hour; level 2 needs magic shop level 2.
+	static MagicConfig LoadBallista(int secondary, int premium, int magicShopLevel)
+	{
+		foreach (MagicManager.MAGIC_TYPE type in System.Enum.GetValues(typeof(MagicManager.MAGIC_TYPE)))
+		{
+			if (type == MagicManager.MAGIC_TYPE.UNKNOWN)
+				continue;
+			Cache("{\"" + type + "\":{\"Levels\":[" +
+				"{\"Cost\":10,\"UpgradeCost\":300,\"UpgradeTime\":3600,\"Effect\":5,\"Unlock\":1}," +
+				"{\"Cost\":20,\"UpgradeCost\":600,\"UpgradeTime\":7200,\"Effect\":8,\"Unlock\":2}]}}");
+			CacheManager.DeserializeCache(type);
+		}
+		AchievementManager.CreateInstance();
+		Cache("{\"ACHIEVEMENTS\":[{\"ID\":1,\"RewardKey\":\"PREMIUM\",\"ConditionKey\":\"SPELL_UNLOCK\",\"Levels\":[{\"RewardValue\":10,\"ConditionValue\":7}]}]}");
+		CacheManager.DeserializeCache(MiscCache.ACHIEVEMENTS);
+		GameData.SetPlayerSecondaryLimit(10000);
+		GameData.LoadPlayerSecondary(secondary);
+		GameData.LoadPremium(premium);
+		GameData.Magic.magicShopLevel = magicShopLevel;
+		GameSparksServer.SetAnswer("SPELLS_UPGRADE", "{\"DATA\":{\"Success\":{\"Cost\":300,\"P\":0}}}");
+		return MagicConfig.Load(MagicManager.MAGIC_TYPE.BALLISTA);
+	}
+
+	static void LoadBottles(string metaJson, string bottlesJson, int slots)
+	{
+		BottleManager.GameSparks.LoadMeta(((GSData)GSJson.From(metaJson)).BaseData);
+		BottleManager.GameSparks.LoadBottles(((GSData)GSJson.From(bottlesJson)).BaseData, slots);
+	}
+
+	[Fact]
+	public void UsingAResourceBottleAsksTheServerAndAddsItsReward()
+	{
+		LoadBottles("{\"PRIMARY_S\":{\"Reward\":500}}", "{\"PRIMARY_S\":3}", 10);
+		GameData.SetPlayerPrimaryLimit(10000);
+		GameData.LoadPlayerPrimary(1000);
+
+		BottleManager.UseBottle(Bottle.PRIMARY_S, 2, true, BottleManager.CreateLockItem());
+		GSData sent = Sent("BOTTLE_USE");
+
+		Assert.Equal("PRIMARY_S", sent.GetString("BOTTLE"));
+		Assert.Equal(2, sent.GetInt("NR"));
+		Assert.Equal(2000, GameData.Player.Primary);
+		Assert.Equal(1, BottleManager.GetBottleStack(Bottle.PRIMARY_S));
+	}
+
+	[Fact]
+	public void AnErrorAnswerToABottleLeavesTheBottleAndTheResources()
+	{
+		LoadBottles("{\"PRIMARY_S\":{\"Reward\":500}}", "{\"PRIMARY_S\":3}", 10);
+		GameData.SetPlayerPrimaryLimit(10000);
+		GameData.LoadPlayerPrimary(1000);
+		GameSparksServer.SetError("BOTTLE_USE", "{\"error\":\"no such bottle\"}");
+
+		BottleManager.UseBottle(Bottle.PRIMARY_S, 1, true, BottleManager.CreateLockItem());
+		Sent("BOTTLE_USE");
+
+		Assert.Equal(1000, GameData.Player.Primary);
+		Assert.Equal(3, BottleManager.GetBottleStack(Bottle.PRIMARY_S));
+	}
+
+	[Fact]
+	public void AResourceBottlesRewardIsCutToTheRoomLeftInTheStorage()
+	{
+		LoadBottles("{\"PRIMARY_S\":{\"Reward\":500}}", "{\"PRIMARY_S\":3}", 10);
+		GameData.SetPlayerPrimaryLimit(1000);
+		GameData.LoadPlayerPrimary(400);
+
+		Assert.Equal(600, BottleManager.GetRewardValue(Bottle.PRIMARY_S, 3));
+
+		GameData.LoadPlayerPrimary(1000);
+		Assert.Equal(0, BottleManager.GetRewardValue(Bottle.PRIMARY_S, 1));
+	}
+
+	[Fact]
+	public void BuyingABottleSlotSpendsPremiumAndTheServerAddsTheSlot()
+	{
+		LoadBottles("{}", "{}", 4);
+		GameData.LoadPremium(50);
+		bool bought = false;
+
+		BottleManager.BuySlot(delegate { bought = true; });
+		NextMessage();
+		Accept();
+		GSData sent = Sent("BOTTLE_BUY_SLOT");
+
+		Assert.Equal(1, sent.GetInt("HOW_MANY"));
+		Assert.Equal(50 - BottleManager.SLOT_COST, GameData.Premium);
+		Assert.Equal(5, BottleManager.UnlockedSlots);
+		Assert.True(bought);
+	}
+
+	[Fact]
+	public void ABottleSlotThePlayerCannotPayForIsRefused()
+	{
+		LoadBottles("{}", "{}", 4);
+		GameData.LoadPremium(BottleManager.SLOT_COST - 1);
+
+		BottleManager.BuySlot(null);
+		NextMessage();
+		Accept();
+		RunFrames(5);
+
+		Assert.Equal(Translate.Simple("Dialog.NoPremiumTitle"), NextMessage());
+		Assert.Equal(BottleManager.SLOT_COST - 1, GameData.Premium);
+		Assert.Equal(4, BottleManager.UnlockedSlots);
+		Assert.Empty(GameSparksServer.Requests);
+	}
+
+	[Fact]
+	public void ASlotItemThePlayerHoldsIsUsedBeforePremium()
+	{
+		LoadBottles("{\"ITEM_SLOT\":{}}", "{\"ITEM_SLOT\":2}", 4);
+		GameData.LoadPremium(0);
+
+		BottleManager.BuySlot(null);
+		NextMessage();
+		Accept();
+		GSData sent = Sent("BOTTLE_USE");
+
+		Assert.Equal("ITEM_SLOT", sent.GetString("BOTTLE"));
+		Assert.Equal(5, BottleManager.UnlockedSlots);
+		Assert.Equal(1, BottleManager.GetBottleStack(Bottle.ITEM_SLOT));
+		Assert.DoesNotContain(GameSparksServer.Requests, r => r.GetString("eventKey") == "BOTTLE_BUY_SLOT");
+	}
+
+	[Fact]
+	public void UpgradingASpellSpendsItsCostStartsItsTimerAndTheServersSyncRaisesItsLevel()
+	{
+		MagicConfig ballista = LoadBallista(1000, 0, 2);
+
+		MagicDetailsWindow.UpgradeSpell(ballista);
+		GSData sent = Sent("SPELLS_UPGRADE");
+
+		Assert.Equal("BALLISTA", sent.GetString("TYPE"));
+		Assert.Equal(0, sent.GetInt("PREMIUM"));
+		Assert.Equal(700, GameData.Player.Secondary);
+		Assert.Equal(3600, GameData.Magic.UpgradeTime);
+		Assert.Equal(MagicManager.MAGIC_TYPE.BALLISTA, GameData.Magic.GetUpgradeType);
+
+		GameSparksServer.SetAnswer("SPELLS_UPGRADE_SYNC", "{\"DATA\":{\"Success\":{\"Might\":120}}}");
+		GS_Events.RequestEvent(GS_Events.SpellsUpgradeSync);
+		Sent("SPELLS_UPGRADE_SYNC");
+
+		Assert.Equal(2, GameData.Magic.GetMagicLevel(MagicManager.MAGIC_TYPE.BALLISTA));
+		Assert.Equal(MagicManager.MAGIC_TYPE.UNKNOWN, GameData.Magic.GetUpgradeType);
+		Assert.Equal(120, GameData.Might);
+	}
+
+	[Fact]
+	public void ASpellUpgradeTheShopOrThePlayerCannotAffordIsRefused()
+	{
+		MagicConfig ballista = LoadBallista(1000, 0, 1);
+		MagicDetailsWindow.UpgradeSpell(ballista);
+		Assert.Null(NextMessage());
+
+		LoadBallista(100, 1, 2);
+		MagicDetailsWindow.UpgradeSpell(ballista);
+		Assert.Equal(Translate.Simple("Dialog.NoPremiumTitle"), NextMessage());
+		RunFrames(5);
+
+		Assert.Empty(GameSparksServer.Requests);
+		Assert.Equal(100, GameData.Player.Secondary);
+		Assert.Equal(1, GameData.Premium);
+		Assert.Equal(0, GameData.Magic.UpgradeTime);
+	}
+
+	[Fact]
+	public void PremiumCoversTheSecondaryASpellUpgradeLacks()
+	{
+		MagicConfig ballista = LoadBallista(100, 5, 2);
+
+		MagicDetailsWindow.UpgradeSpell(ballista);
+		NextMessage();
+		Accept();
+		GSData sent = Sent("SPELLS_UPGRADE");
+
+		Assert.Equal(1, sent.GetInt("PREMIUM"));
+		Assert.Equal(5 - GameData.CurrencyExchange(200), GameData.Premium);
+		Assert.Equal(0, GameData.Player.Secondary);
+		Assert.Equal(3600, GameData.Magic.UpgradeTime);
+	}
+
+	[Fact]
+	public void CraftingARecipeSpendsItsCostsAndTheServerStartsTheCrafter()
+	{
+		LoadBottles("{\"EVO_DUST\":{}}", "{\"EVO_DUST\":7}", 10);
+		GameData.LoadExperiencePool(500);
+		ItemCraftingWindow.Recipe recipe = new ItemCraftingWindow.Recipe(ItemCraftingWindow.RecipeCategory.EXP, ("{\"UID\":7,\"CreateItem\":\"HERO_XP_S\"," +
+			"\"Cost\":{\"Time\":\"1h\",\"Knowledge\":100,\"Bottles\":{\"EVO_DUST\":2}},\"MinCraft\":1,\"MaxCraft\":10,\"PlusMinusStep\":1,\"IsHidden\":false}").toJsonDict());
+		int craftersBusy = GameData.CraftingArray.Count;
+
+		GS_Events.RequestEvent(GS_Events.AddBottle, recipe, (SimpleDelegate)delegate { }, 3);
+		GSData sent = Sent("ADD_BOTTLE");
+
+		Assert.Equal(7, sent.GetInt("UID"));
+		Assert.Equal(3, sent.GetInt("CNT"));
+		Assert.Equal(200, GameData.ExperiencePool);
+		Assert.Equal(1, BottleManager.GetBottleStack(Bottle.EVO_DUST));
+		GameData.CraftingRecipe crafting = GameData.CraftingArray.Last();
+		Assert.Equal(craftersBusy + 1, GameData.CraftingArray.Count);
+		Assert.Equal(7, crafting.RecipeUID);
+		Assert.Equal(3, crafting.RecipeCNT);
+		Assert.Equal(3 * 3600f, crafting.TimeLeft);
+	}
+
+	[Fact]
+	public void PremiumSkipsTheRestOfAUnitsTrainingOnlyWhenThePlayerCanPay()
+	{
+		TrainingManager.CreateInstance();
+		TrainingManager.Instance.RefreshTimes(0f, 600f);
+		int cost = GameData.TimeExchange(600f);
+		GameData.LoadPremium(cost - 1);
+
+		TrainingManager.Instance.PremiumSkipTime();
+		NextMessage();
+		Accept();
+		Assert.Equal(Translate.Simple("Dialog.NoPremiumTitle"), NextMessage());
+		Cancel();
+		RunFrames(5);
+		Assert.Equal(cost - 1, GameData.Premium);
+		Assert.True(TrainingManager.Instance.IsTraining);
+		Assert.Empty(GameSparksServer.Requests);
+
+		GameData.LoadPremium(cost + 5);
+		TrainingManager.Instance.PremiumSkipTime();
+		NextMessage();
+		Accept();
+		Sent("UNIT_TRAIN_INSTANT");
+
+		Assert.Equal(5, GameData.Premium);
+		Assert.False(TrainingManager.Instance.IsTraining);
+	}
+
+	// Day one gives 50 premium and a bottle, day two 5 trophies; two days are left to collect.
+	static void LoadDailyRewards()
+	{
+		Cache("{\"DAILY_REWARDS\":[{\"Rewards\":[{\"RewardType\":\"PREMIUM\",\"Value\":50},{\"RewardType\":\"BOTTLE\",\"Value\":\"PRIMARY_S\"}]}," +
+			"{\"Rewards\":[{\"RewardType\":\"TROPHIES\",\"Value\":5}]}]}");
+		CacheManager.DeserializeCache(MiscCache.DAILY_REWARDS);
+		LoadBottles("{\"PRIMARY_S\":{\"Reward\":500}}", "{}", 10);
+		GameData.LoadPremium(0);
+		GameData.SetTrophies(0);
+		GameData.DailyReward = 0;
+		GameData.DailyLeft = 2;
+		GameData.DailyTaken = false;
+	}
+
+	[Fact]
+	public void CollectingTheDailyRewardGivesTheDaysRewardsAndTellsTheServer()
+	{
+		LoadDailyRewards();
+		GameSparksServer.SetAnswer("DAILY_REWARD", "{\"DATA\":{\"Success\":{\"Might\":77,\"RD\":1,\"P\":50,\"T\":0}}}");
+
+		GameData.CollectDailyReward(true);
+		Sent("DAILY_REWARD");
+
+		Assert.Equal(50, GameData.Premium);
+		Assert.Equal(1, BottleManager.GetBottleStack(Bottle.PRIMARY_S));
+		Assert.Equal(1, GameData.DailyReward);
+		Assert.False(GameData.DailyTaken);
+		Assert.Equal(77, GameData.Might);
+	}
+
+	[Fact]
+	public void TheLastDailyRewardWrapsToTheFirstDayAndNothingMoreIsGivenThatDay()
+	{
+		LoadDailyRewards();
+		GameData.DailyReward = 1;
+		GameData.DailyLeft = 1;
+
+		GameData.CollectDailyReward(false);
+		GameData.CollectDailyReward(true);
+		RunFrames(5);
+
+		Assert.Equal(5, GameData.Trophies);
+		Assert.Equal(0, GameData.Premium);
+		Assert.Equal(0, GameData.DailyReward);
+		Assert.True(GameData.DailyTaken);
+		Assert.Empty(GameSparksServer.Requests);
+	}
+
+	[Fact]
+	public void AHeroWonAsDailyRewardJoinsTheHeroesTheServerSendsBack()
+	{
+		ResourceManager.CreateInstance();
+		HeroManager.CreateInstance();
+		InvadersManager.CreateInstance();
+		Cache("{\"HEROIC_ABSTRACT\":{\"AHealth\":100,\"ADPS\":10,\"ScaleToMax\":20,\"STAR_STEP\":0.1,\"STAR_STEP_LEGEND\":0.2," +
+			"\"COMMON\":1,\"RARE\":1.2,\"EPIC\":1.4,\"LEGEND\":1.6,\"Range\":{\"SHORT\":{\"Value\":1,\"HealthMod\":1,\"DamageMod\":1}}," +
+			"\"Role\":{\"TANK\":{\"HealthMod\":1.5,\"DamageMod\":0.8}},\"AttackSpeed\":{\"NORMAL\":1}," +
+			"\"Might\":{\"COMMON_0\":1,\"RARE_0\":1,\"EPIC_0\":1,\"LEGEND_0\":1,\"COMMON_1\":1,\"RARE_1\":1,\"EPIC_1\":1,\"LEGEND_1\":1," +
+			"\"COMMON_2\":1,\"RARE_2\":1,\"EPIC_2\":1,\"LEGEND_2\":1,\"COMMON_3\":1,\"RARE_3\":1,\"EPIC_3\":1,\"LEGEND_3\":1," +
+			"\"Talent\":[1],\"Skill\":[1],\"Attribute\":[1]}}}");
+		HeroicAbstract.Load((IDictionary<string, object>)CacheManager.GetCache(MiscCache.HEROIC_ABSTRACT)["HEROIC_ABSTRACT"]);
+		Cache("{\"DOMINATOR\":{\"AttackType\":\"GROUND\",\"BaseSpeed\":1,\"Rarity\":\"RARE\",\"Class\":\"TANK\",\"Role\":\"TANK\"," +
+			"\"Range\":\"SHORT\",\"AttackSpeed\":\"NORMAL\",\"SkillConst\":{\"CanTargetUnits\":true,\"CanTargetBuildings\":false,\"CanTargetNothing\":false,\"Type\":\"DISABLED\",\"Priority\":0,\"EnergyBlock\":0},\"SkillScaling\":{}}}");
+		CacheManager.DeserializeCache(HeroType.DOMINATOR);
+		Cache("{\"RARITY_UPGRADE\":{}}");
+		CacheManager.DeserializeCache(MiscCache.RARITY_UPGRADE);
+		Cache("{\"DAILY_REWARDS\":[{\"Rewards\":[{\"RewardType\":\"HERO\",\"Value\":\"DOMINATOR\"}]}]}");
+		CacheManager.DeserializeCache(MiscCache.DAILY_REWARDS);
+		GameData.DailyReward = 0;
+		GameData.DailyLeft = 1;
+		GameData.DailyTaken = false;
+		GameSparksServer.SetAnswer("DAILY_REWARD", "{\"DATA\":{\"Success\":{\"Might\":90,\"RD\":1,\"P\":0,\"T\":0}}}");
+		GameSparksServer.SetAnswer("HEROES_LOAD", "{\"DATA\":{\"Success\":{\"ServerTime\":1500000000000," +
+			"\"HeroesData\":{\"ID_5\":{\"HeroType\":\"DOMINATOR\",\"Level\":1,\"SkillLevel\":0,\"TalentType\":0,\"TalentLevel\":1}}}}}");
+
+		GameData.CollectDailyReward(true);
+		Sent("DAILY_REWARD");
+		Sent("HEROES_LOAD");
+
+		Hero hero = HeroManager.DictionaryOfHeroes[5];
+		Assert.Equal(HeroType.DOMINATOR, hero.HeroType);
+		Assert.Equal(Rarity.RARE, hero.Rarity);
+		Assert.Contains(5, HeroManager.AvailableHeroes);
+	}
+
+	[Fact]
+	public void APremiumPackTheStoreDoesNotSellLeavesThePremiumAndAsksTheServerNothing()
+	{
+		new GameObject("IAPManager").AddComponent<IAPManager>();
+		GameData.LoadPremium(10);
+
+		IAPManager.Instance.PurchasePremium(600, false);
+		RunFrames(5);
+
+		Assert.Equal(Translate.Simple("Dialog.ErrorTitle"), NextMessage());
+		Assert.Equal(10, GameData.Premium);
+		Assert.Empty(GameSparksServer.Requests);
+	}
+}

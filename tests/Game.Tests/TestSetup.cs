@@ -34,6 +34,38 @@ public abstract class GameTest : IDisposable
 			EngineLoop.RunFrame(delta);
 	}
 
+	protected static T Child<T>(GameObject parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
+	// The dialog window as its prefab holds it: the texts, the button groups, the slider, one accept and one cancel button.
+	protected static DialogWindow CreateDialogWindow()
+	{
+		GameObject go = new GameObject("DialogWindow");
+		go.SetActive(false);
+		DialogWindow window = go.AddComponent<DialogWindow>();
+		window.title = Child<TextBoxWidthScript>(go);
+		window.title.TextBox = Child<CatlikeCoding.TextBox.TextBox>(go);
+		window.bodyTextNormal = Child<CatlikeCoding.TextBox.TextBox>(go);
+		window.buttonsNormalOk = new GameObject("buttonsNormalOk");
+		window.buttonsNormalCancelable = new GameObject("buttonsNormalCancelable");
+		window.buttonsSliderOk = new GameObject("buttonsSliderOk");
+		window.buttonsSliderCancelable = new GameObject("buttonsSliderCancelable");
+		window.bodyNormal = new GameObject("bodyNormal");
+		window.bodySlider = new GameObject("bodySlider");
+		window.bodyItem = new GameObject("bodyItem");
+		window.bodyPassword = new GameObject("bodyPassword");
+		window.slider = Child<SliderScript>(go);
+		window.accept = new[] { Child<ButtonScript>(go) };
+		window.cancel = new[] { Child<ButtonScript>(go) };
+		window.misc = new ButtonScript[0];
+		go.SetActive(true);
+		return window;
+	}
+
 	public virtual void Dispose()
 	{
 		EngineLoop.Reset();

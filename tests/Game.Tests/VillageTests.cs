@@ -76,25 +76,6 @@ public class VillageTests : GameTest
         return building;
     }
 
-    // The dialog window as its prefab holds it, for the confirmations that jobs ask.
-    static DialogWindow Dialog()
-    {
-        GameObject go = new GameObject("DialogWindow");
-        go.SetActive(false);
-        DialogWindow window = go.AddComponent<DialogWindow>();
-        window.title = new GameObject("Title").AddComponent<TextBoxWidthScript>();
-        window.title.TextBox = new GameObject("TitleText").AddComponent<CatlikeCoding.TextBox.TextBox>();
-        window.bodyTextNormal = new GameObject("Body").AddComponent<CatlikeCoding.TextBox.TextBox>();
-        window.buttonsNormalOk = window.buttonsNormalCancelable = window.buttonsSliderOk = window.buttonsSliderCancelable = new GameObject("Buttons");
-        window.bodyNormal = window.bodySlider = window.bodyItem = window.bodyPassword = new GameObject("Bodies");
-        window.slider = new GameObject("Slider").AddComponent<SliderScript>();
-        window.slider.gameObject.SetActive(false);
-        window.accept = new[] { new GameObject("Accept").AddComponent<ButtonScript>() };
-        window.cancel = window.misc = new ButtonScript[0];
-        go.SetActive(true);
-        return window;
-    }
-
     static GSData Sent(string eventKey)
     {
         return GameSparksServer.Requests.SingleOrDefault(r => r.GetString("eventKey") == eventKey);
@@ -335,7 +316,7 @@ public class VillageTests : GameTest
     [Fact]
     public void BuyWorkerSpendsPremiumAddsAWorkerAndSendsTheBuy()
     {
-        DialogWindow dialog = Dialog();
+        DialogWindow dialog = CreateDialogWindow();
         GameData.LoadPremium(300);
         GameData.WorkerLimit = 1;
         GameData.AvailableWorkers = 0;

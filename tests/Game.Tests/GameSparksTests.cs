@@ -3,15 +3,13 @@ using GameSparks;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
-using UnityEngine;
 using Xunit;
 
-public class GameSparksTests
+public class GameSparksTests : GameTest
 {
     [Fact]
     public void GeneratedRequestReachesServerAndItsAnswerComesBackOnTheFrame()
     {
-        GameSparksServer.Reset();
         LogEventResponse answer = null;
 
         new LogEventRequest_GAME_LOAD().Set_WHA(1).Set_LANG("EN").Send(response => answer = response);
@@ -22,7 +20,7 @@ public class GameSparksTests
         Assert.Equal("EN", sent.GetString("LANG"));
         Assert.Null(answer);
 
-        EngineLoop.RunFrame(0.02f);
+        RunFrames(1);
 
         Assert.False(answer.HasErrors);
         GSData success = answer.ScriptData.GetObject("DATA").GetObject("Success");
@@ -32,12 +30,11 @@ public class GameSparksTests
     [Fact]
     public void ErrorAnswerReachesHasErrors()
     {
-        GameSparksServer.Reset();
         GameSparksServer.SetError("UNIT_RECRUIT", "{\"error\":\"timeout\"}");
         LogEventResponse answer = null;
 
         new LogEventRequest_UNIT_RECRUIT().Set_TYPE("VIKING").Set_ID(2).Send(response => answer = response);
-        EngineLoop.RunFrame(0.02f);
+        RunFrames(1);
 
         Assert.True(answer.HasErrors);
         Assert.Equal("timeout", answer.Errors.GetString("error"));

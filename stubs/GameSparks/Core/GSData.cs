@@ -81,14 +81,9 @@ namespace GameSparks.Core
             return dictionary != null ? new GSData(dictionary) : null;
         }
 
-        public GSData GetGSData(string key)
-        {
-            return AsData(Value(key));
-        }
-
         public GSData GetObject(string key)
         {
-            return GetGSData(key);
+            return AsData(Value(key));
         }
 
         // The objects of a list, each as GSData.

@@ -5,14 +5,6 @@ namespace GameSparks.Core
 {
     public class GSRequestData : GSData
     {
-        public GSRequestData()
-        {
-        }
-
-        public GSRequestData(IDictionary<string, object> data) : base(data)
-        {
-        }
-
         GSRequestData Put(string key, object value)
         {
             this[key] = value;

@@ -34,12 +34,12 @@ namespace GameSparks.Core
 
         public GSData Errors
         {
-            get { return response.GetGSData("error"); }
+            get { return response.GetObject("error"); }
         }
 
         public GSData ScriptData
         {
-            get { return response.GetGSData("scriptData"); }
+            get { return response.GetObject("scriptData"); }
         }
     }
 }

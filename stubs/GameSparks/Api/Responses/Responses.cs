@@ -42,7 +42,7 @@ namespace GameSparks.Api.Responses
 
         public GSData ExternalIds
         {
-            get { return response.GetGSData("externalIds"); }
+            get { return response.GetObject("externalIds"); }
         }
     }
 

@@ -8,8 +8,9 @@ public class Isometric {
 	public static float bottomViewLimit;
 	public static float leftViewLimit;
 	public static float rightViewLimit;
-	public static float tileWidth;
-	public static float tileHeight;
+	// tiles are 128 x 96 pixels: half a tile is 0.64 x 0.48, the 4:3 of SpecialMath.EllipticalCollision
+	public static float tileWidth = TILE_WIDTH_IN_PIXELS * scale;
+	public static float tileHeight = tileWidth * 0.75f;
 
 	public static float HalfTileWidth {
 		get { return tileWidth / 2.0f; }

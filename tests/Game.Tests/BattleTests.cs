@@ -1,0 +1,383 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameSparks;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// Battles: units attacking and dying, projectiles, status effects, a tower barrage, an attack spell, enemy scaling.
+public class BattleTests : GameTest
+{
+    // A unit as its prefab holds it (a body with a sound player and a 3D animation), without bars: the game's
+    // prefab-free Unit constructor (HeroUnit's), then its stats from UnitConfig through SetLevels.
+    sealed class TestUnit : Unit
+    {
+        public TestUnit(UnitType type, bool friendly) : base(type)
+        {
+            CreateFromTexture(type.ToString(), "Unit/" + type.ToString().ToLower());
+            unitSoundPlayer = gameObject.AddComponent<UnitSoundPlayer>();
+            unitSoundPlayer.SfxOnDeath = unitSoundPlayer.SfxOnAttackPerform = unitSoundPlayer.SfxOnAttackHitUnit = unitSoundPlayer.SfxOnRangedHitUnit = new AudioClip[0];
+            GameObject body = new GameObject("Animation");
+            body.transform.parent = transform;
+            UnitsAnimation3D animation = body.AddComponent<UnitsAnimation3D>();
+            animation.animator = body.AddComponent<Animator>();
+            animation.objectToRotate = body;
+            animation.OnAttackComplete = PerformAttack;
+            unitsAnimation = animation;
+            healthBar = new SimpleHealthBar(true, false);
+            isRanged = UnitConfig.Get(type).IsRanged;
+            IsFriendlySetter = friendly;
+            SetLevels(new int[4]);
+            UnitManager.Instance.Add(this);
+        }
+
+        // The attack animation's hit event, which Unity's Animator sends.
+        public void AnimationHit()
+        {
+            ((UnitsAnimation3D)unitsAnimation).AnimationEvent_Hit();
+        }
+    }
+
+    // What the battle scene and Main's constructor set up, and the unit configs the server's metadata gives.
+    public BattleTests()
+    {
+        Main.gameplayType = GameplayType.Attack;
+        CheatDetectionManager.Reset();
+        ElementManager.Create();
+        ElementManager.Add("MiscFolder", new GameObject("MiscFolder"));
+        TasksManager.CreateInstance();
+        Map.CreateInstance(40, 40);
+        AutoUpdater.Create();
+        new GameObject("GlobalLock").AddComponent<GlobalLock>().Init();
+        new GameObject("GUI").AddComponent<WindowManager>();
+        UnitManager.CreateInstance();
+        CombatLogic.CreateInstance();
+        XffectManager.CreateInstance();
+        ProjectileManager.CreateInstance();
+        new GameObject("Astar").AddComponent<Astar>();
+        UnitConfig.PostProcessData(new[] { 1f });
+        Config(Unit.UnitType.VIKING, 40, 100, 1.5f, false);
+        Config(Unit.UnitType.SHIELDMAIDEN, 30, 80, 4f, true);
+        Config(Unit.UnitType.WITCH, 10, 50, 3f, true);
+        RunFrames(1);
+    }
+
+    public override void Dispose()
+    {
+        Main.gameplayType = GameplayType.Village;
+        ScalingManager.OnReset();
+        base.Dispose();
+    }
+
+    static void Config(Unit.UnitType type, int damage, int health, float range, bool ranged)
+    {
+        List<object> levels = new List<object> { 0.1, 0.1, 0.1, 0.1 };
+        UnitConfig.Set(type, new Dictionary<string, object> {
+            { "AttackType", "GROUND" }, { "Upgrades", levels }, { "Slots", 1 }, { "RecruitTimeBase", 10 }, { "RecruitCostBase", 10 },
+            { "RecruitCostPerLevel", levels }, { "ResearchTime", levels }, { "ResearchCost", levels },
+            { "Damage", damage }, { "Health", health }, { "Movement", 1.0 }, { "AtkSpeed", 1.0 }, { "Range", range }, { "IsRanged", ranged } });
+    }
+
+    static TestUnit Spawn(Unit.UnitType type, bool friendly, int x = 10, int y = 10)
+    {
+        TestUnit unit = new TestUnit(type, friendly);
+        unit.DataPosX = x;
+        unit.DataPosY = y;
+        return unit;
+    }
+
+    // The effect objects that the game's prefabs hold, in XffectManager's pool as the battle's preload leaves them.
+    static void PoolEffect(XffectManager.XffectType type, int count = 1)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            XffectElementScript effect = new GameObject(type.ToString()).AddComponent<XffectElementScript>();
+            effect.type = type;
+            effect.xffects = new Xft.XffectComponent[0];
+            XffectManager.Unregister(effect);
+        }
+    }
+
+    // Main's battle frames: the units, then the projectiles.
+    static void Fight(int frames, float delta, params Unit[] units)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            EngineLoop.RunFrame(delta);
+            foreach (Unit unit in units)
+                unit.Update();
+            ProjectileManager.Update();
+        }
+    }
+
+    #region Attacks and death
+    [Fact]
+    public void MeleeUnitWalksToItsTargetAndHitsIt()
+    {
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false, 14, 10);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, true);
+        Vector3 start = viking.position;
+        viking.Target = enemy;
+
+        for (int i = 0; i < 60 && !viking.IsAttacking; i++)
+            Fight(1, 0.1f, viking);
+        Assert.True(viking.IsAttacking);
+        Assert.NotEqual(start, viking.position);
+
+        viking.AnimationHit();
+
+        Assert.InRange(enemy.CurrentHealth, 100 - 48, 100 - 32);
+        Assert.Same(viking, enemy.Target);
+    }
+
+    [Fact]
+    public void RangedUnitsProjectileHurtsTheTargetWhenItArrives()
+    {
+        PoolEffect(XffectManager.XffectType.SPEAR_THROW);
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false, 13, 10);
+        TestUnit maiden = Spawn(Unit.UnitType.SHIELDMAIDEN, true);
+        maiden.Target = enemy;
+        for (int i = 0; i < 30 && !maiden.IsAttacking; i++)
+            Fight(1, 0.1f, maiden);
+
+        maiden.AnimationHit();
+        Assert.Equal(100, enemy.CurrentHealth);
+
+        Fight(30, 0.05f);
+        Assert.InRange(enemy.CurrentHealth, 100 - 36, 100 - 24);
+    }
+
+    [Fact]
+    public void LethalHitsKillAndTheLastWitchLeavesHerTeamWithoutHealer()
+    {
+        TestUnit witch = Spawn(Unit.UnitType.WITCH, true);
+        TestUnit other = Spawn(Unit.UnitType.WITCH, true);
+        UnitManager.Instance.SetAnyHealerToLogic(true);
+
+        witch.Hit(80, null, Unit.DAMAGE_SOURCE_FLAG.UNIT);
+        Assert.True(witch.IsDead);
+        Assert.Equal(0, witch.CurrentHealth);
+        Assert.Equal(50, witch.LastDamageTakenValue);
+        Assert.True(UnitManager.Instance.IsAnyHealerExist(true));
+
+        other.HitBySpell(50);
+        Assert.True(other.IsDead);
+        Assert.False(UnitManager.Instance.IsAnyHealerExist(true));
+    }
+
+    [Fact]
+    public void InvulnerableUnitTakesNoDamage()
+    {
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, true);
+        viking.IsInvunerable = true;
+        viking.Hit(40, null, Unit.DAMAGE_SOURCE_FLAG.TOWER);
+        Assert.Equal(100, viking.CurrentHealth);
+
+        viking.IsInvunerable = false;
+        viking.Hit(40, null, Unit.DAMAGE_SOURCE_FLAG.TOWER);
+        Assert.Equal(60, viking.CurrentHealth);
+    }
+    #endregion
+
+    #region Status effects
+    [Fact]
+    public void IgniteBurnsEachSecondThenEnds()
+    {
+        PoolEffect(XffectManager.XffectType.FIRE_EFFECT);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, false);
+        viking.ApplyCondition(new Conditions.Ignite(3f, 10, null));
+
+        Fight(3, 0.5f, viking);
+        Assert.Equal(90, viking.CurrentHealth);
+
+        Fight(5, 0.5f, viking);
+        Assert.Equal(70, viking.CurrentHealth);
+        Assert.False(viking.IsUnderCondition(ConditionType.IGNITE));
+    }
+
+    [Fact]
+    public void IgniteAppliedAgainRestartsWithTheStrongerBurn()
+    {
+        PoolEffect(XffectManager.XffectType.FIRE_EFFECT);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, false);
+        viking.ApplyCondition(new Conditions.Ignite(2f, 10, null));
+        Fight(2, 0.5f, viking);
+
+        viking.ApplyCondition(new Conditions.Ignite(2f, 5, null));
+        Fight(10, 0.5f, viking);
+
+        Assert.Equal(100 - 10 - 2 * 10, viking.CurrentHealth);
+    }
+
+    [Fact]
+    public void WeaknessLowersDamageDealtAndDrainsHealthUntilItEnds()
+    {
+        PoolEffect(XffectManager.XffectType.UNDEAD_SKILL_EFFECT);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, false);
+        viking.ApplyCondition(new Conditions.Weakness(2f, 0.5f, 0.1f));
+        Assert.InRange(viking.GetDmgMod(), 16, 24);
+
+        Fight(8, 0.25f, viking);
+
+        Assert.Equal(80, viking.CurrentHealth);
+        Assert.False(viking.IsUnderCondition(ConditionType.WEAKNESS));
+        Assert.InRange(viking.GetDmgMod(), 32, 48);
+    }
+
+    [Fact]
+    public void ThornsAbsorbPartOfTheDamageButNotTrueDamage()
+    {
+        PoolEffect(XffectManager.XffectType.MAGNI_SKILL);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, true);
+        viking.ApplyCondition(new Conditions.Thorns(5f, 0.4f, 1f, null));
+        Fight(1, 0.1f, viking);
+
+        viking.Hit(50, null, Unit.DAMAGE_SOURCE_FLAG.UNIT);
+        Assert.Equal(70, viking.CurrentHealth);
+
+        viking.Hit(50, null, Unit.DAMAGE_SOURCE_FLAG.TRUE_DAMAGE);
+        Assert.Equal(20, viking.CurrentHealth);
+    }
+
+    [Fact]
+    public void ChillSlowsTheStrongerOfTwoThenWearsOff()
+    {
+        PoolEffect(XffectManager.XffectType.ICEBALL_HIT, 2);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, false);
+        float speed = viking.MovementSpeed;
+
+        viking.ApplyCondition(new Conditions.Chill(1f, 0.5f, 0.5f));
+        viking.ApplyCondition(new Conditions.Chill(1f, 0.8f, 0.8f));
+        Fight(2, 0.25f, viking);
+        Assert.Equal(speed * 0.5f, viking.MovementSpeed, 4);
+
+        Fight(3, 0.25f, viking);
+        Assert.Equal(speed, viking.MovementSpeed, 4);
+    }
+
+    [Fact]
+    public void StunnedUnitStandsStillUntilTheStunEnds()
+    {
+        PoolEffect(XffectManager.XffectType.STUN_EFFECT);
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false, 16, 10);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, true);
+        viking.Target = enemy;
+        viking.ApplyCondition(new Conditions.Stun(1f));
+        Vector3 start = viking.position;
+
+        Fight(9, 0.1f, viking);
+        Assert.Equal(start, viking.position);
+
+        Fight(10, 0.1f, viking);
+        Assert.NotEqual(start, viking.position);
+    }
+    #endregion
+
+    #region Tower barrage, spells and scaling
+    [Fact]
+    public void TowerBarrageShootsArrowsAtTheUnitForItsDuration()
+    {
+        PoolEffect(XffectManager.XffectType.ARROW_BARRAGE, 4);
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false, 14, 10);
+        GameObject tower = new GameObject("TowerBarrage");
+        TowerBarragePickup barrage = tower.AddComponent<TowerBarragePickup>();
+        barrage.allTiles = new BuildingTileProperties[0];
+        barrage.renderers = new SpriteRenderer[0];
+        barrage.spawnPoint = tower.transform;
+
+        barrage.SetUpTowerBarrage(enemy, 10, 0.5f, 2f);
+        Fight(50, 0.1f);
+
+        Assert.Equal(100 - 3 * 10, enemy.CurrentHealth);
+        Assert.True(tower == null);
+    }
+
+    [Fact]
+    public void BallistaSpellHurtsTheEnemiesInItsAreaEachHalfSecond()
+    {
+        TestUnit inside = Spawn(Unit.UnitType.VIKING, false, 10, 10);
+        TestUnit outside = Spawn(Unit.UnitType.VIKING, false, 20, 10);
+        TestUnit friend = Spawn(Unit.UnitType.VIKING, true, 10, 10);
+        GameObject spellObject = new GameObject("SpellBalista");
+        spellObject.SetActive(false);
+        spellObject.transform.position = new Vector3(inside.position.x, inside.position.y, 0f);
+        spellObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        spellObject.AddComponent<MagicSoundPlayer>().SfxArrowsHit = new AudioClip[0];
+        SpellHealth spell = spellObject.AddComponent<SpellHealth>();
+        spell.magicType = MagicManager.MAGIC_TYPE.BALLISTA;
+        spell.spellTarget = SpellItem.SpellTarget.enemy;
+        spell.LoadSpells(new[] { new MagicLevelConfig { effect = -10, secondaryEffect = -5 } });
+
+        spellObject.SetActive(true);
+        RunFrames(6, 0.25f);
+
+        Assert.Equal(100 - 2 * 15, inside.CurrentHealth);
+        Assert.Equal(100, outside.CurrentHealth);
+        Assert.Equal(100, friend.CurrentHealth);
+        Assert.True(spellObject == null);
+    }
+
+    [Fact]
+    public void MightScalingGrowsEnemiesOnlyAndEndsWithTheNextScene()
+    {
+        ScalingManager.RequestScalingOnNextReset(150);
+        ScalingManager.OnReset();
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false);
+        TestUnit friend = Spawn(Unit.UnitType.VIKING, true);
+
+        Assert.Equal(150, enemy.MaxHealth);
+        Assert.Equal(60, enemy.Damage);
+        Assert.Equal(100, friend.MaxHealth);
+        Assert.Equal(40, friend.Damage);
+
+        ScalingManager.OnReset();
+        Assert.Equal(100, Spawn(Unit.UnitType.VIKING, false).MaxHealth);
+    }
+    #endregion
+
+    #region Battle end
+    // The summary window (as its prefab holds it) sends the battle's result through GS_Events once the player is logged in.
+    SummaryWindow FinishAttack(string answer)
+    {
+        new GameObject("GlobalController").AddComponent<GlobalController>();
+        RunFrames(3, 1f);
+        GameObject window = new GameObject("SummaryWindow");
+        window.SetActive(false);
+        ElementManager.Add("WindowType." + WindowType.SUMMARY, window);
+        SummaryWindow summary = window.AddComponent<SummaryWindow>();
+        GameSparksServer.SetAnswer("FINISH_COMBAT", answer);
+        LockItem shield = GlobalLock.Create();
+        shield.minimalTime = 0f;
+
+        GS_Events.RequestEvent(GS_Events.FinishCombat, "P2", 0.5f, 0.25f, "RANDOM", false, 0.75f, new[] { 3, 4 }, shield, new List<int> { 4 });
+        RunFrames(4, 1f);
+        return summary;
+    }
+
+    [Fact]
+    public void LostAttackSendsItsResultAndTheRewardsComeBack()
+    {
+        SummaryWindow summary = FinishAttack("{\"DATA\":{\"Success\":{\"XP\":120,\"Primary\":500,\"Secondary\":300,\"Trophies\":12}}}");
+
+        GSData sent = GameSparksServer.Requests.Single(r => r.GetString("eventKey") == "FINISH_COMBAT");
+        Assert.Equal("P2", sent.GetString("TargetID"));
+        Assert.Equal("RANDOM", sent.GetString("AttackType"));
+        Assert.Equal(0, sent.GetInt("Victory"));
+        Assert.Equal(0.75, sent.GetDouble("Percent").Value, 4);
+        Assert.Equal(new[] { "3", "4" }, sent.GetStringList("Heroes"));
+        Assert.Equal(new[] { "4" }, sent.GetStringList("DH"));
+        Assert.Equal(120, summary.xp);
+        Assert.Equal(500, summary.primary);
+        Assert.Equal(12, summary.trophies);
+    }
+
+    [Fact]
+    public void BannedPlayerIsSentOutOfTheGameAtTheBattlesEnd()
+    {
+        SummaryWindow summary = FinishAttack("{\"DATA\":{\"Success\":{\"IsBanned\":true,\"XP\":120}}}");
+
+        Assert.True(EngineLoop.QuitRequested);
+        Assert.Equal(0, summary.xp);
+    }
+    #endregion
+}

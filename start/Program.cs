@@ -34,6 +34,7 @@ static class Program
 			case "VillageBuilder":
 				CreateMainCamera();
 				new GameObject("ObjectPool").AddComponent<ObjectPool>();
+				new GameObject("Astar").AddComponent<Astar>();
 				new GameObject("Core").AddComponent<CoreScript>();
 				CreateGUI();
 				break;

@@ -1,10 +1,9 @@
 // Stands in for Unity's Color: an RGBA colour of floats, with Unity's constants and maths.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -24,19 +23,15 @@ namespace UnityEngine
         public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 
         public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
-        public static bool operator ==(Color x, Color y) { return (Vector4)x == (Vector4)y; }
+        public static bool operator ==(Color x, Color y)
+        {
+            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
+            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+        }
         public static bool operator !=(Color x, Color y) { return !(x == y); }
 
-        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
-        public override bool Equals(object other) { return other is Color c && Equals(c); }
-        public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
+        public override bool Equals(object other) { return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
+        public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
     }
 
     public struct Color32

@@ -1,10 +1,9 @@
 // Stands in for Unity's Quaternion: rotations with Unity's maths (Euler order Z, then X, then Y).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float x;
         public float y;
@@ -102,20 +101,6 @@ namespace UnityEngine
             Vector3 u = new Vector3(q.x, q.y, q.z);
             Vector3 t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
-        }
-
-        public static bool operator ==(Quaternion a, Quaternion b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f;
-        }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-        public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
-        public override bool Equals(object other) { return other is Quaternion q && Equals(q); }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }
 }

@@ -247,7 +247,7 @@ public partial class GS_Events {
 			ElementManager.Get("SyncEventShield").GetComponent<ServerSyncScript>().Show();
 
 			DungeonHelper.StoredUberData = data.success;
-			DungeonHelper.RequestEnterDungeonEvent(mapName, "UBER_MODE", true);
+			DungeonHelper.RequestEnterDungeonEvent(mapName, "UBER_MODE", true, false, false, true);
 		};
 		request.Send(instance.lastCallback);
 	}

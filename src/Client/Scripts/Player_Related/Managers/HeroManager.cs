@@ -17,7 +17,8 @@ public class HeroManager
     private List<int> heroesCapacityLevelsCost;
     public static Dictionary<HeroType, float[]> AttributeScaling;
     public static int[] xpTable;
-    public static int?[] HeroPartyUber;
+    // the guild war's party, in the party selector's ten slots (empty until the player picks its heroes)
+    public static int?[] HeroPartyUber = new int?[10];
     public static int[][] SkillLevelLock = new int[4][];
     public static Dictionary<int, Hero> DictionaryOfHeroes
     {

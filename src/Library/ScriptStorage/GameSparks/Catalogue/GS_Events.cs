@@ -332,7 +332,7 @@ public partial class GS_Events
 
 	/// <summary>
 	/// Applies the answer of GAME_LOAD: the player's data, then the village, heroes and spells, then the limits, mails, bottles,
-	/// items, quests, attendance and dungeons, a frame apart; the other requests wait meanwhile (isAsyncLoading).
+	/// items, quests, attendance, dungeons and cyclic events, a frame apart; the other requests wait meanwhile (isAsyncLoading).
 	/// </summary>
 	static System.Collections.IEnumerator LoadGameCoroutine(GameSparks.Api.Responses.LogEventResponse response)
 	{
@@ -446,6 +446,7 @@ public partial class GS_Events
 		QuestManager.LoadQuestsData(success.GetObject("Quests").BaseData, serverTime);
 		AttendanceManager.Load(success.GetObject("Attendance").BaseData);
 		DungeonHelper.Load(success.GetObject("Dungeons").BaseData);
+		CyclicEventManager.ReloadData((System.Collections.Generic.IEnumerable<object>)success.BaseData["CyclicEvents"], serverTime);
 
 		instance.isAsyncLoading = false;
 		Main.OnGameLoadCompleted();

@@ -1,0 +1,303 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using GameSparks;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+// What the game modes' tests share: the scenes' objects and the server's round trips.
+public abstract class ModesTest : GameTest
+{
+	// What the loading scene and the village set up: the GlobalController that logs in and runs GS_Events' queue,
+	// the managers, the global lock and server-sync shield (as their prefabs hold them), the dialog and window managers.
+	protected ModesTest()
+	{
+		Main.gameplayType = GameplayType.Village;
+		GameData.CreateInstance(true);
+		ResourceManager.CreateInstance();
+		ElementManager.Create();
+		AutoUpdater.Create();
+		DelayDelegate.Create();
+		Map.CreateInstance(40, 40);
+		TasksManager.CreateInstance();
+		HeroManager.CreateInstance();
+		InvadersManager.CreateInstance();
+		CombatLogic.CreateInstance();
+		GS_Listener.CreatePermanentInstance();
+		GlobalLock globalLock = new GameObject("GlobalLock").AddComponent<GlobalLock>();
+		globalLock.label = Child<CatlikeCoding.TextBox.TextBox>(globalLock.gameObject);
+		globalLock.shield = Child<SpriteRenderer>(globalLock.gameObject);
+		globalLock.snake = new GameObject("Snake");
+		globalLock.Init();
+		dialog = CreateDialogWindow();
+		WindowManager.DevHaltCreate = true;
+		new GameObject("Windows").AddComponent<WindowManager>();
+		GameObject sync = new GameObject("SyncEventShield");
+		ServerSyncScript shield = sync.AddComponent<ServerSyncScript>();
+		shield.progressInfo = Child<CatlikeCoding.TextBox.TextBox>(sync);
+		shield.tipTextBox = Child<CatlikeCoding.TextBox.TextBox>(sync);
+		shield.progressFull = new GameObject("ProgressFull");
+		shield.progressEmpty = Child<SpriteRenderer>(sync);
+		shield.imgTipIcon = Child<SpriteRenderer>(sync);
+		shield.tipIcons = new Sprite[6];
+		ElementManager.Add("SyncEventShield", sync);
+		new GameObject("GlobalController").AddComponent<GlobalController>();
+		RunFrames(3, 1f);
+		GameSparksServer.Requests.Clear();
+	}
+
+	// The statics that other areas' tests would meet: the gameplay, the game loaded (Main's constructor, which needs
+	// prefabs, clears it for each scene), the special offers and the last one bought.
+	public override void Dispose()
+	{
+		Main.gameplayType = GameplayType.Village;
+		typeof(Main).GetProperty("GameLoadCompleted").SetValue(null, false);
+		WindowManager.DevHaltCreate = false;
+		SpecialOffersManager.RemoveAllOffers();
+		SpecialOffersManager.lastBoughtOffer = null;
+		base.Dispose();
+	}
+
+	readonly DialogWindow dialog;
+
+	protected static string J(string text)
+	{
+		return text.Replace('\'', '"');
+	}
+
+	protected static GSData Data(string json)
+	{
+		return (GSData)GSJson.From(J(json));
+	}
+
+	protected static GSData Sent(string eventKey)
+	{
+		return GameSparksServer.Requests.LastOrDefault(r => r.GetString("eventKey") == eventKey);
+	}
+
+	protected static void Answer(string eventKey, string success)
+	{
+		GameSparksServer.SetAnswer(eventKey, J("{'DATA':{'Success':" + success + "}}"));
+	}
+
+	protected static string GameLoadAnswer()
+	{
+		return System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparksAnswers", "GAME_LOAD.json"));
+	}
+
+	// GS_Events sends what was asked and applies each answer, a request every frame or so.
+	protected static void Request(SimpleDelegate eventMethod, params object[] parameters)
+	{
+		GS_Events.RequestEvent(eventMethod, parameters);
+		RunFrames(4, 1f);
+	}
+
+	// Shows the next message, as the window does on its update, and gives its title.
+	protected string NextMessage()
+	{
+		dialog.AutoUpdate();
+		return DialogWindow.ShowingMessage ? dialog.title.TextBox.GetCurrentText() : null;
+	}
+
+	protected void Accept()
+	{
+		dialog.accept[0].OnClickMethod();
+	}
+
+	protected static TextBoxWidthScript Label(GameObject parent)
+	{
+		TextBoxWidthScript label = Child<TextBoxWidthScript>(parent);
+		label.TextBox = Child<CatlikeCoding.TextBox.TextBox>(label.gameObject);
+		return label;
+	}
+
+	// The server tells of new messages (NOTIFY); GS_Listener has them pulled and handles each body.
+	protected static void Push(string body)
+	{
+		GameSparksServer.SetAnswer("PULL_MESSAGES", J("{'DATA':{'Success':[{'Date':1,'Body':") + J(body) + "}]}}");
+		GSData notify = new GSData();
+		notify["Type"] = "NOTIFY";
+		GameSparksServer.SendScriptMessage(notify);
+		RunFrames(1);
+		GS_Listener.Update();
+		RunFrames(4, 1f);
+	}
+}
+
+// What runs beside the modes: invaders (occupations), attendance, special offers and cyclic events.
+public class ModesEventsTests : ModesTest
+{
+	#region Invaders
+	// An occupation of another village ends when its time runs out: the server is told, the others go on.
+	[Fact]
+	public void OccupationWhoseTimeRanOutIsRemoved()
+	{
+		InvadersManager.Instance.LoadInfluenceData("P5", 1500, 2);
+		InvadersManager.Instance.LoadInfluenceData("P6", 60000, 2);
+		Answer("INFLUENCE_REMOVE", "{}");
+
+		for (int i = 0; i < 2; i++)
+		{
+			RunFrames(1, 1f);
+			InvadersManager.Update();
+		}
+		RunFrames(4, 1f);
+
+		Assert.Equal("P5", Sent("INFLUENCE_REMOVE").GetString("ID"));
+		Assert.False(InvadersManager.Instance.ContainsInfluenceData("P5"));
+		Assert.True(InvadersManager.Instance.ContainsInfluenceData("P6"));
+	}
+
+	// The occupied player beat one of the occupier's defenses: the server tells, one fewer is left.
+	[Fact]
+	public void OccupationDefenseUsedByTheOccupiedPlayerIsCounted()
+	{
+		InvadersManager.Instance.LoadInfluenceData("P5", 60000, 2);
+
+		Push("{'Type':'INFLUENCE_DEFENSE_USE','PID':'P5'}");
+
+		Assert.Equal(1, InvadersManager.Instance.GetInfluenceData("P5").defenses);
+	}
+	#endregion
+
+	#region Attendance
+	// The attendance window's collect: the day's reward, as the server gives it, goes to the bottles.
+	[Fact]
+	public void CollectingTheDaysAttendanceAddsItsRewardAndMovesToTheNextDay()
+	{
+		BottleManager.GameSparks.LoadBottles(Data("{}").BaseData, 10);
+		AttendanceManager.Reset();
+		AttendanceManager.Load(Data("{'Day':4,'CollectedToday':false}").BaseData);
+		Answer("ATTENDANCE_COLLECT", "{'Reward':{'Item':'SECONDARY_M','Count':3}}");
+
+		Request(GS_Events.AttendanceCollect, AttendanceManager.DailyDay);
+		AttendanceManager.OnClickCollect();
+
+		Assert.NotNull(Sent("ATTENDANCE_COLLECT"));
+		Assert.Equal(3, BottleManager.GetBottleStack(Bottle.SECONDARY_M));
+		Assert.Equal(5, AttendanceManager.DailyDay);
+		Assert.True(AttendanceManager.CollectedToday);
+	}
+	#endregion
+
+	#region Special offers and cyclic events
+	static long JsTime(System.TimeSpan fromNow)
+	{
+		return (long)(System.DateTime.UtcNow + fromNow - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds;
+	}
+
+	static string Offer(string id, string more)
+	{
+		return "{'Name':'" + id + "','UsedCount':0,'Discount':'50%','Market':'ALL','StartupPlace':'VillageEnter','Price':{'Type1':'Premium','Param1':'20'},"
+			+ "'Messages':{'Title':{'EN':'Sale'},'Description':{'EN':'Cheap'}},'Rewards':{'Primary':500}" + more + "}";
+	}
+
+	// The offers the server rolls are available while they run: started, not past their end, not past the time
+	// they stay after being seen, not cooling down. (OFFER3 is for players past the 24th defense region.)
+	[Theory]
+	[InlineData(-1, 24, 0, 0, 0, true)]
+	[InlineData(-1, -1, 0, 0, 0, false)]
+	[InlineData(1, 24, 0, 0, 0, false)]
+	[InlineData(-1, 24, -2, 60, 0, false)]
+	[InlineData(-1, 24, 0, 0, 600, false)]
+	public void RolledOfferIsAvailableOnlyWhileItRuns(int startHours, int endHours, int seenHours, int activeMinutes, int cooldown, bool available)
+	{
+		SpecialOffersManager.RemoveAllOffers();
+		GameData.UnlockedDefenseLevels = 30;
+		string more = ",'DateStart':" + JsTime(System.TimeSpan.FromHours(startHours)) + ",'DateEnd':" + JsTime(System.TimeSpan.FromHours(endHours))
+			+ (seenHours != 0 ? ",'LastSeenDate':" + JsTime(System.TimeSpan.FromHours(seenHours)) + ",'ActiveFor':" + activeMinutes : "")
+			+ (cooldown != 0 ? ",'Time':" + cooldown : "");
+		Answer("SPECIAL_OFFERS_ROLL", "{'Offers':[" + Offer("OFFER3", more) + "]}");
+
+		SpecialOffersManager.TryPullNew();
+		RunFrames(4, 1f);
+
+		Assert.NotNull(Sent("SPECIAL_OFFERS_ROLL"));
+		Assert.Equal(available, SpecialOffersManager.GetAvailableSpecialOffers(false).Any(o => o.OfferId == "OFFER3"));
+	}
+
+	[Fact]
+	public void NextOfferRollAsksForOffersNewerThanTheNewestReceived()
+	{
+		SpecialOffersManager.RemoveAllOffers();
+		Answer("SPECIAL_OFFERS_ROLL", "{'Offers':[" + Offer("OFFER5", ",'OfferVersion':7") + "," + Offer("OFFER6", ",'OfferVersion':4") + "]}");
+		SpecialOffersManager.TryPullNew();
+		RunFrames(4, 1f);
+
+		SpecialOffersManager.TryPullNew();
+		RunFrames(4, 1f);
+
+		Assert.Equal(7.0, Sent("SPECIAL_OFFERS_ROLL").GetDouble("MAX_OFFER_VERSION"));
+	}
+
+	[Fact]
+	public void BuyingAnOfferForPremiumLocksItPaysAndGivesItsReward()
+	{
+		SpecialOffersManager.RemoveAllOffers();
+		SpecialOffersManager.ParseOffer(Data(Offer("OFFER3", ",'MaxUsedCount':1")).BaseData);
+		GameData.LoadPremium(50);
+		GameData.SetPlayerPrimaryLimit(10000);
+		GameData.LoadPlayerPrimary(100);
+		Answer("SPECIAL_OFFERS_LOCKOFFER", "{}");
+		Answer("SPECIAL_OFFERS_BUY", "{}");
+
+		SpecialOffersManager.GetOffer("OFFER3").Buy();
+		NextMessage();
+		Accept();
+		RunFrames(6, 1f);
+
+		Assert.Equal("OFFER3", Sent("SPECIAL_OFFERS_LOCKOFFER").GetString("OFFERID"));
+		Assert.Equal("First", Sent("SPECIAL_OFFERS_BUY").GetString("PRICE"));
+		Assert.Equal(30, GameData.Premium);
+		Assert.Equal(600, GameData.Player.Primary);
+		Assert.False(SpecialOffersManager.GetOffer("OFFER3").CanBeUsed);
+	}
+
+	[Fact]
+	public void OfferThePlayerCannotPayForAsksNothing()
+	{
+		SpecialOffersManager.RemoveAllOffers();
+		SpecialOffersManager.ParseOffer(Data(Offer("OFFER3", "")).BaseData);
+		GameData.LoadPremium(5);
+
+		SpecialOffersManager.GetOffer("OFFER3").Buy();
+		NextMessage();
+		Accept();
+		RunFrames(4, 1f);
+
+		Assert.Equal(Translate.Simple("SpecialOffers.NoPremium.Title"), NextMessage());
+		Assert.Null(Sent("SPECIAL_OFFERS_LOCKOFFER"));
+		Assert.Equal(5, GameData.Premium);
+	}
+
+	// The cyclic events come with the game: the one between its start and end is the current event, one past its end
+	// still shows its progress until its real end, one not begun is not started. (The load needs the village scene's
+	// nick label and the managers Main makes; its very end, Main.OnGameLoadCompleted, needs prefabs.)
+	[Fact]
+	public void CyclicEventsLoadedWithTheGameRunByTheirTimes()
+	{
+		string game = GameLoadAnswer();
+		long now = long.Parse(Regex.Match(game, "\"ServerTime\":\\s*(\\d+)").Groups[1].Value), hour = 3600000;
+		string events = "'CyclicEvents': [" + CyclicEvent("e1", "RAID_WIN", now - hour, now + hour) + "," + CyclicEvent("e2", "USE_ENERGY", now - 3 * hour, now - hour)
+			+ "," + CyclicEvent("e3", "GAIN_MIGHT", now + hour, now + 2 * hour) + "]";
+		GameSparksServer.SetAnswer("GAME_LOAD", game.Replace("\"CyclicEvents\": []", J(events)));
+		ElementManager.Add("Village.PlayerNick", Child<CatlikeCoding.TextBox.TextBox>(new GameObject("Village")).gameObject);
+		ItemManager.Reset();
+		QuestManager.CreateInstance();
+		AttendanceManager.Reset();
+
+		Request(GS_Events.LoadGame, 0);
+		RunFrames(5, 1f);
+
+		Assert.Equal(RankingWindow.MiscType.RAID_WIN, CyclicEventManager.FindCurrentEvent().Name);
+		CyclicEventManager.CyclicData ended = CyclicEventManager.FindEvent(RankingWindow.MiscType.USE_ENERGY);
+		Assert.True(ended.IsEnded() && !ended.IsRealEnded());
+		Assert.False(CyclicEventManager.FindEvent(RankingWindow.MiscType.GAIN_MIGHT).IsStarted());
+	}
+
+	static string CyclicEvent(string id, string name, long start, long end)
+	{
+		return "{'_id':{'$oid':'" + id + "'},'Name':'" + name + "','Start':" + start + ",'End':" + end + ",'RealEnd':" + (end + 7200000) + "}";
+	}
+	#endregion
+}

@@ -45,7 +45,7 @@ public class ItemsTests : GameTest
 	}
 
 	// Runs frames until the server has received a request with this eventKey, then one more for its answer.
-	static GSData Sent(string eventKey)
+	static new GSData Sent(string eventKey)
 	{
 		for (int i = 0; i < 300 && !GameSparksServer.Requests.Any(r => r.GetString("eventKey") == eventKey); i++)
 			RunFrames(1);

@@ -60,36 +60,9 @@ public abstract class ModesTest : GameTest
 
 	readonly DialogWindow dialog;
 
-	protected static string J(string text)
-	{
-		return text.Replace('\'', '"');
-	}
-
-	protected static GSData Data(string json)
-	{
-		return (GSData)GSJson.From(J(json));
-	}
-
-	protected static GSData Sent(string eventKey)
-	{
-		return GameSparksServer.Requests.LastOrDefault(r => r.GetString("eventKey") == eventKey);
-	}
-
-	protected static void Answer(string eventKey, string success)
-	{
-		GameSparksServer.SetAnswer(eventKey, J("{'DATA':{'Success':" + success + "}}"));
-	}
-
 	protected static string GameLoadAnswer()
 	{
 		return System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameSparksAnswers", "GAME_LOAD.json"));
-	}
-
-	// GS_Events sends what was asked and applies each answer, a request every frame or so.
-	protected static void Request(SimpleDelegate eventMethod, params object[] parameters)
-	{
-		GS_Events.RequestEvent(eventMethod, parameters);
-		RunFrames(4, 1f);
 	}
 
 	// Shows the next message, as the window does on its update, and gives its title.
@@ -109,18 +82,6 @@ public abstract class ModesTest : GameTest
 		TextBoxWidthScript label = Child<TextBoxWidthScript>(parent);
 		label.TextBox = Child<CatlikeCoding.TextBox.TextBox>(label.gameObject);
 		return label;
-	}
-
-	// The server tells of new messages (NOTIFY); GS_Listener has them pulled and handles each body.
-	protected static void Push(string body)
-	{
-		GameSparksServer.SetAnswer("PULL_MESSAGES", J("{'DATA':{'Success':[{'Date':1,'Body':") + J(body) + "}]}}");
-		GSData notify = new GSData();
-		notify["Type"] = "NOTIFY";
-		GameSparksServer.SendScriptMessage(notify);
-		RunFrames(1);
-		GS_Listener.Update();
-		RunFrames(4, 1f);
 	}
 }
 

@@ -36,45 +36,6 @@ public class SocialTests : GameTest
 		RunFrames(3, 1f);
 	}
 
-	static string J(string text)
-	{
-		return text.Replace('\'', '"');
-	}
-
-	static GSData Data(string json)
-	{
-		return (GSData)GSJson.From(J(json));
-	}
-
-	static void Answer(string eventKey, string success)
-	{
-		GameSparksServer.SetAnswer(eventKey, J("{'DATA':{'Success':" + success + "}}"));
-	}
-
-	static GSData Sent(string eventKey)
-	{
-		return GameSparksServer.Requests.LastOrDefault(r => r.GetString("eventKey") == eventKey);
-	}
-
-	// GS_Events sends what was asked, one request a frame or so, and applies each answer.
-	static void Request(SimpleDelegate eventMethod, params object[] parameters)
-	{
-		GS_Events.RequestEvent(eventMethod, parameters);
-		RunFrames(4, 1f);
-	}
-
-	// The server tells of new messages (NOTIFY); GS_Listener has them pulled and handles each body.
-	static void Push(string body)
-	{
-		Answer("PULL_MESSAGES", "[{'Date':1,'Body':" + body + "}]");
-		GSData notify = new GSData();
-		notify["Type"] = "NOTIFY";
-		GameSparksServer.SendScriptMessage(notify);
-		RunFrames(1);
-		GS_Listener.Update();
-		RunFrames(4, 1f);
-	}
-
 	static TasksManager.Task LoadTask(int slot, string id, int goal, int progress = 0)
 	{
 		TasksManager.LoadTask(Data("{'Slot':" + slot + ",'ID':'" + id + "','State':'ACTIVE','G':[" + goal + "],'P':[" + progress + "],'Skip':30}"));

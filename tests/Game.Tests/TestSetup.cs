@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameSparks;
+using GameSparks.Core;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +34,47 @@ public abstract class GameTest : IDisposable
 	{
 		for (int i = 0; i < count; i++)
 			EngineLoop.RunFrame(delta);
+	}
+
+	// JSON written with single quotes, for short literals in the tests.
+	protected static string J(string text)
+	{
+		return text.Replace('\'', '"');
+	}
+
+	protected static GSData Data(string json)
+	{
+		return (GSData)GSJson.From(J(json));
+	}
+
+	// The server stand-in's answer to an event: its "DATA"."Success".
+	protected static void Answer(string eventKey, string success)
+	{
+		GameSparksServer.SetAnswer(eventKey, J("{'DATA':{'Success':" + success + "}}"));
+	}
+
+	protected static GSData Sent(string eventKey)
+	{
+		return GameSparksServer.Requests.LastOrDefault(r => r.GetString("eventKey") == eventKey);
+	}
+
+	// GS_Events sends what was asked and applies each answer, a request every frame or so.
+	protected static void Request(SimpleDelegate eventMethod, params object[] parameters)
+	{
+		GS_Events.RequestEvent(eventMethod, parameters);
+		RunFrames(4, 1f);
+	}
+
+	// The server tells of new messages (NOTIFY); GS_Listener has them pulled and handles each body.
+	protected static void Push(string body)
+	{
+		Answer("PULL_MESSAGES", "[{'Date':1,'Body':" + body + "}]");
+		GSData notify = new GSData();
+		notify["Type"] = "NOTIFY";
+		GameSparksServer.SendScriptMessage(notify);
+		RunFrames(1);
+		GS_Listener.Update();
+		RunFrames(4, 1f);
 	}
 
 	protected static T Child<T>(GameObject parent) where T : Component

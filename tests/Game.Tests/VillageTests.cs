@@ -76,7 +76,7 @@ public class VillageTests : GameTest
         return building;
     }
 
-    static GSData Sent(string eventKey)
+    static new GSData Sent(string eventKey)
     {
         return GameSparksServer.Requests.SingleOrDefault(r => r.GetString("eventKey") == eventKey);
     }

@@ -226,8 +226,17 @@ public class Map
 	/// </summary>
 	public static Vector2? IsAnyFreeSpaceNearPoint(int x, int y)
 	{
+		Point? free = FindNearest(x, y, 1, (tx, ty) => IsInBorders(tx, ty) && IsWalkable(tx, ty));
+		return free.HasValue ? new Vector2(free.Value.x, free.Value.y) : (Vector2?)null;
+	}
+
+	/// <summary>
+	/// The tile closest to (x, y) where fits holds, searched ring by ring from the given radius; null when there is none
+	/// </summary>
+	private static Point? FindNearest(int x, int y, int fromRadius, System.Func<int, int, bool> fits)
+	{
 		int maxRadius = Mathf.Max(instance.width, instance.height);
-		for (int r = 1; r < maxRadius; r++)
+		for (int r = fromRadius; r < maxRadius; r++)
 		{
 			for (int i = -r; i <= r; i++)
 			{
@@ -235,8 +244,8 @@ public class Map
 				{
 					if (Mathf.Abs(i) != r && Mathf.Abs(j) != r)
 						continue;
-					if (IsInBorders(x + i, y + j) && IsWalkable(x + i, y + j))
-						return new Vector2(x + i, y + j);
+					if (fits(x + i, y + j))
+						return new Point(x + i, y + j);
 				}
 			}
 		}
@@ -260,21 +269,7 @@ public class Map
 	/// </summary>
 	public static Point FindFreeSpaceForNewBuilding(Building building, int x, int y)
 	{
-		int maxRadius = Mathf.Max(instance.width, instance.height);
-		for (int r = 0; r < maxRadius; r++)
-		{
-			for (int i = -r; i <= r; i++)
-			{
-				for (int j = -r; j <= r; j++)
-				{
-					if (Mathf.Abs(i) != r && Mathf.Abs(j) != r)
-						continue;
-					if (building.CanBeBuildAt(x + i, y + j))
-						return new Point(x + i, y + j);
-				}
-			}
-		}
-		return new Point(x, y);
+		return FindNearest(x, y, 0, building.CanBeBuildAt) ?? new Point(x, y);
 	}
 
 	public static void AddToFolder(BetterObject betterObject)

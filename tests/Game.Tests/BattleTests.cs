@@ -379,5 +379,21 @@ public class BattleTests : GameTest
         Assert.True(EngineLoop.QuitRequested);
         Assert.Equal(0, summary.xp);
     }
+
+    // A defense wave's hero without a talent draws one at random; a stored legacy talent is remapped to a current one.
+    [Fact]
+    public void DrawnAndRemappedTalentsAreNeverDisabled()
+    {
+        HeroManager.CreateInstance();
+        // The talents' levels as the server's metadata gives them, one value for each key that a talent reads.
+        var levels = new[] { "BonusXP", "BonusDamage", "BonusHealth", "HealthPercent", "SlowResist", "BonusSpeed", "BonusAtkSpeed", "BonusEnergy", "SpeedSlow", "AreaDamage", "ProcChance" }
+            .ToDictionary(key => key, key => (object)new object[] { 1 });
+        foreach (TalentType type in System.Enum.GetValues(typeof(TalentType)))
+            TalentConfig.Set(type, levels);
+        for (int i = 0; i < 200; i++)
+            Assert.NotEqual(TalentType.DISABLED, Talent.CreateRandom().Type);
+        foreach (int legacy in System.Enum.GetValues(typeof(LegacyTalentType)))
+            Assert.NotEqual(TalentType.DISABLED, Talent.Create(legacy).Type);
+    }
     #endregion
 }

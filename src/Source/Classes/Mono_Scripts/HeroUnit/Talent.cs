@@ -187,7 +187,7 @@ public abstract class Talent
                 // bez zmian.
 
                 var availableTypes = (TalentType[])System.Enum.GetValues(typeof(TalentType));
-                var i = new System.Random(type).Next(1, availableTypes.Length);
+                var i = new System.Random(type).Next(1, (int)TalentType.SUPPRESSING_BLOW + 1);
                 type = (int)availableTypes[i];
                 break;
             }
@@ -235,7 +235,7 @@ public abstract class Talent
     public static TalentType GetRandomTalentType()
     {
         TalentType[] availableTypes = (TalentType[])System.Enum.GetValues(typeof(TalentType));
-        var i = HeroManager.Rand.Next(1, availableTypes.Length);
+        var i = HeroManager.Rand.Next(1, (int)TalentType.SUPPRESSING_BLOW + 1);
         return availableTypes[i];
     }
 

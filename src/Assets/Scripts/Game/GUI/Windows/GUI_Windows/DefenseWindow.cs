@@ -66,7 +66,7 @@ public class DefenseWindow : GenericWindow
                                                 popUpDetailsWindow.gameObject.SetActive(false);
 												if (TasksManager.LastSelectedTask == TasksManager.TaskID.TASK75)
 												{
-													ArrowManager.ShowArrow(buttons[0].gameObject, ArrowManager.ParentType.WINDOW, 0.5f, scale: 2f, posOffsetY: -0.5f);
+													ArrowManager.ShowArrow(buttons[0].gameObject, ArrowManager.ParentType.WINDOW, scale: 2f, posOffsetY: -0.5f);
 												}
                                             };
 
@@ -101,7 +101,7 @@ public class DefenseWindow : GenericWindow
 		popUpDetailsWindow.gameObject.SetActive(false);
 		if (TasksManager.LastSelectedTask == TasksManager.TaskID.TASK75)
 		{
-			ArrowManager.ShowArrow(buttons[0].gameObject, ArrowManager.ParentType.WINDOW, 0.5f, scale: 2f, posOffsetY: -0.5f);
+			ArrowManager.ShowArrow(buttons[0].gameObject, ArrowManager.ParentType.WINDOW, scale: 2f, posOffsetY: -0.5f);
 		}
 	}
 

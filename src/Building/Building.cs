@@ -1773,7 +1773,7 @@ public abstract class Building
                         }
                     }
 
-                    if (GetBuildingUpgradeTime(buildingLevel) != 0)
+                    if (GetBuildingUpgradeTime(upgrade) != 0)
                         GameData.ReturnWorker();
                 }
                 else

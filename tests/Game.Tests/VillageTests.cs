@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameSparks;
 using GameSparks.Core;
 using UnityEngine;
@@ -34,8 +35,9 @@ public class VillageTests : GameTest
         CheatDetectionManager.Reset();
         ElementManager.Create();
         ElementManager.Add("MiscFolder", new GameObject("Misc"));
+        ElementManager.Add("GUI", camera);
         AutoUpdater.Create();
-        CameraElement.Create(true);
+        CameraElement.Create();
         CacheManager.CreateInstance();
         ResourceManager.CreateInstance();
         ResourceManager.ClearAll();
@@ -74,6 +76,14 @@ public class VillageTests : GameTest
         building.GS_BuildingID = id;
         building.LoadBuilding();
         return building;
+    }
+
+    // A prefab of the project's Resources, as Resources.Load gives it.
+    static GameObject Prefab(string path)
+    {
+        GameObject prefab = new GameObject(path);
+        ((Dictionary<string, Object>)typeof(Resources).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["UnityEngine.GameObject:" + path] = prefab;
+        return prefab;
     }
 
     static new GSData Sent(string eventKey)
@@ -167,6 +177,54 @@ public class VillageTests : GameTest
         Assert.Equal(2, last.UpgradeLevel);
         Assert.Equal(1000, GameData.Player.Primary);
         Assert.Null(Sent("BUILDING_UPGRADE"));
+    }
+
+    [Fact]
+    public void CancelUpgradeGivesHalfTheCostAndTheWorkerBack()
+    {
+        Config(Decoration, "{\"Time\":0,\"Cost\":100,\"Health\":50},{\"Time\":90,\"Cost\":300,\"Health\":80}");
+        Building building = Loaded(5, 5, 3);
+        GameData.LoadPlayerPrimary(500);
+        GameData.WorkerLimit = GameData.AvailableWorkers = 1;
+        // the upgrade's bar and scaffold as their prefabs hold them
+        ProgressBarShaderScript bar = Prefab("GUI/Prefabs/BuildingBar").AddComponent<ProgressBarShaderScript>();
+        bar.textBox = bar.gameObject.AddComponent<CatlikeCoding.TextBox.TextBox>();
+        Prefab("Buildings/Prefabs/Scaffold3x3");
+        ElementManager.Add("WorldGUI", new GameObject("WorldGUI"));
+        ResourceManager.PreloadStaticPush("FxPrefabs/xBuildDust", new GameObject("xBuildDust"));
+        Map.SelectBuildingViaCode(building);
+        Map.UpgradeSelectedBuilding(false);
+        Assert.Equal(0, GameData.AvailableWorkers);
+
+        Map.GetSelectedBuildingInfo().CancelUpgrade();
+        RunFrames(3);
+
+        Assert.Equal(1, GameData.AvailableWorkers);
+        Assert.Equal(350, GameData.Player.Primary);
+        Assert.Equal(1, building.UpgradeLevel);
+        Assert.Equal(3, Sent("BUILDING_UPGRADE_CANCEL").GetInt("ID"));
+    }
+
+    [Fact]
+    public void CameraSentToATileEndsOverIt()
+    {
+        CameraElement.MainCameraComponent.orthographic = true;
+        InputManager.CreateIfNullAndReset();
+        DraggableCamera.Reset();
+        Assert.Equal((8f - 7f) / (14.4f - 7f), DraggableCamera.GetZoomPercent(), 3);
+
+        DraggableCamera.FocusCameraOnTile(12, 20);
+        Assert.Equal(Isometric.MapToScreen(12, 20), (Vector2)CameraElement.MainCameraComponent.transform.position);
+
+        DraggableCamera.ScrollCameraToTile(25, 18);
+        for (int i = 0; i < 28; i++)
+        {
+            RunFrames(1, 0.25f);
+            DraggableCamera.Update();
+        }
+        Vector2 position = CameraElement.MainCameraComponent.transform.position;
+        Assert.Equal(Isometric.MapToScreen(25, 18).x, position.x, 3);
+        Assert.Equal(Isometric.MapToScreen(25, 18).y, position.y, 3);
     }
 
     [Fact]

@@ -54,6 +54,12 @@ public class DraggableCamera
         initialDistanceSq = 0;
         recentlyDisabled = false;
         CameraElement.MainCameraComponent.orthographicSize = PlayerPrefs.GetFloat(CAMERA_PREF_KEY, 8.0f);
+        // the view stays over the map: its corners as the tiles are laid
+        Isometric.leftViewLimit = Isometric.MapToScreen(0, 0).x;
+        Isometric.rightViewLimit = Isometric.MapToScreen(Map.MapWidth, Map.MapHeight).x;
+        Isometric.topViewLimit = Isometric.MapToScreen(Map.MapWidth, 0).y;
+        Isometric.bottomViewLimit = Isometric.MapToScreen(0, Map.MapHeight).y;
+        CalcMaxZoom((Isometric.rightViewLimit - Isometric.leftViewLimit) / Isometric.scale, (Isometric.topViewLimit - Isometric.bottomViewLimit) / Isometric.scale);
 		FocusCameraOnTile(Map.MapWidth / 2, Map.MapHeight / 2);
 	}
 

@@ -15,7 +15,37 @@ using Xunit;
 
 public class CoreTests : GameTest
 {
-	// The start: LauncherScript -> "LoadingScene" logs in -> "VillageBuilder"; there Main asks for the player's game.
+	// The start's first scenes: LauncherScript -> "LoadingScene" (its controllers and dialog window) logs in and asks GET_VERSION.
+	static DialogWindow StartGame()
+	{
+		DialogWindow dialog = null;
+		System.Action<Scene, LoadSceneMode> roots = (scene, mode) =>
+		{
+			if (scene.name == "LoadingScene")
+			{
+				new GameObject("GlobalController").AddComponent<GlobalController>();
+				new GameObject("LoadingController").AddComponent<LoadingController>();
+				dialog = CreateDialogWindow();
+			}
+		};
+		SceneManager.sceneLoaded += roots;
+		try
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			new GameObject("Launcher").AddComponent<LauncherScript>();
+			RunFrames(10, 1f);
+		}
+		finally
+		{
+			SceneManager.sceneLoaded -= roots;
+		}
+		return dialog;
+	}
+
+	// The start: LauncherScript -> "LoadingScene" logs in, GET_VERSION takes this build (1.48.39, as the options show it)
+	// -> "VillageBuilder"; there Main asks for the player's game.
 	// (Main's constructor needs prefabs that the project does not hold, such as GUI/ReferenceDictionary:
 	// the test makes the two calls of the constructor that load the game.)
 	[Fact]
@@ -26,28 +56,10 @@ public class CoreTests : GameTest
 		answer = Regex.Replace(answer, "\"MaxPrimary\":\\s*\\d+", "\"MaxPrimary\": 6000");
 		answer = Regex.Replace(answer, "\"Premium\":\\s*\\d+", "\"Premium\": 77");
 		GameSparksServer.SetAnswer("GAME_LOAD", answer);
-		System.Action<Scene, LoadSceneMode> roots = (scene, mode) =>
-		{
-			if (scene.name == "LoadingScene")
-			{
-				new GameObject("GlobalController").AddComponent<GlobalController>();
-				new GameObject("LoadingController").AddComponent<LoadingController>();
-			}
-		};
-		SceneManager.sceneLoaded += roots;
-		try
-		{
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			new GameObject("Launcher").AddComponent<LauncherScript>();
-			RunFrames(10);
-		}
-		finally
-		{
-			SceneManager.sceneLoaded -= roots;
-		}
+		StartGame();
 
+		Assert.Equal("1.48.39", VersionInfo.Load().ToServerString());
+		Assert.NotNull(Sent("GET_VERSION"));
 		Assert.Equal("VillageBuilder", SceneManager.GetActiveScene().name);
 		Assert.Equal(LoadingController.LoadingStage.GAME_LOAD, LoadingController.CurrentLoadingStage);
 		Assert.False(string.IsNullOrEmpty(GlobalController.Instance.UserID));
@@ -61,6 +73,20 @@ public class CoreTests : GameTest
 		Assert.Equal(1234, GameData.Player.Primary);
 		Assert.Equal(6000, GameData.Player.PrimaryLimit);
 		Assert.Equal(77, GameData.Premium);
+	}
+
+	// GET_VERSION answers a ban, or a newer required version: the game stops in "LoadingScene" with the ban or version dialog.
+	[Theory]
+	[InlineData("{'Info':{'REQUIRED_CLIENT_VERSION':'1.48.39','WAIT_FOR_MARKET':false,'BAN':-1}}", "Dialog.BanTitle")]
+	[InlineData("{'Info':{'REQUIRED_CLIENT_VERSION':'1.49.40','WAIT_FOR_MARKET':false}}", "Dialog.MaintenanceTitle")]
+	public void VersionCheckStopsABanOrAnOldVersionWithItsDialog(string answer, string title)
+	{
+		GameSparksServer.SetAnswer("GET_VERSION", J(answer));
+		DialogWindow dialog = StartGame();
+		dialog.AutoUpdate();
+
+		Assert.Equal("LoadingScene", SceneManager.GetActiveScene().name);
+		Assert.Equal(Translate.Simple(title), dialog.title.TextBox.GetCurrentText());
 	}
 
 	// A storyboard saved with its definition (OnBeforeSerialize), loaded back when played, scales its target over the frames.

@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 /// The controller of "LoadingScene". It marks the game as started through that scene and shows the loading text
 /// (or that there is no connection) while:
 /// LOGIN     - GS_Events logs in (GlobalController updates it);
+/// VERSION   - GET_VERSION is asked: a ban, or a newer required version, stops the game with its dialog;
 /// GAME_LOAD - "VillageBuilder" is loaded, and its Main loads the player's game (GAME_LOAD, GS_Events.LoadGameCoroutine);
 /// ALL_DONE  - the game is loaded: the loading screen goes away.
 /// It is kept across the scene change, so that it covers the village until the game is loaded.
@@ -14,6 +15,7 @@ public class LoadingController : MonoBehaviour
 	public enum LoadingStage
 	{
 		LOGIN,
+		VERSION,
 		GAME_LOAD,
 		ALL_DONE
 	}
@@ -21,6 +23,7 @@ public class LoadingController : MonoBehaviour
 	private const string LOADING_SCENE = "LoadingScene";
 
 	private static LoadingController instance;
+	private bool versionAccepted;
 
 	public static bool showNoConnection = false;
 
@@ -57,6 +60,15 @@ public class LoadingController : MonoBehaviour
 			case LoadingStage.LOGIN:
 				if (GameSparks.GameSparksApi.isAuthenticated() && !string.IsNullOrEmpty(GlobalController.Instance.UserID))
 				{
+					Log.Msg("LoadingController> Logged in, asking GET_VERSION.");
+					CurrentLoadingStage = LoadingStage.VERSION;
+					GS_Events.RequestEvent(GS_Events.GetVersion, new GS_Events.VersionDelegate(OnVersion));
+				}
+				break;
+
+			case LoadingStage.VERSION:
+				if (versionAccepted)
+				{
 					Log.Msg("LoadingController> Logged in, loading the village.");
 					CurrentLoadingStage = LoadingStage.GAME_LOAD;
 					Main.gameplayType = GameplayType.Village;
@@ -73,6 +85,26 @@ public class LoadingController : MonoBehaviour
 					Destroy(gameObject);
 				}
 				break;
+		}
+	}
+
+	// The answer of GET_VERSION: the village loads only for a player who is not banned, on a version the server still takes.
+	void OnVersion(string requiredClientVersion, bool waitForMarket, bool banned, long banTime)
+	{
+		if (banned)
+		{
+			string info = banTime == -1
+				? Translate.Multiline("Dialog.BanBodyPernament")
+				: Translate.VarMultiline("Dialog.BanBodyTemp", SpecialMath.JavascriptTimeToLocalString(banTime, true));
+			DialogWindow.AddMessage(Translate.Simple("Dialog.BanTitle"), info, CoreScript.Quit);
+		}
+		else if (waitForMarket || new System.Version(requiredClientVersion) > new System.Version(VersionInfo.Load().ToSimplifiedString()))
+		{
+			DialogWindow.DisplayVersionErrorMessage(CoreScript.Quit);
+		}
+		else
+		{
+			versionAccepted = true;
 		}
 	}
 

@@ -136,6 +136,7 @@ public partial class GS_Events
                         }
 						break;
 					case BottleType.HERO:				// hero				
+						RequestEvent(HeroesLoad, false);
 						break;
 					case BottleType.BUILDING_TIME:		// building time	
 						ElementManager.Get<BuildingTimeBottleDialog>("BuildingTimeBottleDialog").Hide(false);

@@ -1305,6 +1305,7 @@ public class BottleManager
 
     private static void UseHeroBottle(Bottle bottle)
     {
+        UseBottle(bottle, 1, true, CreateLockItem());
     }
 
     public static BottleType FindBottleType(Bottle bottle)

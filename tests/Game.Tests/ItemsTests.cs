@@ -343,8 +343,8 @@ public class ItemsTests : GameTest
 		Assert.Empty(GameSparksServer.Requests);
 	}
 
-	[Fact]
-	public void AHeroWonAsDailyRewardJoinsTheHeroesTheServerSendsBack()
+	// The metadata of DOMINATOR, the one hero type of these tests, and the server's HEROES_LOAD answer: hero 5 of that type.
+	static void LoadDominator(string hero)
 	{
 		ResourceManager.CreateInstance();
 		HeroManager.CreateInstance();
@@ -361,14 +361,26 @@ public class ItemsTests : GameTest
 		CacheManager.DeserializeCache(HeroType.DOMINATOR);
 		Cache("{\"RARITY_UPGRADE\":{}}");
 		CacheManager.DeserializeCache(MiscCache.RARITY_UPGRADE);
+		GameSparksServer.SetAnswer("HEROES_LOAD", J("{'DATA':{'Success':{'ServerTime':1500000000000,'HeroesData':{'ID_5':{'HeroType':'DOMINATOR'," + hero + "}}}}}"));
+	}
+
+	// The queue goes on: the next request is sent.
+	static void AssertTheQueueGoesOn()
+	{
+		GS_Events.RequestEvent(GS_Events.HeroSetStoreXP, 5, true);
+		Assert.Equal(5, Sent("HERO_SET_STOREXP").GetInt("HERO_ID"));
+	}
+
+	[Fact]
+	public void AHeroWonAsDailyRewardJoinsTheHeroesTheServerSendsBack()
+	{
+		LoadDominator("'Level':1,'SkillLevel':0,'TalentType':0,'TalentLevel':1");
 		Cache("{\"DAILY_REWARDS\":[{\"Rewards\":[{\"RewardType\":\"HERO\",\"Value\":\"DOMINATOR\"}]}]}");
 		CacheManager.DeserializeCache(MiscCache.DAILY_REWARDS);
 		GameData.DailyReward = 0;
 		GameData.DailyLeft = 1;
 		GameData.DailyTaken = false;
 		GameSparksServer.SetAnswer("DAILY_REWARD", "{\"DATA\":{\"Success\":{\"Might\":90,\"RD\":1,\"P\":0,\"T\":0}}}");
-		GameSparksServer.SetAnswer("HEROES_LOAD", "{\"DATA\":{\"Success\":{\"ServerTime\":1500000000000," +
-			"\"HeroesData\":{\"ID_5\":{\"HeroType\":\"DOMINATOR\",\"Level\":1,\"SkillLevel\":0,\"TalentType\":0,\"TalentLevel\":1}}}}}");
 
 		GameData.CollectDailyReward(true);
 		Sent("DAILY_REWARD");
@@ -378,6 +390,90 @@ public class ItemsTests : GameTest
 		Assert.Equal(HeroType.DOMINATOR, hero.HeroType);
 		Assert.Equal(Rarity.RARE, hero.Rarity);
 		Assert.Contains(5, HeroManager.AvailableHeroes);
+	}
+
+	[Fact]
+	public void ASafeTalentUpgradeFromItsDialogSpendsPremiumAndTakesTheServersLevel()
+	{
+		TalentConfig.Set(TalentType.SCHOLAR, Data("{'BonusXP':[0.1,0.2,0.3,0.4]}").BaseData);
+		LoadDominator("'Level':10,'SkillLevel':0,'TalentType':1,'TalentLevel':2");
+		Request(GS_Events.HeroesLoad, false);
+		GameData.LoadPremium(300);
+		GameObject go = new GameObject("UpgradeTalentDialog");
+		UpgradeTalentDialog talentDialog = go.AddComponent<UpgradeTalentDialog>();
+		talentDialog.cheapContainer = new GameObject("Cheap");
+		talentDialog.safeContainer = new GameObject("Safe");
+		talentDialog.placeholder = new GameObject("Placeholder");
+		talentDialog.cheapRollButton = Child<ButtonScript>(go);
+		talentDialog.safeRollButton = Child<ButtonScript>(go);
+		talentDialog.cancelButton = Child<ButtonScript>(go);
+		talentDialog.titleLabel = talentDialog.cheapRollCostLabel = talentDialog.cheapRollChanceLabel = talentDialog.safeRollCostLabel =
+			talentDialog.safeRollChanceLabel = talentDialog.descriptionLabel = Child<CatlikeCoding.TextBox.TextBox>(go);
+		bool done = false;
+		Answer("HERO_TALENT_UPGRADE", "{'Level':3,'Might':40}");
+
+		// Open stops at the talent's icon, a prefab the project does not hold; the upgrade is set up before it.
+		Assert.Throws<System.ArgumentException>(() => talentDialog.Open(HeroManager.DictionaryOfHeroes[5].Talent, 5, () => done = true, () => { }));
+		RunFrames(1);
+		talentDialog.safeRollButton.OnClickMethod();
+		NextMessage();
+		Accept();
+		GSData sent = Sent("HERO_TALENT_UPGRADE");
+
+		Assert.Equal(5, sent.GetInt("HERO_ID"));
+		Assert.Equal(1, sent.GetInt("IS_CERTAIN"));
+		Assert.Equal(50, GameData.Premium);
+		Assert.Equal(2, HeroManager.DictionaryOfHeroes[5].Talent.Level);
+		Assert.Equal(40, GameData.Might);
+		Assert.True(done);
+		AssertTheQueueGoesOn();
+	}
+
+	[Fact]
+	public void FeedingHeroXPSendsTheBottlesAndTakesTheServersStoredXP()
+	{
+		Answer("HERO_CONSUME_HERO_EXP", "{'Might':70,'StoreXP':900,'MercenaryInfo':{'HeroLevel':4,'TalentLevel':1,'SkillLevel':2}}");
+
+		// The window's feed button asks this (it has no XL bottles).
+		GS_Events.RequestEvent(GS_Events.HeroConsumeHeroExp, 5, 3, 2, 1, 0);
+		GSData sent = Sent("HERO_CONSUME_HERO_EXP");
+
+		Assert.Equal(new long?[] { 5, 3, 2, 1, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
+		Assert.Equal(900, GameData.ExperiencePool);
+		Assert.Equal(70, GameData.Might);
+		Assert.Equal(4, MercenaryManager.HeroLevel);
+		AssertTheQueueGoesOn();
+	}
+
+	[Fact]
+	public void FeedingSkillXPSendsTheBottlesTheHeroesAndTheHeroBottles()
+	{
+		Answer("HERO_CONSUME_SKILL_EXP", "{'Might':80}");
+
+		// The window's feed button asks this (it has no XL bottles).
+		GS_Events.RequestEvent(GS_Events.HeroConsumeSkillExp, 5, 1, 0, 2, 0, new List<int> { 6 }, new GSData(new Dictionary<string, object> { { "SORCERER", 1 } }));
+		GSData sent = Sent("HERO_CONSUME_SKILL_EXP");
+
+		Assert.Equal(new long?[] { 5, 1, 0, 2, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
+		Assert.Equal(new[] { "6" }, sent.GetStringList("HEROES"));
+		Assert.Equal(1, sent.GetObject("H_I").GetInt("SORCERER"));
+		Assert.Equal(80, GameData.Might);
+		AssertTheQueueGoesOn();
+	}
+
+	[Fact]
+	public void UsingAHeroBottleAsksTheServerAndTheHeroJoinsTheHeroes()
+	{
+		LoadDominator("'Level':1,'SkillLevel':0,'TalentType':0,'TalentLevel':1");
+		LoadBottles("{\"DOMINATOR\":{}}", "{\"DOMINATOR\":1}", 10);
+
+		// What the hero bottle's use asks once accepted (its dialog shows the hero's miniature, from a prefab the project does not hold).
+		BottleManager.UseBottle(Bottle.DOMINATOR, 1, true, BottleManager.CreateLockItem());
+		Assert.Equal("DOMINATOR", Sent("BOTTLE_USE").GetString("BOTTLE"));
+		Sent("HEROES_LOAD");
+
+		Assert.Equal(HeroType.DOMINATOR, HeroManager.DictionaryOfHeroes[5].HeroType);
+		Assert.Equal(0, BottleManager.GetBottleStack(Bottle.DOMINATOR));
 	}
 
 	[Fact]

@@ -147,7 +147,9 @@ public class UpgradeTalentDialog : MonoBehaviour
                     if (GameData.SpendPremium(upgradeCost))
                     {
                         upgradeStructure.onSpendPremium();
-                        GS_Events.RequestEvent(GS_Events.HeroTalentUpgrade, upgradeStructure.heroID, isCertain ? 1 : 0);
+                        LockItem lockItem = GlobalLock.Create();
+                        lockItem.minimalTime = 0f;
+                        GS_Events.RequestEvent(GS_Events.HeroTalentUpgrade, upgradeStructure.heroID, isCertain ? 1 : 0, lockItem, upgradeStructure.lastAction);
                     }
                     else
                     {

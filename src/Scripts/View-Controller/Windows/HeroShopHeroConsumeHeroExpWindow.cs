@@ -112,7 +112,7 @@ public class HeroShopHeroConsumeHeroExpWindow : GenericWindow
 			HeroManager.DictionaryOfHeroes[heroDetailsWindow.HeroId].SetHeroLevelAndExperience(levelToSet, xpToSet);
 			HeroManager.SortOrderOfHeroes();
 			SetUpBottles();
-			GS_Events.RequestEvent(GS_Events.HeroConsumeHeroExp, heroDetailsWindow.HeroId, expS, expM, expL);
+			GS_Events.RequestEvent(GS_Events.HeroConsumeHeroExp, heroDetailsWindow.HeroId, expS, expM, expL, 0);
 		};
 		GameObject bottleSlotPrefab = Resources.Load<GameObject>("GUI/Prefabs/BottleSlot");
 		selectedBottles.Add(CreateBottleButton(bottleSlotPrefab, 0, selectedBottlesPosition, 0.15f, selectSlot: true));

@@ -148,7 +148,7 @@ public class HeroShopHeroConsumeSkillExpWindow : GenericWindow
 			ClearSelectedElements();
 			DisplayArrows();
 			PrepareText();
-			GS_Events.RequestEvent(GS_Events.HeroConsumeSkillExp, heroDetailsWindow.HeroId, smallXP, mediumXP, largeXP, HeroToSacrifice, new GSData(heroBottles));
+			GS_Events.RequestEvent(GS_Events.HeroConsumeSkillExp, heroDetailsWindow.HeroId, smallXP, mediumXP, largeXP, 0, HeroToSacrifice, new GSData(heroBottles));
 		};
 		
 		confirmLabel.SetText(Translate.Simple("SkillWindow.Confirm"));

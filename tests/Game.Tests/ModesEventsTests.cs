@@ -241,14 +241,7 @@ public class ModesEventsTests : ModesTest
 		long now = long.Parse(Regex.Match(game, "\"ServerTime\":\\s*(\\d+)").Groups[1].Value), hour = 3600000;
 		string events = "'CyclicEvents': [" + CyclicEvent("e1", "RAID_WIN", now - hour, now + hour) + "," + CyclicEvent("e2", "USE_ENERGY", now - 3 * hour, now - hour)
 			+ "," + CyclicEvent("e3", "GAIN_MIGHT", now + hour, now + 2 * hour) + "]";
-		GameSparksServer.SetAnswer("GAME_LOAD", game.Replace("\"CyclicEvents\": []", J(events)));
-		ElementManager.Add("Village.PlayerNick", Child<CatlikeCoding.TextBox.TextBox>(new GameObject("Village")).gameObject);
-		ItemManager.Reset();
-		QuestManager.CreateInstance();
-		AttendanceManager.Reset();
-
-		Request(GS_Events.LoadGame, 0);
-		RunFrames(5, 1f);
+		LoadGame(game.Replace("\"CyclicEvents\": []", J(events)));
 
 		Assert.Equal(RankingWindow.MiscType.RAID_WIN, CyclicEventManager.FindCurrentEvent().Name);
 		CyclicEventManager.CyclicData ended = CyclicEventManager.FindEvent(RankingWindow.MiscType.USE_ENERGY);
@@ -259,6 +252,59 @@ public class ModesEventsTests : ModesTest
 	static string CyclicEvent(string id, string name, long start, long end)
 	{
 		return "{'_id':{'$oid':'" + id + "'},'Name':'" + name + "','Start':" + start + ",'End':" + end + ",'RealEnd':" + (end + 7200000) + "}";
+	}
+
+	// The load hands on the tutorial's progress, the achievements' levels and progress, the friends with a request each
+	// way, the defense stars, the crafter's daily reward (taken: its indicator stays off) and the bonus events.
+	[Fact]
+	public void GameLoadHandsOnTutorialAchievementsFriendsDefenseStarsCrafterAndBonusEvents()
+	{
+		LockManager.CreateLocks();
+		AchievementManager.CreateInstance();
+		AchievementManager.Load(J("[{'ID':1,'RewardKey':'PREMIUM','ConditionKey':'PRIMARY_TOTAL','Levels':[{'RewardValue':5,'ConditionValue':2},{'RewardValue':9,'ConditionValue':10}]}]").toJsonArray());
+		string bonus = "{'_id':{'$oid':'ID'},'Start':1400000000000,'End':1600000000000,'Bonuses':{'StarBoost':3}}";
+		LoadGame(GameLoadAnswer().Replace("\"Tutorial\": {}", J("'Tutorial': {'MAIN_TUTORIAL': 14}"))
+			.Replace("\"Achievements\": {}", J("'Achievements': {'ID_1': {'Level': 1, 'Progress': 3}}"))
+			.Replace("\"Friends\": []", J("'Friends': ['F1']")).Replace("\"FriendRequestsRecv\": {}", J("'FriendRequestsRecv': {'R1': 1}"))
+			.Replace("\"FriendRequestsSend\": {}", J("'FriendRequestsSend': {'S1': 1}")).Replace("\"DefenseStars\": {}", J("'DefenseStars': {'1': 3, '2': 2}"))
+			.Replace("\"BonusEvents\": []", J("'BonusEvents': [" + bonus.Replace("ID", "b1") + "," + bonus.Replace("ID", "b2") + "]")));
+
+		Assert.Equal(14, TutorialManager.GetProgress(TutorialType.MAIN_TUTORIAL));
+		Assert.Equal(new[] { 1, 3 }, new[] { AchievementManager.Find(1).CurrentLevel, AchievementManager.Find(1).GetCurrentProgress });
+		Assert.True(FriendManager.IsFriend("F1") && FriendManager.IsRequestRecv("R1") && FriendManager.IsRequestSend("S1"));
+		Assert.Equal(new[] { 3, 2, 0 }, new[] { GameData.GetDefenseStars(1), GameData.GetDefenseStars(2), GameData.GetDefenseStars(3) });
+		Assert.True(GameData.IsCrafterDailyCollected);
+		Assert.Equal(new[] { "b1", "b2" }, BonusEventManager.GetAllData().Select(e => e.EventID));
+	}
+
+	// After the load the conditional layer's own hook runs: edit mode's sends the village's setup (SETUP_SET).
+	[Fact]
+	public void GameLoadRunsTheConditionalLayersHookWhichInEditModeSendsTheSetup()
+	{
+		Main.gameplayType = GameplayType.Edit;
+		EditConditionalScript edit = new GameObject("Edit").AddComponent<EditConditionalScript>();
+		edit.rangeToggle = Child<ToggleButtonScript>(edit.gameObject);
+		GUIScript gui = new GameObject("GUI").AddComponent<GUIScript>();
+		// the layer GUIScript's Awake keeps, built from a prefab that the project does not hold
+		typeof(GUIScript).GetField("currentScript", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(gui, edit);
+
+		LoadGame(GameLoadAnswer());
+
+		Assert.Equal(SetupReferenceScript.activeSetup, Sent("SETUP_SET").GetInt("SETUP_ID"));
+	}
+
+	// The game's load as the village scene runs it, with its nick label and the managers that Main makes.
+	static void LoadGame(string answer)
+	{
+		GameSparksServer.SetAnswer("GAME_LOAD", answer);
+		ElementManager.Add("Village.PlayerNick", Child<CatlikeCoding.TextBox.TextBox>(new GameObject("Village")).gameObject);
+		ItemManager.Reset();
+		QuestManager.CreateInstance();
+		AttendanceManager.Reset();
+		TutorialManager.CreatePermanentInstance();
+
+		Request(GS_Events.LoadGame, 0);
+		RunFrames(5, 1f);
 	}
 	#endregion
 }

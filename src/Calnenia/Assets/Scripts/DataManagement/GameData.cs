@@ -506,6 +506,8 @@ public class GameData
 		return instance.defenseStars.TryGetValue(level, out stars) ? stars : 0;
 	}
 
+	public static Dictionary<int, int> DefenseStars { get { return instance.defenseStars; } }
+
 	public static int UnlockedDefenseLevels { get { return instance.unlockedDefenseLevels; } set { instance.unlockedDefenseLevels = value; } }
 
 	public static int WildHuntProgress { get { return instance.wildHuntProgress; } set { instance.wildHuntProgress = value; } }

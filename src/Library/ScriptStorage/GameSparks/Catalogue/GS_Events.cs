@@ -332,7 +332,7 @@ public partial class GS_Events
 
 	/// <summary>
 	/// Applies the answer of GAME_LOAD: the player's data, then the village, heroes and spells, then the limits, mails, bottles,
-	/// items, quests, attendance, dungeons and cyclic events, a frame apart; the other requests wait meanwhile (isAsyncLoading).
+	/// items, quests, attendance, dungeons, cyclic and bonus events, achievements and friends, a frame apart; the other requests wait meanwhile (isAsyncLoading).
 	/// </summary>
 	static System.Collections.IEnumerator LoadGameCoroutine(GameSparks.Api.Responses.LogEventResponse response)
 	{
@@ -361,6 +361,7 @@ public partial class GS_Events
 		GameData.HeroSlots = success.GetInt("HeroSlots").Value;
 		GameData.HeroSlotsMax = success.GetInt("HeroSlotsMax").Value;
 		GameData.MaxCrafters = success.GetInt("MaxCrafters").Value;
+		GameData.IsCrafterDailyCollected = success.GetBoolean("CrafterDailyCollected").Value;
 		GameData.CraftingArray.Clear();
 		foreach (GameSparks.Core.GSData recipe in success.GetObjectList("Crafting"))
 		{
@@ -393,6 +394,10 @@ public partial class GS_Events
 			GameData.UberEntryCost[SpecialMath.ToEnum<DungeonHelper.MapName>(cost.Key)] = SpecialMath.ToInt(cost.Value);
 		}
 		GameData.UnlockedDefenseLevels = success.GetInt("UnlockedDefenseLevels").Value;
+		foreach (System.Collections.Generic.KeyValuePair<string, object> stars in success.GetObject("DefenseStars").BaseData)
+		{
+			GameData.DefenseStars[int.Parse(stars.Key)] = SpecialMath.ToInt(stars.Value);
+		}
 		foreach (System.Collections.Generic.KeyValuePair<string, object> boss in success.GetObject("Bosses").BaseData)
 		{
 			GameSparks.Core.GSData bossData = (GameSparks.Core.GSData)boss.Value;
@@ -426,6 +431,7 @@ public partial class GS_Events
 		GameData.AvatarArray.AddRange(success.GetStringList("Avatars"));
 		GameData.CurrentAvatar = success.GetString("AvKey");
 		GameData.FreeNickChange = success.GetBoolean("FreeNickChange").Value;
+		TutorialManager.LoadData(success.GetObject("Tutorial"));
 		yield return null;
 
 		GS_Events.LoadVillage(success.BaseData, serverTime);
@@ -447,8 +453,12 @@ public partial class GS_Events
 		AttendanceManager.Load(success.GetObject("Attendance").BaseData);
 		DungeonHelper.Load(success.GetObject("Dungeons").BaseData);
 		CyclicEventManager.ReloadData((System.Collections.Generic.IEnumerable<object>)success.BaseData["CyclicEvents"], serverTime);
+		BonusEventManager.ReloadEventData((System.Collections.Generic.IEnumerable<object>)success.BaseData["BonusEvents"], serverTime);
+		AchievementManager.FillProgress(success.GetObject("Achievements"));
+		FriendManager.ReloadFriends((System.Collections.Generic.IEnumerable<object>)success.BaseData["Friends"], success.GetObject("FriendRequestsRecv").BaseData, success.GetObject("FriendRequestsSend").BaseData);
 
 		instance.isAsyncLoading = false;
+		UnityEngine.Object.FindObjectOfType<GUIScript>().OnGameLoadCompleted();
 		Main.OnGameLoadCompleted();
 		ElementManager.Get("SyncEventShield").GetComponent<ServerSyncScript>().Hide();
 		Main.Loading = false;

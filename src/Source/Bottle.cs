@@ -139,5 +139,10 @@ public enum Bottle
     BOX_EPIC,
     BOX_LEGEND,
 
-    DEV_DELETE
+    DEV_DELETE,
+
+    // Hero types with no bottle of their own: the skill XP window parses every hero type as a bottle.
+    NIDHOGG,
+    UNKNOWN,
+    DISABLED
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameSparks;
 using GameSparks.Core;
 using UnityEngine;
@@ -343,6 +344,68 @@ public class ItemsTests : GameTest
 		Assert.Empty(GameSparksServer.Requests);
 	}
 
+	// The references the GUI loads: every material, every hero's avatar and miniature.
+	static void LoadReferences()
+	{
+		ReferenceDictionary references = Prefab("GUI/ReferenceDictionary").AddComponent<ReferenceDictionary>();
+		references.bottles = references.uiElements = references.glows = references.spells = references.statsIcons =
+			references.taskCategoryIcons = references.bossFrames = references.numbers = new ReferenceDictionary.ReferenceElement[0];
+		references.colors = new ReferenceDictionary.ReferenceColorElement[0];
+		references.materials = System.Enum.GetValues(typeof(ReferenceDictionary.MATERIAL_KEY)).Cast<ReferenceDictionary.MATERIAL_KEY>()
+			.Select(key => new ReferenceDictionary.ReferenceMaterialElement { key = key, material = new Material((Shader)null) }).ToArray();
+		Prefab("GUI/CommonReferences").AddComponent<CommonReferences>().SpriteReferences = System.Enum.GetValues(typeof(CommonReferences.EAvatar))
+			.Cast<CommonReferences.EAvatar>().Select(avatar => new CommonReferences.SpritePseudoDictionary { key = avatar }).ToArray();
+	}
+
+	// A part of a prefab on a child of its own: a text over its TextBox, a button with its sprite and collider.
+	static T Part<T>(GameObject parent) where T : Component
+	{
+		return (T)Part(parent, typeof(T));
+	}
+
+	static Component Part(GameObject parent, System.Type type)
+	{
+		GameObject go = new GameObject(type.Name);
+		go.transform.parent = parent.transform;
+		if (typeof(ButtonScript).IsAssignableFrom(type))
+		{
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<BoxCollider2D>();
+		}
+		Component part = go.AddComponent(type);
+		if (part is TextBoxWidthScript text)
+			text.TextBox = go.AddComponent<CatlikeCoding.TextBox.TextBox>();
+		return part;
+	}
+
+	// Gives a script each object, sprite, text and button it declares, as parts of its prefab.
+	static T Fill<T>(T script) where T : Component
+	{
+		foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		{
+			if (field.FieldType == typeof(GameObject))
+				field.SetValue(script, Part<SpriteRenderer>(script.gameObject).gameObject);
+			else if (typeof(Component).IsAssignableFrom(field.FieldType))
+				field.SetValue(script, Part(script.gameObject, field.FieldType));
+		}
+		return script;
+	}
+
+	// The bottle slot's prefab: its sprite, the button it refers to, its texts' renderers of the clipped style.
+	static GameObject BottleSlot()
+	{
+		GameObject slot = Prefab("GUI/Prefabs/BottleSlot");
+		slot.AddComponent<SpriteRenderer>();
+		slot.AddComponent<BottleButtonReferenceScript>().childScript = Fill(Part<BottleButtonScript>(slot));
+		foreach (CatlikeCoding.TextBox.TextBox text in slot.GetComponentsInChildren<CatlikeCoding.TextBox.TextBox>())
+		{
+			CatlikeCoding.TextBox.TextRenderer clipped = Part<CatlikeCoding.TextBox.TextRenderer>(text.gameObject);
+			clipped.name = "clipx";
+			clipped.sharedMaterial = new Material((Shader)null);
+		}
+		return slot;
+	}
+
 	// The metadata of DOMINATOR, the one hero type of these tests, and the server's HEROES_LOAD answer: hero 5 of that type.
 	static void LoadDominator(string hero)
 	{
@@ -357,11 +420,31 @@ public class ItemsTests : GameTest
 			"\"Talent\":[1],\"Skill\":[1],\"Attribute\":[1]}}}");
 		HeroicAbstract.Load((IDictionary<string, object>)CacheManager.GetCache(MiscCache.HEROIC_ABSTRACT)["HEROIC_ABSTRACT"]);
 		Cache("{\"DOMINATOR\":{\"AttackType\":\"GROUND\",\"BaseSpeed\":1,\"Rarity\":\"RARE\",\"Class\":\"TANK\",\"Role\":\"TANK\"," +
-			"\"Range\":\"SHORT\",\"AttackSpeed\":\"NORMAL\",\"SkillConst\":{\"CanTargetUnits\":true,\"CanTargetBuildings\":false,\"CanTargetNothing\":false,\"Type\":\"DISABLED\",\"Priority\":0,\"EnergyBlock\":0},\"SkillScaling\":{}}}");
+			"\"Range\":\"SHORT\",\"AttackSpeed\":\"NORMAL\",\"SkillConst\":{\"CanTargetUnits\":true,\"CanTargetBuildings\":false,\"CanTargetNothing\":false,\"Type\":\"DISABLED\",\"Priority\":0,\"EnergyBlock\":0},\"SkillScaling\":" +
+			"{\"Damage\":{\"Base\":10,\"Gain\":1,\"Every\":1},\"Heal\":{\"Base\":10,\"Gain\":1,\"Every\":1}}}}");
 		CacheManager.DeserializeCache(HeroType.DOMINATOR);
 		Cache("{\"RARITY_UPGRADE\":{}}");
 		CacheManager.DeserializeCache(MiscCache.RARITY_UPGRADE);
 		GameSparksServer.SetAnswer("HEROES_LOAD", J("{'DATA':{'Success':{'ServerTime':1500000000000,'HeroesData':{'ID_5':{'HeroType':'DOMINATOR'," + hero + "}}}}}"));
+	}
+
+	// Hero 5 chosen in the hero shop's details window; the GUI's references, the window frame and the bottle slot prefab; a window of the hero shop after its start and before it is shown.
+	static T OpenHeroShopWindow<T>(WindowType type) where T : GenericWindow
+	{
+		LoadDominator("'Level':1,'SkillLevel':0,'TalentType':0,'TalentLevel':1");
+		Request(GS_Events.HeroesLoad, false);
+		LoadReferences();
+		BottleSlot();
+		CreateWindowFrame();
+		HeroShopHeroDetailsWindow details = new GameObject("HeroDetails").AddComponent<HeroShopHeroDetailsWindow>();
+		details.HeroId = 5;
+		ElementManager.Add("WindowType." + WindowType.HERO_SHOP_HERO_DETAILS, details.gameObject);
+		T window = Fill(new GameObject(type.ToString()).AddComponent<T>());
+		ElementManager.Add("WindowType." + type, window.gameObject);
+		window.ExecuteSafeStart();
+		window.ExecuteSafeGameLoad();
+		window.BeforeWindowIsShown();
+		return window;
 	}
 
 	// The queue goes on: the next request is sent.
@@ -432,13 +515,27 @@ public class ItemsTests : GameTest
 	[Fact]
 	public void FeedingHeroXPSendsTheBottlesAndTakesTheServersStoredXP()
 	{
+		Cache("{\"XP_TABLE\":[100,200,300]}");
+		CacheManager.DeserializeCache(MiscCache.XP_TABLE);
+		AchievementManager.CreateInstance();
+		Cache("{\"ACHIEVEMENTS\":[{\"ID\":1,\"RewardKey\":\"PREMIUM\",\"ConditionKey\":\"HERO_LEVEL\",\"Levels\":[{\"RewardValue\":10,\"ConditionValue\":5}]}]}");
+		CacheManager.DeserializeCache(MiscCache.ACHIEVEMENTS);
+		LoadBottles("{\"HERO_XP_S\":{\"Reward\":60}}", "{\"HERO_XP_S\":3}", 10);
+		Prefab("FxPrefabs/xHeroLevelUp");
+		HeroShopHeroConsumeHeroExpWindow window = OpenHeroShopWindow<HeroShopHeroConsumeHeroExpWindow>(WindowType.HERO_SHOP_HERO_CONSUME_HERO_EXP);
 		Answer("HERO_CONSUME_HERO_EXP", "{'Might':70,'StoreXP':900,'MercenaryInfo':{'HeroLevel':4,'TalentLevel':1,'SkillLevel':2}}");
 
-		// The window's feed button asks this (it has no XL bottles).
-		GS_Events.RequestEvent(GS_Events.HeroConsumeHeroExp, 5, 3, 2, 1, 0);
+		// Two small bottles, 120 XP: level 2 (100 XP) and 20 XP over.
+		BottleButtonScript bottle = window.GetComponentsInChildren<BottleButtonScript>().Single(b => b.Bottle == Bottle.HERO_XP_S);
+		bottle.OnClickMethod();
+		bottle.OnClickMethod();
+		window.confirmExpButton.OnClickMethod();
 		GSData sent = Sent("HERO_CONSUME_HERO_EXP");
 
-		Assert.Equal(new long?[] { 5, 3, 2, 1, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
+		Assert.Equal(new long?[] { 5, 2, 0, 0, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
+		Assert.Equal(1, BottleManager.GetBottleStack(Bottle.HERO_XP_S));
+		Assert.Equal(2, HeroManager.DictionaryOfHeroes[5].Level);
+		Assert.Equal(20, HeroManager.DictionaryOfHeroes[5].Experience);
 		Assert.Equal(900, GameData.ExperiencePool);
 		Assert.Equal(70, GameData.Might);
 		Assert.Equal(4, MercenaryManager.HeroLevel);
@@ -446,16 +543,28 @@ public class ItemsTests : GameTest
 	}
 
 	[Fact]
-	public void FeedingSkillXPSendsTheBottlesTheHeroesAndTheHeroBottles()
+	public void FeedingSkillXPSendsTheBottlesAndTheHeroBottles()
 	{
+		Cache("{\"SKILLLEVELLOCK\":{\"COMMON\":[],\"RARE\":[1000],\"EPIC\":[],\"LEGEND\":[]}}");
+		CacheManager.DeserializeCache(MiscCache.SKILLLEVELLOCK);
+		LoadBottles("{\"SKILL_XP_S\":{\"Reward\":10},\"SORCERER\":{\"Rarity\":\"COMMON\"}}", "{\"SKILL_XP_S\":2,\"SORCERER\":1}", 10);
+		Prefab("GUI/Prefabs/AvatarMiniature").AddComponent<BoxCollider2D>();
+		UnitManager.CreateInstance();
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		ElementManager.Add("GUI", camera.AddComponent<Camera>().gameObject);
+		CameraElement.Create();
+		Fill(Prefab("GUI/Prefabs/SkillIcon").AddComponent<SkillIconScript>());
+		HeroShopHeroConsumeSkillExpWindow window = OpenHeroShopWindow<HeroShopHeroConsumeSkillExpWindow>(WindowType.HERO_SHOP_HERO_CONSUME_SKILL_EXP);
 		Answer("HERO_CONSUME_SKILL_EXP", "{'Might':80}");
 
-		// The window's feed button asks this (it has no XL bottles).
-		GS_Events.RequestEvent(GS_Events.HeroConsumeSkillExp, 5, 1, 0, 2, 0, new List<int> { 6 }, new GSData(new Dictionary<string, object> { { "SORCERER", 1 } }));
+		window.GetComponentsInChildren<BottleButtonScript>().Single(b => b.Bottle == Bottle.SKILL_XP_S).OnClickMethod();
+		window.GetComponentsInChildren<BottleButtonScript>().Single(b => b.Bottle == Bottle.SORCERER).OnClickMethod();
+		window.confirmExpButton.OnClickMethod();
 		GSData sent = Sent("HERO_CONSUME_SKILL_EXP");
 
-		Assert.Equal(new long?[] { 5, 1, 0, 2, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
-		Assert.Equal(new[] { "6" }, sent.GetStringList("HEROES"));
+		Assert.Equal(new long?[] { 5, 1, 0, 0, 0 }, new[] { "ID", "S", "M", "L", "XL" }.Select(f => sent.GetLong(f)));
+		Assert.Empty(sent.GetStringList("HEROES"));
 		Assert.Equal(1, sent.GetObject("H_I").GetInt("SORCERER"));
 		Assert.Equal(80, GameData.Might);
 		AssertTheQueueGoesOn();
@@ -466,14 +575,20 @@ public class ItemsTests : GameTest
 	{
 		LoadDominator("'Level':1,'SkillLevel':0,'TalentType':0,'TalentLevel':1");
 		LoadBottles("{\"DOMINATOR\":{}}", "{\"DOMINATOR\":1}", 10);
+		LoadReferences();
+		dialog.replacePlaceholderScript = Child<ReplacePlaceholderScript>(dialog.gameObject);
+		dialog.replacePlaceholderScript.executeTime = ReplacePlaceholderScript.ExecuteTime.MANUAL;
+		dialog.replacePlaceholderScript.replaceWith = BottleSlot();
 
-		// What the hero bottle's use asks once accepted (its dialog shows the hero's miniature, from a prefab the project does not hold).
-		BottleManager.UseBottle(Bottle.DOMINATOR, 1, true, BottleManager.CreateLockItem());
+		BottleManager.UseBottleWithAction(Bottle.DOMINATOR);
+		Assert.Equal(Translate.Simple("Bottle.Hero") + " " + Translate.Simple("Hero.DOMINATOR"), NextMessage());
+		Accept();
 		Assert.Equal("DOMINATOR", Sent("BOTTLE_USE").GetString("BOTTLE"));
 		Sent("HEROES_LOAD");
 
 		Assert.Equal(HeroType.DOMINATOR, HeroManager.DictionaryOfHeroes[5].HeroType);
 		Assert.Equal(0, BottleManager.GetBottleStack(Bottle.DOMINATOR));
+		AssertTheQueueGoesOn();
 	}
 
 	[Fact]

@@ -28,24 +28,6 @@ public class ModesTests : ModesTest
 		return Sent(loadEventKey);
 	}
 
-	// The frame every window opens in, as its prefab holds it: title, close and back buttons, the entry limiter.
-	static void CreateWindowFrame()
-	{
-		GameObject go = new GameObject("GenericWindow");
-		go.SetActive(false);
-		GenericWindowPrefabProperties frame = go.AddComponent<GenericWindowPrefabProperties>();
-		frame.closeButton = Child<ButtonScript>(go).gameObject;
-		frame.backButton = Child<ButtonScript>(go).gameObject;
-		frame.defaultView = new GameObject("DefaultView");
-		frame.altView = new GameObject("AltView");
-		frame.title = Child<CatlikeCoding.TextBox.TextBox>(go);
-		frame.entryLimiter = Child<EntryLimiterScript>(go);
-		frame.entryLimiter.countLabel = Child<CatlikeCoding.TextBox.TextBox>(go);
-		frame.entryLimiter.speedPanel = new GameObject("SpeedPanel");
-		go.SetActive(true);
-		ElementManager.Add("GenericWindow", go);
-	}
-
 	#region Wild hunt
 	WildHuntWindow CreateWildHuntWindow()
 	{

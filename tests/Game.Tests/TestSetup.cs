@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -77,6 +78,15 @@ public abstract class GameTest : IDisposable
 		RunFrames(4, 1f);
 	}
 
+	// A prefab of the project's Resources, as Resources.Load gives it.
+	protected static GameObject Prefab(string path)
+	{
+		GameObject prefab = new GameObject(path);
+		Dictionary<string, UnityEngine.Object> loaded = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		loaded["UnityEngine.GameObject:" + path] = loaded["UnityEngine.Object:" + path] = prefab;
+		return prefab;
+	}
+
 	protected static T Child<T>(GameObject parent) where T : Component
 	{
 		GameObject go = new GameObject(typeof(T).Name);
@@ -92,7 +102,7 @@ public abstract class GameTest : IDisposable
 		DialogWindow window = go.AddComponent<DialogWindow>();
 		window.title = Child<TextBoxWidthScript>(go);
 		window.title.TextBox = Child<CatlikeCoding.TextBox.TextBox>(go);
-		window.bodyTextNormal = Child<CatlikeCoding.TextBox.TextBox>(go);
+		window.bodyTextNormal = window.bodyTextItem = Child<CatlikeCoding.TextBox.TextBox>(go);
 		window.buttonsNormalOk = new GameObject("buttonsNormalOk");
 		window.buttonsNormalCancelable = new GameObject("buttonsNormalCancelable");
 		window.buttonsSliderOk = new GameObject("buttonsSliderOk");
@@ -107,6 +117,24 @@ public abstract class GameTest : IDisposable
 		window.misc = new ButtonScript[0];
 		go.SetActive(true);
 		return window;
+	}
+
+	// The frame every window opens in, as its prefab holds it: title, close and back buttons, the entry limiter.
+	protected static void CreateWindowFrame()
+	{
+		GameObject go = new GameObject("GenericWindow");
+		go.SetActive(false);
+		GenericWindowPrefabProperties frame = go.AddComponent<GenericWindowPrefabProperties>();
+		frame.closeButton = Child<ButtonScript>(go).gameObject;
+		frame.backButton = Child<ButtonScript>(go).gameObject;
+		frame.defaultView = new GameObject("DefaultView");
+		frame.altView = new GameObject("AltView");
+		frame.title = Child<CatlikeCoding.TextBox.TextBox>(go);
+		frame.entryLimiter = Child<EntryLimiterScript>(go);
+		frame.entryLimiter.countLabel = Child<CatlikeCoding.TextBox.TextBox>(go);
+		frame.entryLimiter.speedPanel = new GameObject("SpeedPanel");
+		go.SetActive(true);
+		ElementManager.Add("GenericWindow", go);
 	}
 
 	public virtual void Dispose()

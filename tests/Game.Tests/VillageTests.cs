@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameSparks;
 using GameSparks.Core;
 using UnityEngine;
@@ -76,14 +75,6 @@ public class VillageTests : GameTest
         building.GS_BuildingID = id;
         building.LoadBuilding();
         return building;
-    }
-
-    // A prefab of the project's Resources, as Resources.Load gives it.
-    static GameObject Prefab(string path)
-    {
-        GameObject prefab = new GameObject(path);
-        ((Dictionary<string, Object>)typeof(Resources).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["UnityEngine.GameObject:" + path] = prefab;
-        return prefab;
     }
 
     static new GSData Sent(string eventKey)

@@ -58,6 +58,15 @@ namespace GameSparks
             foreach (Pending p in pending) p.answer = null;
         }
 
+        // A new session for the next test: no answer or message on its way, connected, not logged in.
+        internal static void Reset()
+        {
+            pending.Clear();
+            messages.Clear();
+            connected = true;
+            authenticated = false;
+        }
+
         internal static void Send(GSRequestData request, int timeoutSeconds, Action<GSObject> onAnswer)
         {
             Pending p = new Pending { requestId = (++lastRequestId).ToString(), timeLeft = timeoutSeconds, onAnswer = onAnswer };

@@ -273,4 +273,37 @@ public class CoreTests : GameTest
 		Assert.Equal(3, level2.unlockLevel);
 		Assert.Contains("UpgradeTime", CacheManager.LoadConfigCache("BALLISTA"));
 	}
+
+	// The options' notifications dialog: a toggle turned off keeps its notification from being queued, turned on again lets it be.
+	[Fact]
+	public void NotificationTogglesAreKeptAndCanQueuePushFollows()
+	{
+		new GameObject("GlobalController").AddComponent<GlobalController>();
+		GameObject go = new GameObject("NotificationsDialog");
+		NotificationsDialogScript dialog = go.AddComponent<NotificationsDialogScript>();
+		dialog.closeButton = Child<ButtonScript>(go);
+		dialog.titleLabel = Child<CatlikeCoding.TextBox.TextBox>(go);
+		GUIStackPanel list = Child<GUIStackPanel>(go);
+		dialog.scrollBehav = list.gameObject.AddComponent<GUIScrollBehaviour>();
+		dialog.firstNotificationObject = new GameObject("Notification");
+		dialog.firstNotificationObject.transform.parent = list.transform;
+		ToggleButtonScript toggle = Child<ToggleButtonScript>(dialog.firstNotificationObject);
+		toggle.gameObject.AddComponent<SpriteRenderer>();
+		toggle.gameObject.AddComponent<BoxCollider2D>();
+		toggle.toggleOffSprite = Resources.Load<Sprite>("GUI/ToggleOff");
+		Child<TextBoxWidthScript>(dialog.firstNotificationObject).TextBox = Child<CatlikeCoding.TextBox.TextBox>(dialog.firstNotificationObject);
+		dialog.Initialize();
+		go.SetActive(true);
+		ToggleButtonScript building = list.transform.Find(NotificationsDialogScript.KEY_BUILDING).GetComponentInChildren<ToggleButtonScript>();
+		ToggleButtonScript storage = list.transform.Find(NotificationsDialogScript.KEY_STORAGE).GetComponentInChildren<ToggleButtonScript>();
+
+		building.OnClickMethod();
+		storage.OnClickMethod();
+		Assert.False(NotificationsDialogScript.CanQueuePush(NotificationsDialogScript.KEY_BUILDING));
+		Assert.False(NotificationsDialogScript.CanQueuePush(NotificationsDialogScript.KEY_STORAGE));
+
+		building.OnClickMethod();
+		Assert.True(NotificationsDialogScript.CanQueuePush(NotificationsDialogScript.KEY_BUILDING));
+		Assert.False(NotificationsDialogScript.CanQueuePush(NotificationsDialogScript.KEY_STORAGE));
+	}
 }

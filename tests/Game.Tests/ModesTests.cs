@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using GameSparks;
 using GameSparks.Core;
@@ -44,6 +46,29 @@ public class ModesTests : ModesTest
 		frame.entryLimiter.speedPanel = new GameObject("SpeedPanel");
 		go.SetActive(true);
 		ElementManager.Add("GenericWindow", go);
+	}
+
+	// Back from a pause of over 50 s in a battle, CoreScript resumes Main: the messages are pulled and the village is loaded again.
+	// (The game times the pause with DateTime.Now, and Main's constructor needs prefabs that the project does not hold:
+	// the test moves the pause's start a minute back and gives CoreScript the Main that its Start makes.)
+	[Fact]
+	public void ResumeAfterALongPausePullsMessagesAndReloadsTheVillage()
+	{
+		Answer("PULL_MESSAGES", "[]");
+		Main.gameplayType = GameplayType.Attack;
+		IAPManager.isPurchased = false;
+		CoreScript.wasStartedViaLoadingScene = true;
+		CoreScript core = new GameObject("Core").AddComponent<CoreScript>();
+		DelayDelegate.Create(); // after CoreScript's Awake, as Main's constructor
+		typeof(CoreScript).GetField("main", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(core, RuntimeHelpers.GetUninitializedObject(typeof(Main)));
+
+		EngineLoop.SetPaused(true);
+		typeof(CoreScript).GetField("pauseTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(core, System.DateTime.Now.AddMinutes(-1).Ticks);
+		EngineLoop.SetPaused(false);
+		RunFrames(4, 1f);
+
+		Assert.NotNull(Sent("PULL_MESSAGES"));
+		Assert.NotNull(LoadNextScene("GAME_LOAD"));
 	}
 
 	#region Wild hunt

@@ -21,13 +21,14 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Path.Combine(dir, Guid.NewGuid() + ".json"));
 		EngineLoop.Reset();
 		GameSparksServer.Reset();
-		// GS_Events keeps its request queue in statics, across scenes: each test starts with it empty.
+		// GS_Events keeps its request queue and cooldown in statics, across scenes: each test starts with it empty and ready.
 		foreach (string queue in new[] { "events", "parameters" })
 		{
 			object list = typeof(GS_Events).GetField(queue, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			list.GetType().GetMethod("Clear").Invoke(list, null);
 		}
 		GS_Events.requesting = false;
+		typeof(GS_Events).GetField("requestTimer", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
 	}
 
 	protected static void RunFrames(int count, float delta = 1f / 30f)

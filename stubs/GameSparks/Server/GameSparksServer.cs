@@ -41,9 +41,10 @@ namespace GameSparks
             GameSparksApi.Receive(message.JSON);
         }
 
-        // Forgets the answers and errors that were set and the requests received.
+        // Forgets the answers and errors that were set and the requests received; the connection drops what was on its way.
         public static void Reset()
         {
+            GameSparksApi.Reset();
             answers.Clear();
             errors.Clear();
             Requests.Clear();

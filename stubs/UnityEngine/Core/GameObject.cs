@@ -86,10 +86,11 @@ namespace UnityEngine
 
         IEnumerable<Component> InChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
+            // As Unity: the object itself is always searched; an inactive child (and what is under it) only with includeInactive.
             foreach (Component c in GetComponents(type)) yield return c;
             foreach (Transform child in transform.children.ToArray())
-                foreach (Component c in child.gameObject.InChildren(type, includeInactive)) yield return c;
+                if (includeInactive || child.gameObject.activeSelf)
+                    foreach (Component c in child.gameObject.InChildren(type, includeInactive)) yield return c;
         }
 
         public static GameObject Find(string name)

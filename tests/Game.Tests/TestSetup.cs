@@ -22,10 +22,11 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Path.Combine(dir, Guid.NewGuid() + ".json"));
 		EngineLoop.Reset();
 		GameSparksServer.Reset();
-		// GS_Events keeps its request queue and cooldown in statics, across scenes: each test starts with it empty and ready.
-		foreach (string queue in new[] { "events", "parameters" })
+		// GS_Events keeps its request queue and cooldown in statics, across scenes, and ManagedAtlas its loaded atlases
+		// (empty here, as the project holds no sprites): each test starts with them empty and ready.
+		foreach (var field in new[] { (typeof(GS_Events), "events"), (typeof(GS_Events), "parameters"), (typeof(ManagedAtlas), "managedMemory") })
 		{
-			object list = typeof(GS_Events).GetField(queue, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			object list = field.Item1.GetField(field.Item2, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			list.GetType().GetMethod("Clear").Invoke(list, null);
 		}
 		GS_Events.requesting = false;

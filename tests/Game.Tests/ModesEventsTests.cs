@@ -293,6 +293,48 @@ public class ModesEventsTests : ModesTest
 		Assert.Equal(SetupReferenceScript.activeSetup, Sent("SETUP_SET").GetInt("SETUP_ID"));
 	}
 
+	// After the stand-in's own game load a farm of its village plants knowledge (PLANT_RESOURCES) and, grown, is
+	// harvested (and replanted) by a tap on it; the server's answer to the harvest gives the amount.
+	[Fact]
+	public void FarmFromTheGameLoadPlantsAndIsHarvestedWhenGrown()
+	{
+		CacheManager.CreateInstance();
+		CheatDetectionManager.Reset();
+		VillageTests.Config(Building.BUILDING_TYPE.FARM, J("{'Time':0,'Cost':100,'Health':50,'ResourceGen':1,'TROPHIES':1,'KNOWLEDGE':1,'SILVER_DUST':1,'EVO_DUST':1}"));
+		// the farm's flowers, its harvest bar and marker and the harvest's coin effect as their prefabs hold them
+		FlowerController flowers = ResourceManager.LoadStatic(BuildingConfig.Load(Building.BUILDING_TYPE.FARM).prefabName).AddComponent<FlowerController>();
+		flowers.containerPrimary = flowers.containerSecondary = flowers.containerTrophies = flowers.containerSilver = flowers.containerDivine = flowers.containerKnowledge = new GameObject("Flowers").transform;
+		new GameObject("Flower").transform.parent = flowers.containerKnowledge;
+		Prefab("GUI/Prefabs/HarvestBar").AddComponent<ProgressBarShaderScript>();
+		GameObject marker = Prefab("GUI/Prefabs/FarmHarvestMarker");
+		marker.AddComponent<FarmHarvestMarkerScript>().button = Child<ButtonScript>(marker);
+		CoinScript coin = Prefab("FxPrefabs/coin_gain").AddComponent<CoinScript>();
+		coin.symbol = coin.value = coin.gameObject.AddComponent<CatlikeCoding.TextBox.TextBox>();
+		Prefab("FxPrefabs/coin_gain_m").AddComponent<TextBoxReference>().textbox = coin.symbol;
+		ElementManager.Add("WorldGUI", new GameObject("WorldGUI"));
+		ElementManager.Add("MiscFolder", new GameObject("Misc"));
+		BuildingPrefab.Reset();
+		WalkableManager.CreateInstance();
+		UpdatableBuilding.Reset();
+		LoadGame(GameLoadAnswer().Replace("\"MapData\": {}", J("'MapData': {'ID_3': {'Type': 'FARM', 'PosX': 5, 'PosY': 5, 'Level': 1, 'Upgrading': 0, 'StartTime': 0}}")));
+		Farm farm = (Farm)Map.GetBuilding(6, 6);
+		long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+		Answer("PLANT_RESOURCES", "{'STARTTIME':" + now + ",'HARVESTTIME':" + (now + 1000) + ",'AMMOUNT':0,'HARVESTED':'NOTHING'}");
+
+		farm.ChangeResource(Farm.resourceType.KNOWLEDGE, true);
+		RunFrames(4, 1f);
+		Assert.Equal(Farm.resourceType.KNOWLEDGE, farm.GatheredResource);
+		Assert.Equal(now / 1000 + 1, farm.EndTime);
+		Assert.True(System.Threading.SpinWait.SpinUntil(() => Farm.CheckIfHarvestIsReady() == 0, 3000));
+		Answer("PLANT_RESOURCES", "{'STARTTIME':" + now + ",'HARVESTTIME':" + (now + 61000) + ",'AMMOUNT':7,'HARVESTED':'KNOWLEDGE'}");
+		Map.SelectBuilding(6, 6);
+		RunFrames(4, 1f);
+
+		Assert.Equal(new[] { "KNOWLEDGE ID_3", "KNOWLEDGE ID_3" }, GameSparksServer.Requests.Where(r => r.GetString("eventKey") == "PLANT_RESOURCES").Select(r => r.GetString("Resource") + " " + r.GetString("FarmUID")));
+		Assert.Equal(7, GameData.ExperiencePool);
+		Assert.True(farm.TimeLeft > 0);
+	}
+
 	// The game's load as the village scene runs it, with its nick label and the managers that Main makes.
 	static void LoadGame(string answer)
 	{

@@ -55,7 +55,7 @@ public class VillageTests : GameTest
     }
 
     // The building's config as the server's metadata gives it, and the object its prefab would be.
-    static void Config(Building.BUILDING_TYPE type, string upgrades)
+    internal static void Config(Building.BUILDING_TYPE type, string upgrades)
     {
         CacheManager.PreSave();
         CacheManager.SaveConfigCache(("{\"" + type + "\":{\"Might\":1,\"CostType\":\"PRIMARY_RESOURCE\",\"Upgrades\":[" + upgrades + "]}}").toJsonDict());

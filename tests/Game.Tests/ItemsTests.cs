@@ -495,8 +495,8 @@ public class ItemsTests : GameTest
 		bool done = false;
 		Answer("HERO_TALENT_UPGRADE", "{'Level':3,'Might':40}");
 
-		// Open stops at the talent's icon, a prefab the project does not hold; the upgrade is set up before it.
-		Assert.Throws<System.ArgumentException>(() => talentDialog.Open(HeroManager.DictionaryOfHeroes[5].Talent, 5, () => done = true, () => { }));
+		Fill(Prefab("GUI/Prefabs/SkillIcon").AddComponent<SkillIconScript>());
+		talentDialog.Open(HeroManager.DictionaryOfHeroes[5].Talent, 5, () => done = true, () => { });
 		RunFrames(1);
 		talentDialog.safeRollButton.OnClickMethod();
 		NextMessage();

@@ -221,16 +221,7 @@ public class GS_Listener {
 						var split = text.Split(new String[]{"@"}, StringSplitOptions.None);
 						long endTime = SpecialMath.ToLong(split[1]);
 
-						string endTimeHuman = SpecialMath.JavascriptTimeToLocalString(endTime, true);
-
-						string info = endTime == -1
-							? Translate.Multiline("Dialog.BanBodyPernament")
-							: Translate.VarMultiline("Dialog.BanBodyTemp", endTimeHuman);
-
-						DialogWindow.AddMessage (
-							Translate.Simple("Dialog.BanTitle"),
-							info,
-							CoreScript.Quit);
+						ShowBan(endTime);
 
 					}else{
 
@@ -657,5 +648,20 @@ public class GS_Listener {
 		}else{
 			li.Release();
 		}
+	}
+
+	// The ban dialog, until the given time (-1: for good); accepting it quits the game.
+	public static void ShowBan(long endTime)
+	{
+		string endTimeHuman = SpecialMath.JavascriptTimeToLocalString(endTime, true);
+
+		string info = endTime == -1
+			? Translate.Multiline("Dialog.BanBodyPernament")
+			: Translate.VarMultiline("Dialog.BanBodyTemp", endTimeHuman);
+
+		DialogWindow.AddMessage (
+			Translate.Simple("Dialog.BanTitle"),
+			info,
+			CoreScript.Quit);
 	}
 }

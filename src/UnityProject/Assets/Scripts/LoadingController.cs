@@ -93,10 +93,7 @@ public class LoadingController : MonoBehaviour
 	{
 		if (banned)
 		{
-			string info = banTime == -1
-				? Translate.Multiline("Dialog.BanBodyPernament")
-				: Translate.VarMultiline("Dialog.BanBodyTemp", SpecialMath.JavascriptTimeToLocalString(banTime, true));
-			DialogWindow.AddMessage(Translate.Simple("Dialog.BanTitle"), info, CoreScript.Quit);
+			GS_Listener.ShowBan(banTime);
 		}
 		else if (waitForMarket || new System.Version(requiredClientVersion) > new System.Version(VersionInfo.Load().ToSimplifiedString()))
 		{

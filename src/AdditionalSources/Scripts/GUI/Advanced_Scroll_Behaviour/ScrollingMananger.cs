@@ -149,7 +149,7 @@ public class ScrollingMananger : IAutoUpdatable
         Parent = t_Parent;
         if (ShaderArea.x == 0 && ShaderArea.y == 0 && ShaderArea.width == 0 && ShaderArea.height == 0)
         {
-            ShaderArea = new Rect(0, 0, Element.GUICamera.GetWidth, Element.GUICamera.GetWidth);
+            ShaderArea = new Rect(0, 0, Element.GUICamera.GetWidth, Element.GUICamera.GetHeight);
         }
         evt = InputManager.alwaysInvalidEvent;
         AutoUpdater.Register(this);

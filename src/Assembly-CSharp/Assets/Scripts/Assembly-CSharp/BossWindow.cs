@@ -418,7 +418,7 @@ public class BossWindow : GenericWindow
   public void SelectBoss(DungeonHelper.MapName bossMap, BossMapObjectScript mapObj = null)
   {
     GameData.BossData[BossWindow.selectedBoss].button.SetToLocked(!this.IsUnlocked(BossWindow.selectedBoss));
-    if ((UnityEngine.Object) this.currMapObj != (UnityEngine.Object) null && bossMap != this.currMapObj.level)
+    if ((UnityEngine.Object) this.currMapObj == (UnityEngine.Object) null || bossMap != this.currMapObj.level)
     {
       if ((UnityEngine.Object) mapObj == (UnityEngine.Object) null)
       {

@@ -115,7 +115,7 @@ public class LogOld
             }
 
             StringBuilder builder = new StringBuilder();
-            cursor = Mathf.Clamp(cursor, 0, LogOld.memory_counter - 1);
+            cursor = Mathf.Clamp(cursor, 0, Mathf.Max(0, LogOld.memory_counter - 1));
             InnerCode.MyLittleLog[] arr = InnerCode.ToArray();
             int i = cursor;
             int c = 0;

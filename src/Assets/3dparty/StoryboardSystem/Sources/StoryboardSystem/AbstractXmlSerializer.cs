@@ -55,7 +55,7 @@ namespace StoryboardSystem
 					);
 			}
 
-			if (!dataType.IsSubclassOf(typeof (AbstractType)))
+			if (!typeof (AbstractType).IsAssignableFrom(dataType))
 			{
 				throw new InvalidCastException(
 					"Unable to Read Xml Data for Abstract Type '" + typeof (AbstractType).Name + "' because the Type specified " +
@@ -79,7 +79,7 @@ namespace StoryboardSystem
 
 		public static implicit operator AbstractType(AbstractXmlSerializer<AbstractType> o)
 		{
-			return o.Data;
+			return o == null ? default(AbstractType) : o.Data;
 		}
 
 		public static implicit operator AbstractXmlSerializer<AbstractType>(AbstractType o)

@@ -511,7 +511,7 @@ public class WindowManager : MonoBehaviour
         return true;
 	}
     public static void SnapshotStack() {
-        instance.stackSnapshot = new Stack<WindowType>(instance.closedWindowStack);
+        instance.stackSnapshot = new Stack<WindowType>(new Stack<WindowType>(instance.closedWindowStack));
     }
     public static void RestoreSnapshot() {
         if (instance.stackSnapshot != null) {

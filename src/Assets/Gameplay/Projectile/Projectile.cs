@@ -273,7 +273,7 @@ public class Projectile : Element
     public virtual void HitTarget()
     {
         IsActive = false;
-        Vector2 targetPos = new Vector2();
+        Vector2 targetPos = target != null ? target.GetPosition : new Vector2();
 
         if (target != null && !target.IsDestroyed)
         {

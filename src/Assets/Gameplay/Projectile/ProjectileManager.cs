@@ -72,7 +72,7 @@ public class ProjectileManager{
             AddProjectile(new ChainFrostProjectile(source, new TargetUnit(firstUnit), damage, source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, excludeList, excludeBuildings)
                 );
             if (UnityEngine.Random.value < extraBounceChance && units.Count > 1)
-                AddProjectile(new ChainFrostProjectile(source, new TargetUnit(units[1]), Mathf.CeilToInt(damage / 3.0f), source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, new List<Unit>(excludeList), new List<int>(excludeBuildings))
+                AddProjectile(new ChainFrostProjectile(source, new TargetUnit(units[1]), Mathf.CeilToInt(damage / 3.0f), source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, excludeList == null ? null : new List<Unit>(excludeList), excludeBuildings == null ? null : new List<int>(excludeBuildings))
                     );
 
         }
@@ -89,7 +89,7 @@ public class ProjectileManager{
                 AddProjectile(new ChainFrostProjectile(source, new TargetBuilding(firstBuilding), damage, source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, excludeList, excludeBuildings)
                     );
                 if (UnityEngine.Random.value < extraBounceChance && buildings.Count > 1)
-                    AddProjectile(new ChainFrostProjectile(source, new TargetBuilding(buildings[1]),    Mathf.CeilToInt(damage / 3.0f), source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, new List<Unit>(excludeList), new List<int>(excludeBuildings))
+                    AddProjectile(new ChainFrostProjectile(source, new TargetBuilding(buildings[1]),    Mathf.CeilToInt(damage / 3.0f), source.unitSoundPlayer, spawnPosition, chainTimes, range, extraBounceChance, excludeList == null ? null : new List<Unit>(excludeList), excludeBuildings == null ? null : new List<int>(excludeBuildings))
                         );
             }
         }

@@ -245,7 +245,7 @@ namespace StoryboardSystem
         public void Update(en_StoryboardUpdateType t_UpdateType, float t_f_NewTime)
         {
             //check if disabled
-            if((!Master.activeInHierarchy && DisableBehaviour == en_DisableBehaviours.Pause) || IsPaused)
+            if((Master != null && !Master.activeInHierarchy && DisableBehaviour == en_DisableBehaviours.Pause) || IsPaused)
             {
                 return;
             }
@@ -269,7 +269,7 @@ namespace StoryboardSystem
 
             //First we will do all end parts and all started ones.
             int CyclesToDo = (int)(DurationMS == 0 ? 1 : (currentTime / DurationMS));//starts at 0
-            int CyclesCount = CyclesToDo - CurrentRepeat;
+            int CyclesCount = CyclesToDo;
             //End parts
 
             for(int i = 0; i < CyclesCount && (RepeatAmount == -1 || CurrentRepeat <= RepeatAmount); i++)
@@ -288,7 +288,7 @@ namespace StoryboardSystem
                 float f_Percent = (float)(DurationMS == 0 ? 1 : (currentTime/DurationMS) ) - CyclesToDo;
                
                 //Process only if active gameobject - or reset - for example clear changes and all ...
-                if(Master.activeInHierarchy || DisableBehaviour == en_DisableBehaviours.UpAll)
+                if(Master == null || Master.activeInHierarchy || DisableBehaviour == en_DisableBehaviours.UpAll)
                 {
                     Process(Master, f_Percent, LastProgress);
                 }

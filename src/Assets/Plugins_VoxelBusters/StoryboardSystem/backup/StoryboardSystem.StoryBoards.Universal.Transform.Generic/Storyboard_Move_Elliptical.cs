@@ -31,10 +31,11 @@ namespace StoryboardSystem.Storyboards.Transform
         {
             if(this.Continuous)
             {
-                //Fixed not tested - kinda straight movement with cos + sin;
-                float Angle = (float)Transformation.Evaluate(Alpha * (t_f_Percent - t_f_LastPercent));
-                this.Transform.localPosition = new Vector3(this.Transform.localPosition.x + m_StartValue.x + Center.x + ValueScale.x * Axes.x * Mathf.Cos(Angle),
-                   this.Transform.localPosition.y + m_StartValue.y + Center.y + ValueScale.y * Axes.y * Mathf.Sin(Angle), this.Transform.localPosition.z);
+                //Not tested - moves by the change of cos + sin since the last frame;
+                float Angle = Alpha * (float)Transformation.Evaluate(t_f_Percent);
+                float LastAngle = Alpha * (float)Transformation.Evaluate(t_f_LastPercent);
+                this.Transform.localPosition = new Vector3(this.Transform.localPosition.x + ValueScale.x * Axes.x * (Mathf.Cos(Angle) - Mathf.Cos(LastAngle)),
+                   this.Transform.localPosition.y + ValueScale.y * Axes.y * (Mathf.Sin(Angle) - Mathf.Sin(LastAngle)), this.Transform.localPosition.z);
             }
             else
             {

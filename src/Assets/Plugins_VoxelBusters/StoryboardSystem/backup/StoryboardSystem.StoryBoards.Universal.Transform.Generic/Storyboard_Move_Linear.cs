@@ -21,7 +21,7 @@ namespace StoryboardSystem.Storyboards.Transform
             //new,old
             if(this.Continuous)
             {
-                float V = (float)Transformation.Evaluate(t_f_Percent - t_f_LastPercent); ;
+                float V = (float)(Transformation.Evaluate(t_f_Percent) - Transformation.Evaluate(t_f_LastPercent));
                 this.Transform.localPosition = new Vector3(this.Transform.localPosition.x + ValueScale.x * V,
                    this.Transform.localPosition.y + ValueScale.y * V, this.Transform.localPosition.z + ValueScale.z * V);
             }

@@ -27,9 +27,9 @@ namespace StoryboardSystem.Storyboards.Transform
         {
             if(this.Continuous)
             {
-                float V = (float)Transformation.Evaluate(t_f_Percent - t_f_LastPercent);
-                this.Transform.localPosition = new Vector3(this.Transform.localPosition.x + ValueScale.x * V,
-                   this.Transform.localPosition.y + ValueScale.y * V, this.Transform.localPosition.z + ValueScale.z * V);
+                Vector3 D = Path.GetPosition((float)Transformation.Evaluate(t_f_Percent)) - Path.GetPosition((float)Transformation.Evaluate(t_f_LastPercent));
+                this.Transform.localPosition = new Vector3(this.Transform.localPosition.x + ValueScale.x * D.x,
+                   this.Transform.localPosition.y + ValueScale.y * D.y, this.Transform.localPosition.z + ValueScale.z * D.z);
             }
             else
             {

@@ -39,8 +39,8 @@ namespace StoryboardSystem.Storyboards.Transform
                 V -= L;
 
 
-                this.Transform.localRotation = Quaternion.Euler(this.Transform.localRotation.eulerAngles.x + m_StartValue.x + ValueScale.x * V,
-                   this.Transform.localRotation.eulerAngles.y + m_StartValue.y + ValueScale.y * V, this.Transform.localRotation.eulerAngles.z + m_StartValue.z + ValueScale.z * V);
+                this.Transform.localRotation = Quaternion.Euler(this.Transform.localRotation.eulerAngles.x + ValueScale.x * V,
+                   this.Transform.localRotation.eulerAngles.y + ValueScale.y * V, this.Transform.localRotation.eulerAngles.z + ValueScale.z * V);
             }
             else
             {

@@ -1029,7 +1029,11 @@ public class GuildWindow : GenericWindow
 
                 // Show it in Guild window.
                 this.ranksInfoButton.gameObject.GetComponent<SpriteRenderer>().color = this.GetRankIconColor(rank_id);
-                this.playerRankIcon.sprite = this.GetRankIconSprite(rank_id);
+                this.playerRankIcon.gameObject.SetActive(rank_id != -1);
+                if (rank_id != -1)
+                {
+                    this.playerRankIcon.sprite = this.GetRankIconSprite(rank_id);
+                }
                 this.playerRankInfoLabel.SetText(Translate.Simple("GuildRank" + rank_id));
 
                 if (rank_id < GuildRanksConfig.config.guildRanks.Length - 1)

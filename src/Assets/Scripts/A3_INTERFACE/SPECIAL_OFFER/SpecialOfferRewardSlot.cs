@@ -146,9 +146,12 @@ public class SpecialOfferRewardSlot : GUIBinder<SpecialOfferReward>
             {
                 imgReward.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX);
 
-                overlay.gameObject.SetActive(true);
-                overlay.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX_OVERLAY);
-                overlay.color = ReferenceDictionary.GetColor(btl.ToEnum<ReferenceDictionary.COLOR_KEY>());
+                if (overlay != null)
+                {
+                    overlay.gameObject.SetActive(true);
+                    overlay.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX_OVERLAY);
+                    overlay.color = ReferenceDictionary.GetColor(btl.ToEnum<ReferenceDictionary.COLOR_KEY>());
+                }
                 imgReward.transform.localScale = BottleButtonScript.GetIconScale(type);
             }
             else if (type == BottleType.COLLECTABLE)

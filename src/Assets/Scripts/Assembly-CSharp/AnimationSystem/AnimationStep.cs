@@ -133,7 +133,7 @@ namespace AnimationSystem
                 {
                     if (step is AnimationStepWalk)
                     {
-                        if ((step as AnimationStepWalk).EndDirection != null)
+                        if ((step as AnimationStepWalk).EndDirection != null && uAnim != null)
                         {
                             uAnim.CurrentAnimationDirection = ((AnimationStepWalk)step).EndDirection.Value;
                         }

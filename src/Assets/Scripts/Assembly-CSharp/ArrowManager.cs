@@ -137,6 +137,7 @@ public class ArrowManager
         if (tooltip != null)
         {
             GameObject.Destroy(tooltip);
+            tooltip = null;
         }
     }
 

@@ -39,7 +39,7 @@ public class HeroRespawnBar : IAutoUpdatable
 			currentTime += CoreScript.DynamicDelta;
 			theBarScript.Percent = currentTime / respawnTime;
 					
-			if (theBarScript.Percent > 1)
+			if (theBarScript.Percent >= 1)
 			{
 				theBarScript.Percent = 1f;
 				currentTime = respawnTime;

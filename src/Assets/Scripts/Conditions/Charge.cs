@@ -46,6 +46,8 @@ namespace Conditions
             else if (currentDuration > 0)
             {
                 currentDuration -= Time.deltaTime;
+                if (currentDuration <= 0)
+                    currentCooldown = cooldown;
                 if (currentTarget == null || currentTarget.IsDead)
                 {
                     currentDuration = 0;

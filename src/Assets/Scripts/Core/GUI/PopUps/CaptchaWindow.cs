@@ -109,7 +109,7 @@ public class CaptchaWindow : GenericWindow {
     }
 
     public override void OnWindowClose() {
-        GenericWindowPrefabProperties.Instance.closeButton.gameObject.SetActive(false);
+        GenericWindowPrefabProperties.Instance.closeButton.gameObject.SetActive(true);
     }
 
     public override bool OnAndroidBackButtonClick() {

@@ -96,6 +96,7 @@ public class TextBoxScrollScript : MonoBehaviour
         StartOnce();
 
         TextBox.SetText("<" + styleName + ">" + stringToSet);
+        TextBox.RenderText();
         RefreshScrollSize();
     }
 

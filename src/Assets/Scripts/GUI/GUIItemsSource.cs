@@ -91,7 +91,13 @@ public class GUIItemsSource : IEnumerable<Transform>
 		int n_Index = 0;
 		object[] t_Array = new List<object>( t_Source.OfType<object>() ).ToArray();
 
-		foreach( Transform t_Item in this )
+		bool t_bl_IgnoreInactives = IgnoreInactives;
+		if ( t_DestroyAction == en_DestroyAction.Hide )
+			IgnoreInactives = false;
+		List<Transform> t_Items = this.ToList();
+		IgnoreInactives = t_bl_IgnoreInactives;
+
+		foreach( Transform t_Item in t_Items )
 		{
 			GUIBinder t_Binder = t_Item.GetComponent<GUIBinder>();			
 

@@ -83,7 +83,7 @@ public class GUIScalerBehaviour : MonoBehaviour
 
 		if ( t_Scaler == null && t_bl_AddScaler )
 		{
-			Sprite lastSprite = t_SpriteRenderer.sprite = null;
+			Sprite lastSprite = t_SpriteRenderer.sprite;
 			if ( lastSprite == null ) 
 			    AddToObject( t_SpriteRenderer.gameObject );
 

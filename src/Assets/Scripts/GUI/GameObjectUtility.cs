@@ -22,8 +22,9 @@ public static class GameObjectUtility
 	/// </summary>
 	public static void DestroyAllChildren( this GameObject t_Parent )
 	{
-		foreach( Transform t_Child in t_Parent.transform )
+		for( int t_i = t_Parent.transform.childCount - 1; t_i >= 0; t_i-- )
 		{
+			Transform t_Child = t_Parent.transform.GetChild( t_i );
 			t_Child.SetParent( null );
 			Object.Destroy( t_Child.gameObject );
 		}

@@ -74,6 +74,7 @@ public class HireWindow : GenericWindow {
 
         trainUnitButton.OnClickMethod = () =>
         {
+            if (selectedUnit == null) return;
             var cstInfoWindow = ElementManager.Get<TrainingDetailsWindow>("WindowType." + WindowType.TRAINING_DETAILS);
             cstInfoWindow.ActiveUnit = selectedUnit.unitType;
 

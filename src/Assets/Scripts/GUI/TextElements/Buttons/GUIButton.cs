@@ -51,6 +51,12 @@ public class GUIButton : MonoBehaviour
 
 	}
 
+	private void OnDisable()
+	{
+		IsMouseInside = false;
+		ButtonsWithMouse.Remove(this);
+	}
+
 	private void OnMouseDown()
 	{
 		OnDown();

@@ -357,6 +357,7 @@ public class TransformCollectablesScript: GenericWindow
 	public void SetOpenParams(Rarity rarity, bool upgrade)
 	{
 		upgradeTransform = upgrade;
+		costSet = false;
 		RefreshChangeInfo();
         RefreshSelectedRarityInfo(rarity);
     }
@@ -414,6 +415,7 @@ public class TransformCollectablesScript: GenericWindow
     private void ChangeMode()
     {
 		upgradeTransform = !upgradeTransform;
+		costSet = false;
 		if(upgradeTransform && selectedRarity == Rarity.COMMON)
 		{
 			PrepareSlots();
@@ -594,8 +596,9 @@ public class TransformCollectablesScript: GenericWindow
 					if(hcSlot.HeroNum != 0)
 					{
 						TransferHero(true, hcSlot.HeroNum, 1);
-						CountOfTransformation--;
-						if(CountOfTransformation == 0)
+						if(!upgradeTransform)
+							CountOfTransformation--;
+						if(upgradeTransform || CountOfTransformation == 0)
 						{
 							hcSlot.HeroNum = 0;
 							hcSlot.Disable(Color.white);
@@ -651,7 +654,7 @@ public class TransformCollectablesScript: GenericWindow
 				
 				if(createdButton != null)
 				{
-					TransferHero(false, hcSlot.HeroNum, CountOfTransformation);
+					TransferHero(false, hcSlot.HeroNum, upgradeTransform ? 1 : CountOfTransformation);
 					if(hcSlot.StonesCount == 0 || selectedCollectables[0].HeroNum != hcSlot.HeroNum)
 					{
 						RefreshScroll();

@@ -181,8 +181,8 @@ public class GuildUpgradesWindow : GenericWindow
         bankPVal.SetText(SpecialMath.FormatNumber(GameData.GetGuildPrimary()));
         bankSVal.SetText(SpecialMath.FormatNumber(GameData.GetGuildSecondary()));
 
-        int valueMaxP = (int)GuildUpgradeConfig.Load(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_P).upgrades[GameData.Player.GetGuildUpgradesLevels(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_P)].value;
-        int valueMaxS = (int)GuildUpgradeConfig.Load(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_S).upgrades[GameData.Player.GetGuildUpgradesLevels(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_S)].value;
+        int valueMaxP = (int)GuildUpgradeConfig.Load(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_P).upgrades[Mathf.Max(0, GameData.Player.GetGuildUpgradesLevels(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_P))].value;
+        int valueMaxS = (int)GuildUpgradeConfig.Load(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_S).upgrades[Mathf.Max(0, GameData.Player.GetGuildUpgradesLevels(GuildUpgradeConfig.GUILD_UPGRADE.GUILD_BANK_S))].value;
 
         if (valueMaxP == 0)
             bankP.Percent = 0;

@@ -78,7 +78,7 @@ public class SpellHealth : SpellItem
                             {
                                 TasksManager.IncreaseProgressIfContains(TasksManager.TaskID.TASK10, 1);
                                 alreadyHealedUnits.Add(item);
-                                item.Heal(item.MaxHealth - item.CurrentHealth, 1.0f, true);
+                                item.Heal(-healingOrDamagePoints, 1.0f, true);
                             }
                             else
                             {

@@ -47,7 +47,7 @@ public class SpellNuke : MonoBehaviour
                 
                 if (spellBounds.Contains(unit.position))
                 {
-                    int dmg = ScalingManager.GetUltraSpellDamageScaling(Mathf.RoundToInt(unit.MaxHealth * percentDamage - flatDamage));
+                    int dmg = ScalingManager.GetUltraSpellDamageScaling(Mathf.RoundToInt(unit.MaxHealth * percentDamage + flatDamage));
                     unit.CurrentHealth -= dmg;
 
                     SpecialMath.SpawnFloatingCombatText(-dmg, unit.position, 0f, null, 1.5f);

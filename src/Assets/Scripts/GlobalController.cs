@@ -289,7 +289,7 @@ public class GlobalController : MonoBehaviour
             PlayerPrefs.Save();
         }
 
-        if (SelectedLangCode == "AR")
+        if (string.Equals(SelectedLangCode, "AR", StringComparison.OrdinalIgnoreCase))
         {
             CatlikeCoding.TextBox.TextBox.AssumeArabic = true;
             ModeRightToLeft = true;

@@ -443,13 +443,18 @@ public class EasingManager : IAutoUpdatable
     {
         List<ulong> easingToRemove = new List<ulong>();
 
-        foreach (KeyValuePair<ulong, EasingData> pair in instance.allEasingData)
+        foreach (KeyValuePair<ulong, EasingData> pair in new List<KeyValuePair<ulong, EasingData>>(instance.allEasingData))
         {
+            if (!instance.allEasingData.ContainsKey(pair.Key))
+            {
+                continue;
+            }
             EasingData ed = pair.Value;
 
             if (ed.IsDestroyed)
             {
                 easingToRemove.Add(pair.Key);
+                PlayNext(ed);
                 continue;
             }
 

@@ -80,6 +80,8 @@ namespace StoryboardSystem.Common
                 }
                 public static bool operator ==(StoryboardProperty_Value t_A, StoryboardProperty_Value t_B)
                 {
+                    if (ReferenceEquals(t_A, t_B)) return true;
+                    if (ReferenceEquals(t_A, null) || ReferenceEquals(t_B, null)) return false;
                     return t_A.Raw==t_B.Raw;
                 }
                 public static bool operator !=(StoryboardProperty_Value t_A, StoryboardProperty_Value t_B)

@@ -218,7 +218,7 @@ public class SimpleScrollY : MonoBehaviour
             {
                 isDisabled = totalScrollAreaSize == 0f;
             }
-            scrollManager.Scroll = Mathf.Clamp(scrollManager.Scroll, 0f, totalScrollAreaSize);
+            scrollManager.Scroll = Mathf.Clamp(scrollManager.Scroll, (0f - num) * totalScrollAreaSize, (1f - num) * totalScrollAreaSize);
         }
     }
 

@@ -56,6 +56,11 @@ namespace Skills
                 spawnPositionY = summoner.Target.DataPosY;
             }
 
+            if (!HasFreeSpawnTile(spawnPositionX, spawnPositionY))
+            {
+                return;
+            }
+
             int randX;
             int randY;
             do
@@ -79,6 +84,21 @@ namespace Skills
             UnitManager.Instance.Add(clone);
 
             SpawnSpecialEffectUnclearStatic("FxPrefabs/DellingMinionSpawn", XffectManager.XffectType.DELLING_MINION_SPAWN, summoner, clone, -5.0f, 0.0f);
+        }
+
+        private static bool HasFreeSpawnTile(int x, int y)
+        {
+            for (int dx = -2; dx <= 2; dx++)
+            {
+                for (int dy = -2; dy <= 2; dy++)
+                {
+                    if (dx != 0 && dy != 0 && Map.IsInBorders(x + dx, y + dy) && Map.IsWalkable(x + dx, y + dy))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         public override string ProcessTranslation()

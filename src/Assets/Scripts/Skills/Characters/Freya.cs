@@ -20,6 +20,7 @@ namespace Skills
         {
             if (self.Target != null && self.Target.IsAlive)
             {
+                var target = self.Target;
                 ProjectileManager.AddProjectile(new Projectile(self, new TargetUnit(self.Target), 0, null, true, true, (aTarget) =>
                 {
                     if (aTarget.IsUnit)
@@ -30,10 +31,10 @@ namespace Skills
                         {
                             float totalDebuff = Debuff * attributeValue;
 
-                            List<Unit> units = Skill.GetUnitsInRadius(self.Target.position, !self.IsFriendly, Skill.RadiusInTiles(AOE_TILES_RADIUS));
+                            List<Unit> units = Skill.GetUnitsInRadius(target.position, !self.IsFriendly, Skill.RadiusInTiles(AOE_TILES_RADIUS));
                             foreach (Unit unit in units)
                             {
-                                if (unit == self.Target)
+                                if (unit == target)
                                 {
                                     continue;
                                 }

@@ -254,7 +254,7 @@ public class Tutorial : MonoBehaviour {
 		int i = 1;
 		SpeechBubble.ShowHelper(helper, left, darkness);
 		for(; i < length + 1; i++) {
-			if (i == length - 1) {
+			if (i == length) {
 				SpeechBubble.AddBubble(Translate.Simple("Tutorial." + key + "." + i), left, action);
 			}else{
 				SpeechBubble.AddBubble(Translate.Simple("Tutorial." + key + "." + i), left);

@@ -51,8 +51,27 @@ public class AnyMeshRenderer : MonoBehaviour
 		if (sharedMeshes.ContainsKey(sprite))
 		{
 			MeshData newData = sharedMeshes[sprite];
-			MeshCount myMeshCount = newData.uniqueColors[Color.white];
-			myMeshCount.count++;
+			MeshCount myMeshCount;
+			if (newData.uniqueColors.TryGetValue(Color.white, out myMeshCount))
+			{
+				myMeshCount.count++;
+			}
+			else
+			{
+				Mesh whiteMesh = null;
+				foreach (MeshCount other in newData.uniqueColors.Values)
+				{
+					whiteMesh = Instantiate(other.mesh) as Mesh;
+					whiteMesh.name = other.mesh.name;
+					break;
+				}
+				Color32[] whiteColors = new Color32[whiteMesh.vertices.Length];
+				Color32 white = Color.white;
+				for (int i = 0; i < whiteColors.Length; i++)
+					whiteColors[i] = white;
+				whiteMesh.colors32 = whiteColors;
+				newData.uniqueColors.Add(Color.white, new MeshCount { mesh = whiteMesh, count = 1 });
+			}
 			myMeshData = newData;
 		}
 		else

@@ -522,7 +522,7 @@ public partial class GS_Events {
             OnReceiveStruct data = OnReceive(response);
             if (data.noErrors && data.success != null)
             {
-                IEnumerable<object> temp = (IEnumerable<object>)((IDictionary<string, object>)(data.success.BaseData)["USED_ID"]);
+                IEnumerable<object> temp = ((IEnumerable)data.success.BaseData["USED_ID"]).Cast<object>();
                 for (int i = 0; i < temp.Count(); i++)
                 {
                     ResourceGenerator buffer = (ResourceGenerator) Map.FindBuildingByID(int.Parse(temp.ElementAt(i).ToString()));

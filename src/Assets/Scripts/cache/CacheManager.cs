@@ -329,6 +329,7 @@ public class CacheManager {
 			MiscCache miscType = (MiscCache)Enum.Parse(typeof(MiscCache), key, true);
 			if(instance.miscData.ContainsKey(miscType)){	instance.miscData[miscType] = data;	}
 			else { instance.miscData.Add(miscType, data); }
+			parsedMiscCache.Remove(miscType);
 		} else if(instance.dungeonTypes.Contains(key)){
 			DungeonHelper.MapName dungeonMap = key.ToEnum<DungeonHelper.MapName>();
 			if(instance.dungeonData.ContainsKey(dungeonMap)){	instance.dungeonData[dungeonMap] = data;	}

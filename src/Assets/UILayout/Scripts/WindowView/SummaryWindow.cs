@@ -1401,6 +1401,10 @@ public class SummaryWindow: GenericWindow {
 		
 		SetScroll(scrollManagerXBottom, counterContainer);
 		refreshedBottom = false;
+
+		playerDeadHeroes.RemoveAll((Hero h) => h.Id == id);
+		RefreshPlayButton (playNextButton);
+		RefreshPlayButton (playAgainButton);
 	}
 	#endregion
 	

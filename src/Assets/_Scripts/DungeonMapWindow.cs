@@ -122,10 +122,11 @@ public class DungeonMapWindow : GenericWindow
 
         ElementManager.Get<BlitzDialog>("BlitzDialog").ClearIterator();
         var dungeonID = "Dungeon" + currentWorldNum + "R" + currentRoomNumber;
-        AchievementManager.Find(AchievementStructures.AchievementCondition.DUNGEON_LEVEL).AddProgress(1);
-        TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK36);
+        AchievementManager.Find(AchievementStructures.AchievementCondition.DUNGEON_LEVEL).AddProgress(blitzCount);
+        for(int t = 0; t < blitzCount; ++t)
+            TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK36);
         if(TasksManager.ContainsTask(TasksManager.TaskID.TASK37) && int.Parse(TasksManager.GetTaskByID(TasksManager.TaskID.TASK37).parameters[1]) == currentWorldNum)
-            TasksManager.IncreaseProgress(TasksManager.TaskID.TASK37, 1, 0, true, null, true);
+            TasksManager.IncreaseProgress(TasksManager.TaskID.TASK37, blitzCount, 0, true, null, true);
         LimitManager.IncreaseLimitTasksProgress(costMulti*(1 + LimitManager.entryCost["HERO_DUNGEON_" + currentWorldNum]));
 
         for(int i = 1; i <= blitzCount; ++i)

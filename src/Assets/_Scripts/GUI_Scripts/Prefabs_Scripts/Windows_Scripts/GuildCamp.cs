@@ -82,7 +82,7 @@ public class GuildCamp : Building
 
 	public override void Select ()
 	{
-		if (Main.gameplayType == GameplayType.Village && !IsSelected && IsBuilt && !IsUnderConstruction && guildMarker != null && WindowManager.CurrentWindow == WindowType.LOADING)
+		if (Main.gameplayType == GameplayType.Village && !IsSelected && IsBuilt && !IsUnderConstruction && guildMarker != null && WindowManager.CurrentWindow != WindowType.LOADING)
 		{
 			guildMarker.CollectTrophies();
 		}

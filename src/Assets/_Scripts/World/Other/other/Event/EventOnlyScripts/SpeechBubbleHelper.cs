@@ -478,18 +478,23 @@ public class SpeechBubbleHelper : MonoBehaviour
         }
 
         //* Immediately call this custom method to allow MissionManager to progress immediately
-        updates.Enqueue(new MagicalUpdate
+        MagicalUpdate skipUpdate = new MagicalUpdate
         {
-            update = () =>
+            customAction = () =>
             {
                 foreach(SimpleDelegate customAction in remainingCustomActions)
                 {
                     customAction.Invoke();
                 }
-
-                updates.Dequeue();
             }
-        });
+        };
+        skipUpdate.update = () =>
+        {
+            skipUpdate.customAction();
+
+            updates.Dequeue();
+        };
+        updates.Enqueue(skipUpdate);
     }
 
     public bool AllowTap

@@ -615,8 +615,10 @@ public class HeroUnit : Unit {
 
       Vector3 pos2 = ownerTextBox.transform.position;
 
-      ownerTextBox.transform.position = new Vector3(pos2.x, pos2.y, heroLevelLabel.label.gameObject
-                                                                                   .transform.position.z);
+      ownerTextBox.transform.position = new Vector3(pos2.x, pos2.y, heroLevelLabel != null
+                                                                    ? heroLevelLabel.label.gameObject
+                                                                                   .transform.position.z
+                                                                    : pos2.z);
     } //if
   } //SetInvader
 

@@ -201,7 +201,8 @@ public class AvatarMiniatureScript : ButtonScript, ISetShaderProperties {
 			}
 			else
 			{
-				bannerSprite = nameBG.sprite;
+				if ( nameBG != null )
+					bannerSprite = nameBG.sprite;
 			}			
 		}
 
@@ -214,7 +215,7 @@ public class AvatarMiniatureScript : ButtonScript, ISetShaderProperties {
 
 	public void SetAsMercenary() {
 		frame.enabled = false;
-		SpriteRenderer subFrame = new GameObject("SubFrame"){ transform = { localScale = Vector3.one, parent = frame.transform , localPosition = Vector3.zero } }.AddComponent<SpriteRenderer>();
+		SpriteRenderer subFrame = new GameObject("SubFrame"){ transform = { parent = frame.transform , localScale = Vector3.one, localPosition = Vector3.zero } }.AddComponent<SpriteRenderer>();
 		subFrame.sprite = ReferenceDictionary.GetSprite (ReferenceDictionary.REFERENCE_KEY.MERCENARY_FRAME);
 		heroSymbol.gameObject.SetActive(false);
 	}
@@ -333,7 +334,7 @@ public class AvatarMiniatureScript : ButtonScript, ISetShaderProperties {
 	
 	public void RemoveSpecialIcon() {
 		if (specialIcon != null)
-			Destroy(specialIcon);
+			Destroy(specialIcon.gameObject);
 	}
 
 	private float lastLeft = 0f;

@@ -160,7 +160,7 @@ public class PartySelectorWindow : GenericWindow
         var storageSortedByUpgrade = HeroManager.DictionaryOfHeroes.OrderBy(h => h.Value.SortingValue);
         foreach (var entry in storageSortedByUpgrade)
         {
-            if (!entry.Value.IsRespawning && !QuestManager.IsHeroQuesting(entry.Key) && entry.Value != InvadersManager.Instance.InvaderHero)
+            if (entry.Value.Id >= 0 && !entry.Value.IsRespawning && !QuestManager.IsHeroQuesting(entry.Key) && entry.Value != InvadersManager.Instance.InvaderHero)
             {
                 clonedArray[clonedArrayFreeID] = entry.Value;
                 slotPrefabs[clonedArrayFreeID].SetHero(entry.Value);
@@ -226,7 +226,7 @@ public class PartySelectorWindow : GenericWindow
 
     private void OnPartySlotClick(HeroDataSlot caller)
     {
-        if (clonedArrayFreeID == 0)
+        if (caller.UniqueID >= clonedArrayFreeID)
             return;
 
         // remove old

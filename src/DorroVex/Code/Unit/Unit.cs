@@ -903,7 +903,7 @@ public abstract partial class Unit : BetterObjectForUnit {
                     Vector2 targetNewPosition = new Vector2(Target.dataPosX, Target.dataPosY);
                     //  If movet target aconders, reset path 
                     if (targetLastPosition != targetNewPosition && !pathWithJump) {
-						path.RemoveFirst();
+						if (path.Count > 0) path.RemoveFirst();
 
 						if (path.Count > 0) Astar.RemoveSingle(path.First.Value, AttackType, isFriendly);
                         targetLastPosition = targetNewPosition;

@@ -86,6 +86,7 @@ public class GUIIconManager : MonoBehaviour
             CheckOptions();
             CheckRanking();
             CheckAchievements();
+            CheckUpgrades();
             CheckTasks();
             CheckDaily();
             CheckChest();

@@ -47,7 +47,7 @@ public static class UnitsAnimationLOD {
 
             } else {
 
-                if (allAnimations[i].IsGhost)
+                if (allAnimations[i].IsGhost || allAnimations[i].UnitSkin != null)
                     continue;
                 allAnimations[i].spriteRenderer.sharedMaterial = material;
             }

@@ -28,7 +28,7 @@ public class Witch : Unit
 
 	public override int ProcessDamageDealtToUnit(int inputDamage, Unit targetUnit, DAMAGE_SOURCE_FLAG damageSourceFlag)
 	{
-		if (targetUnit.IsFriendly)
+		if (targetUnit.IsFriendly == IsFriendly)
 		{
 			if (Type == UnitType.WITCH)
 				inputDamage = -UnitConfig.Get(UnitType.WITCH).ApplyHealingMultiplier(inputDamage, currentLevels);

@@ -130,13 +130,12 @@ public class CheatDetectionManager
                 foreach (KeyValuePair<string, uint> p in c.spawnData)
                 {
                     cToSend.Add(p.Key, p.Value);
-                    numTroopTypes++;
                 }
-
-                c.spawnData.Clear();
 
                 GS_Events.RequestEvent(GS_Events.AnalyseSpawnData, cToSend);
             }
+
+            c.spawnData.Clear();
 
             if (numTroopTypes <= 4)
             {

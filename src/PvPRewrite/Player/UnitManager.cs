@@ -1353,13 +1353,10 @@ public class UnitManager
 
                     float currentMag = deltaX * deltaX + deltaY * deltaY;
 
-                    if (closestDistance > currentMag)
+                    if (closestDistance > currentMag && SpecialMath.EllipticalCollision(rangeCenter, unit.position, range))
                     {
                         closestDistance = currentMag;
-                        if (SpecialMath.EllipticalCollision(rangeCenter, unit.position, range))
-                        {
-                            closestUnit = unit;
-                        }
+                        closestUnit = unit;
                     }
                 }
             }

@@ -122,7 +122,7 @@ public class SimpleHealthBar
 	/// <value>The max value.</value>
 	public int MaxValue {
 		get {
-			return maxValue+ExtraHeal;
+			return maxValue;
 		}
 		set {
 			maxValue=value+ExtraHeal;

@@ -90,6 +90,7 @@ public class ServerSyncScript : MonoBehaviour, IAutoUpdatable {
     
     public void ResetTip() {
         int i;
+        while (tipIdToExclude.Count > 0 && tipIdToExclude.Count >= tipIcons.Length) tipIdToExclude.RemoveAt(0);
         do {
             i = UnityEngine.Random.Range(1, tipIcons.Length + 1);
         } while (tipIdToExclude.Contains(i));

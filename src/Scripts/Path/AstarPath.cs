@@ -102,10 +102,11 @@ public class AstarPath
     {
         pathWithJump = false;
         LinkedList<Vector2> path = new LinkedList<Vector2>();
+        LinkedListNode<Vector2> startNode = null;
 
         //Check if the starting node of this path is walkable
         if (Map.IsWalkable((int)pathStartNode.coord.x, (int)pathStartNode.coord.y, false))
-            path.AddFirst(pathStartNode.coord);
+            startNode = path.AddFirst(pathStartNode.coord);
 
         //Traverse the other paths
         for (AstarPath currentPath = nextPath; currentPath != null; currentPath = currentPath.nextPath)
@@ -142,7 +143,8 @@ public class AstarPath
                 }
             }
         }
-        path.RemoveLast();
+        if (startNode != null)
+            path.Remove(startNode);
         return path;
     }
 }

@@ -111,6 +111,7 @@ public class ChangeBuildingScript : MonoBehaviour {
 						while(BarracksManager.GetBuildingByArrayID(id, bType) != null && BarracksManager.GetBuildingByArrayID(id, bType).IsUnderConstruction) id--;
 						ShowBasicRotation(id);
 					} else { //so, we can rotate by bonus
+						commonData.bonusIterator = commonData.bonusRotation.Length - 1;
 						ShowBonusRotation(false);
 					}
 				} else {
@@ -143,6 +144,7 @@ public class ChangeBuildingScript : MonoBehaviour {
 						while(BarracksManager.GetBuildingByArrayID(id, bType) != null && BarracksManager.GetBuildingByArrayID(id, bType).IsUnderConstruction) id++;
 						ShowBasicRotation(id);
 					} else { //so, we can rotate by bonus
+						commonData.bonusIterator = 0;
 						ShowBonusRotation(true);
 					}
 				} else {

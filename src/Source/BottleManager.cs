@@ -458,6 +458,10 @@ public class BottleManager
                             GS_Events.RequestEvent(GS_Events.BottleUse, bottle, count, li, null, action);
                         });
                     }
+                    else
+                    {
+                        GS_Events.RequestEvent(GS_Events.BottleUse, bottle, count, li, null, action);
+                    }
                     return;
                 }
                 else
@@ -812,7 +816,7 @@ public class BottleManager
             case Bottle.DRAGON:
             case Bottle.WITCH:
             {
-                slip = 0;
+                slip = stackSize;
                 setLockItemInSliderDialog = true;
                 title = Translate.Simple("Bottle.Unit") + " " + Translate.Simple("Unit." + bottle.ToString());
             }

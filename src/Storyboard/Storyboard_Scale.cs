@@ -35,9 +35,9 @@ namespace StoryboardSystem.Storyboards.Transform
 				l_f_percent = l_f_percent-l_f_Lastpercent;
 				
 				this.Transform.localScale = new Vector3( 
-				                                        this.Transform.localScale.x + m_StartValue.x + ValueScale.x *l_f_percent,
-				                                        this.Transform.localScale.y + m_StartValue.y + ValueScale.y *l_f_percent,
-				                                        this.Transform.localScale.z + m_StartValue.z + ValueScale.z *l_f_percent
+				                                        this.Transform.localScale.x + ValueScale.x *l_f_percent,
+				                                        this.Transform.localScale.y + ValueScale.y *l_f_percent,
+				                                        this.Transform.localScale.z + ValueScale.z *l_f_percent
 				                                        );
 
 			}

@@ -300,6 +300,8 @@ public class EditConditionalScript : AbstractConditionalScript
 	{
 		LockItem li = GlobalLock.Create();
 		li.text = Translate.Simple("Label.LoadingSetup", false);
+		try
+		{
 
 		yield return new WaitForSeconds(.5f);
 
@@ -317,6 +319,10 @@ public class EditConditionalScript : AbstractConditionalScript
 			Building.BUILDING_TYPE bType = (Building.BUILDING_TYPE)SpecialMath.ToEnum<Building.BUILDING_TYPE>(pos.GetString("Type"));
 
 			EditBottomPanelScript.StashBuilding b = ebpScript.FindInStash(buildingID);
+			if (b == null)
+			{
+				continue;
+			}
 
 			Map.SelectBuildingIfPossible(bType, id_to_level[buildingID]);
 			Building newbuilding = Map.GetSelectedBuildingInfo().GetBuilding;
@@ -361,7 +367,11 @@ public class EditConditionalScript : AbstractConditionalScript
 
 		yield return new WaitForSeconds(.5f);
 
-		li.Release();
+		}
+		finally
+		{
+			li.Release();
+		}
 	}
 	#endregion
 

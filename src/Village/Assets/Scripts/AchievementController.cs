@@ -83,7 +83,7 @@ public class AchievementController
     {
         if (IsAuthenticated)
         {
-            int startID = (sum - 5)/5;
+            int startID = sum/5 - 1;
 
             if (startID >= 0)
             {

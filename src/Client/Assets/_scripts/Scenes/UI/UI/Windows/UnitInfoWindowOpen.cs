@@ -8,6 +8,7 @@ public class UnitInfoWindowOpen : ButtonScript
     {
         OnClickMethod = delegate
         {
+            if (hireWindow.selectedUnit == null) return;
             UnitInfoWindow.unitTypeInfo = hireWindow.selectedUnit.unitType;
             WindowManager.OpenWindow(WindowType.UNITINFO, true);
         };

@@ -260,9 +260,12 @@ public class BottleButtonScript : ButtonScript
         else if (BottleType == BottleType.BOX)
         {
             bottleIcon.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX);
-            overlay.gameObject.SetActive(true);
-            overlay.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX_OVERLAY);
-            overlay.color = ReferenceDictionary.GetColor(SpecialMath.ToEnum<ReferenceDictionary.COLOR_KEY>(bottle.Value));
+            if (overlay != null)
+            {
+                overlay.gameObject.SetActive(true);
+                overlay.sprite = ReferenceDictionary.GetSprite(ReferenceDictionary.REFERENCE_KEY.BOX_OVERLAY);
+                overlay.color = ReferenceDictionary.GetColor(SpecialMath.ToEnum<ReferenceDictionary.COLOR_KEY>(bottle.Value));
+            }
             transform.localScale = GetIconScale(BottleType);
             transform.localPosition = new Vector3(transform.localPosition.x, DEFAULT_POS_Y,
                                                   transform.localPosition.z);
@@ -302,7 +305,7 @@ public class BottleButtonScript : ButtonScript
 
     public void RefreshOverlayColor()
     {
-        if (BottleType == BottleType.BOX)
+        if (BottleType == BottleType.BOX && overlay != null)
         {
             overlay.color = ReferenceDictionary.GetColor(SpecialMath.ToEnum<ReferenceDictionary.COLOR_KEY>(bottle.Value));
         }

@@ -121,13 +121,13 @@ public class DungeonDetailsWindow : MonoBehaviour
 		
 		string roomName = "Dungeon" + currentWorldNum + "R" + currentRoomNumber;
 
-		AchievementManager.Find(AchievementStructures.AchievementCondition.DUNGEON_LEVEL).AddProgress(1);
+		AchievementManager.Find(AchievementStructures.AchievementCondition.DUNGEON_LEVEL).AddProgress(howMany);
 
-		TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK36, 1);
+		TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK36, howMany);
 
 		if (TasksManager.ContainsTask(TasksManager.TaskID.TASK37) && int.Parse(TasksManager.GetTaskByID(TasksManager.TaskID.TASK37).parameters[1]) == currentWorldNum)
 		{
-			TasksManager.IncreaseProgress(TasksManager.TaskID.TASK37, 1);
+			TasksManager.IncreaseProgress(TasksManager.TaskID.TASK37, howMany);
 		}
 
 		LimitManager.IncreaseLimitTasksProgress(costMulti * (1 + LimitManager.entryCost["HERO_DUNGEON_" + currentWorldNum]));

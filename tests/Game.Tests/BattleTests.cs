@@ -130,6 +130,36 @@ public class BattleTests : GameTest
         Assert.Same(viking, enemy.Target);
     }
 
+    // A unit that has walked all its waypoints follows its target when it steps to another tile.
+    [Fact]
+    public void UnitWithNoWaypointsLeftFollowsItsTargetToAnotherTile()
+    {
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, false, 20, 10);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, true);
+        viking.Target = enemy;
+        System.Reflection.FieldInfo path = typeof(Unit).GetField("path", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        for (int i = 0; i < 30 && path.GetValue(viking) == null; i++)
+            Fight(1, 0.1f, viking);
+        path.SetValue(viking, new LinkedList<Vector2>());
+        Vector3 before = viking.position;
+
+        enemy.DataPosX = 21;
+        Fight(5, 0.1f, viking);
+
+        Assert.NotEqual(before, viking.position);
+    }
+
+    // A tower's target: the enemy closest to the tile it asks about, among those in its range.
+    [Fact]
+    public void ClosestEnemyInRangeIsChosenOverANearerOneOutOfRange()
+    {
+        TestUnit outside = Spawn(Unit.UnitType.VIKING, false, 11, 10);
+        TestUnit inside = Spawn(Unit.UnitType.VIKING, false, 20, 20);
+        RunFrames(1);
+
+        Assert.Same(inside, UnitManager.Instance.GetClosestNotFriendlyUnitInRange(10, 10, inside.position, 1f));
+    }
+
     [Fact]
     public void RangedUnitsProjectileHurtsTheTargetWhenItArrives()
     {
@@ -145,6 +175,24 @@ public class BattleTests : GameTest
 
         Fight(30, 0.05f);
         Assert.InRange(enemy.CurrentHealth, 100 - 36, 100 - 24);
+    }
+
+    // A dragon's fireball burns the area where its target stood, even when the target died on the way.
+    [Fact]
+    public void DragonFireballOnADeadTargetBurnsAroundWhereItDied()
+    {
+        Config(Unit.UnitType.DRAGON, 40, 100, 4f, true);
+        PoolEffect(XffectManager.XffectType.FIREBALL_DRAGON);
+        PoolEffect(XffectManager.XffectType.FIRE_EFFECT_DRAGON);
+        TestUnit target = Spawn(Unit.UnitType.VIKING, false, 13, 10);
+        TestUnit neighbour = Spawn(Unit.UnitType.VIKING, false, 13, 11);
+        TestUnit dragon = Spawn(Unit.UnitType.DRAGON, true);
+
+        ProjectileManager.AddProjectile(new Projectile(dragon, new TargetUnit(target), 40, null));
+        target.Hit(1000, null, Unit.DAMAGE_SOURCE_FLAG.UNIT);
+        Fight(40, 0.05f);
+
+        Assert.True(neighbour.CurrentHealth < 100);
     }
 
     [Fact]
@@ -271,6 +319,30 @@ public class BattleTests : GameTest
         Fight(10, 0.1f, viking);
         Assert.NotEqual(start, viking.position);
     }
+
+    // A charge that runs out before reaching its target waits for its cooldown before the next one.
+    [Fact]
+    public void ChargeThatRunsOutWaitsForItsCooldown()
+    {
+        TestUnit enemy = Spawn(Unit.UnitType.VIKING, true, 16, 10);
+        TestUnit viking = Spawn(Unit.UnitType.VIKING, false);
+        viking.Target = enemy;
+        Conditions.Charge charge = new Conditions.Charge(0.25f, 5f, 0.01f, 100f, 0f);
+        viking.ApplyCondition(charge);
+        bool charged = false, ended = false, chargedAgain = false;
+
+        for (int i = 0; i < 20; i++)
+        {
+            Fight(1, 0.1f, viking);
+            bool charging = charge.GetMovementSpeedMultiplier() > 1;
+            chargedAgain |= charging && ended;
+            ended |= charged && !charging;
+            charged |= charging;
+        }
+
+        Assert.True(ended);
+        Assert.False(chargedAgain);
+    }
     #endregion
 
     #region Tower barrage, spells and scaling
@@ -315,6 +387,28 @@ public class BattleTests : GameTest
         Assert.Equal(100, outside.CurrentHealth);
         Assert.Equal(100, friend.CurrentHealth);
         Assert.True(spellObject == null);
+    }
+
+    // The healing spell heals the friends in its area by its level's amount each half second.
+    [Fact]
+    public void HealingSpellHealsTheFriendsInItsAreaByItsLevelsAmount()
+    {
+        TestUnit friend = Spawn(Unit.UnitType.VIKING, true);
+        friend.Hit(50, null, Unit.DAMAGE_SOURCE_FLAG.TRUE_DAMAGE);
+        GameObject spellObject = new GameObject("SpellHealing");
+        spellObject.SetActive(false);
+        spellObject.transform.position = new Vector3(friend.position.x, friend.position.y, 0f);
+        spellObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        spellObject.AddComponent<MagicSoundPlayer>().SfxHealingHit = new AudioClip[0];
+        SpellHealth spell = spellObject.AddComponent<SpellHealth>();
+        spell.magicType = MagicManager.MAGIC_TYPE.HEALING;
+        spell.spellTarget = SpellItem.SpellTarget.friendly;
+        spell.LoadSpells(new[] { new MagicLevelConfig { effect = 10, secondaryEffect = 0 } });
+
+        spellObject.SetActive(true);
+        RunFrames(2, 0.25f);
+
+        Assert.Equal(60, friend.CurrentHealth);
     }
 
     [Fact]

@@ -199,6 +199,26 @@ public class CoreTests : GameTest
 		Assert.False(EasingManager.Exists(grow));
 	}
 
+	// A queued call that starts an easing of another object, and the easing queued after one whose object is destroyed, both run.
+	[Fact]
+	public void EasingsQueuedOnOtherObjectsRunWhateverHappensBeforeThem()
+	{
+		AutoUpdater.Create();
+		EasingManager.Create();
+		GameObject icon = new GameObject("Icon"), badge = new GameObject("Badge"), doomed = new GameObject("Doomed"), follower = new GameObject("Follower");
+		ulong grow = EasingManager.Add(SpecialMath.EasingLerp, icon, EasingManager.EasingTargetVector3.SCALE, Vector3.one, 2f * Vector3.one, 0.1f);
+		EasingManager.AddAfter(grow, icon, () => EasingManager.Add(SpecialMath.EasingLerp, badge, EasingManager.EasingTargetVector3.SCALE, Vector3.one, 3f * Vector3.one, 0.1f));
+		ulong fade = EasingManager.Add(SpecialMath.EasingLerp, doomed, EasingManager.EasingTargetVector3.SCALE, Vector3.one, 2f * Vector3.one, 0.5f);
+		EasingManager.AddAfter(fade, SpecialMath.EasingLerp, follower, EasingManager.EasingTargetVector3.SCALE, Vector3.one, 3f * Vector3.one, 0.1f);
+
+		RunCoreFrames(2, 0.05f);
+		Object.Destroy(doomed);
+		RunCoreFrames(8, 0.05f);
+
+		Assert.Equal(3f * Vector3.one, badge.transform.localScale);
+		Assert.Equal(3f * Vector3.one, follower.transform.localScale);
+	}
+
 	// A delayed call runs once its time is up, and a cancelled one never runs.
 	[Fact]
 	public void DelayedCallRunsAfterItsTimeAndCancelledOneDoesNot()
@@ -298,6 +318,20 @@ public class CoreTests : GameTest
 		Assert.Equal(3600, level2.upgradeTime);
 		Assert.Equal(3, level2.unlockLevel);
 		Assert.Contains("UpgradeTime", CacheManager.LoadConfigCache("BALLISTA"));
+	}
+
+	// A misc config that the server sends again is read anew from the cache.
+	[Fact]
+	public void MiscConfigSavedAgainIsReadAnew()
+	{
+		CacheManager.CreateInstance();
+		foreach (int cost in new[] { 5, 9 })
+		{
+			CacheManager.PreSave();
+			CacheManager.SaveConfigCache(J("{'EVO_COST':{'T1':" + cost + "}}").toJsonDict(), true);
+			CacheManager.PostSave();
+			Assert.Equal(cost.ToString(), CacheManager.ReadMisc(MiscCache.EVO_COST)["T1"].ToString());
+		}
 	}
 
 	// The options' notifications dialog: a toggle turned off keeps its notification from being queued, turned on again lets it be.

@@ -592,6 +592,22 @@ public class ItemsTests : GameTest
 	}
 
 	[Fact]
+	public void UsingAUnitBottleAsksTheServer()
+	{
+		LoadBottles("{\"VIKING\":{}}", "{\"VIKING\":1}", 10);
+		LoadReferences();
+		dialog.replacePlaceholderScript = Child<ReplacePlaceholderScript>(dialog.gameObject);
+		dialog.replacePlaceholderScript.executeTime = ReplacePlaceholderScript.ExecuteTime.MANUAL;
+		dialog.replacePlaceholderScript.replaceWith = BottleSlot();
+
+		BottleManager.UseBottleWithAction(Bottle.VIKING);
+		Assert.Equal(Translate.Simple("Bottle.Unit") + " " + Translate.Simple("Unit.VIKING"), NextMessage());
+		Accept();
+
+		Assert.Equal("VIKING", Sent("BOTTLE_USE").GetString("BOTTLE"));
+	}
+
+	[Fact]
 	public void APremiumPackTheStoreDoesNotSellLeavesThePremiumAndAsksTheServerNothing()
 	{
 		new GameObject("IAPManager").AddComponent<IAPManager>();

@@ -88,6 +88,26 @@ public abstract class ModesTest : GameTest
 // What runs beside the modes: invaders (occupations), attendance, special offers and cyclic events.
 public class ModesEventsTests : ModesTest
 {
+	// The server-sync shield shows a new loading tip each time it appears, whatever number of tip icons its prefab holds.
+	[Fact]
+	public void SyncShieldShowsATipEachTimeItAppearsWithFewTipIcons()
+	{
+		ServerSyncScript shield = ElementManager.Get("SyncEventShield").GetComponent<ServerSyncScript>();
+		shield.tipIcons = new Sprite[2];
+		System.Threading.Tasks.Task shown = System.Threading.Tasks.Task.Run(() =>
+		{
+			for (int i = 0; i < 4; i++)
+			{
+				shield.gameObject.SetActive(false);
+				shield.AutoUpdate();
+				shield.gameObject.SetActive(true);
+				shield.AutoUpdate();
+			}
+		});
+
+		Assert.True(shown.Wait(5000));
+	}
+
 	#region Invaders
 	// An occupation of another village ends when its time runs out: the server is told, the others go on.
 	[Fact]
@@ -291,6 +311,33 @@ public class ModesEventsTests : ModesTest
 		LoadGame(GameLoadAnswer());
 
 		Assert.Equal(SetupReferenceScript.activeSetup, Sent("SETUP_SET").GetInt("SETUP_ID"));
+	}
+
+	// A saved setup that lists a building no longer in the village is loaded without it: the setup is sent and the screen freed.
+	[Fact]
+	public void LoadingASetupWithAnUnknownBuildingEndsAndFreesTheScreen()
+	{
+		System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		Main.gameplayType = GameplayType.Edit;
+		EditConditionalScript edit = new GameObject("Edit").AddComponent<EditConditionalScript>();
+		edit.rangeToggle = Child<ToggleButtonScript>(edit.gameObject);
+		edit.setups = new SetupReferenceScript[0];
+		edit.ebpScript = new GameObject("EditBottomPanel").AddComponent<EditBottomPanelScript>();
+		edit.ebpScript.stashContainer = new GameObject("Stash");
+		// the stash as the panel's Start leaves it, empty
+		typeof(EditBottomPanelScript).GetField("renderedStash", field).SetValue(edit.ebpScript, new System.Collections.Generic.Dictionary<Building.BUILDING_TYPE, EditBottomPanelScript.StashStructure>());
+		GUIScript gui = new GameObject("GUI").AddComponent<GUIScript>();
+		typeof(GUIScript).GetField("currentScript", field).SetValue(gui, edit);
+		LoadGame(GameLoadAnswer());
+		GameSparksServer.Requests.Clear();
+
+		edit.LoadSetup(Data("{'ID_999':{'x':5,'y':5,'Type':'BARRACKS'}}"), 1);
+		RunFrames(10, 1f);
+
+		Assert.NotNull(Sent("SETUP_SET"));
+		var locks = (System.Collections.Generic.Queue<LockItem>)typeof(GlobalLock).GetField("allLocks", field).GetValue(Object.FindObjectOfType<GlobalLock>());
+		LockItem setupLock = locks.Single(l => l.text == Translate.Simple("Label.LoadingSetup", false));
+		Assert.False((bool)typeof(LockItem).GetField("locked", field).GetValue(setupLock));
 	}
 
 	// After the stand-in's own game load a farm of its village plants knowledge (PLANT_RESOURCES) and, grown, is

@@ -360,6 +360,58 @@ public class VillageTests : GameTest
         Vector2 end = walker.Path.First.Value;
         Assert.Same(hall, Map.GetBuilding((int)end.x, (int)end.y));
         Assert.Equal(new Vector2(6, 20), walker.Path.Last.Value);
+
+        // A unit standing on a blocked tile keeps its first step off it.
+        Walker blocked = new Walker(12, 20);
+        blocked.TargetBuilding = hall;
+        Astar.AddToQueue(blocked);
+        RunFrames(1);
+        Assert.Equal(new Vector2(13, 20), blocked.Path.Last.Value);
+    }
+
+    // A hero's respawn bar ends, and the hero is back, when its time is run to the second.
+    [Fact]
+    public void HeroRespawnBarEndsWhenItsTimeIsRun()
+    {
+        ElementManager.Add("WorldGUI", new GameObject("WorldGUI"));
+        GameObject prefab = Prefab("GUI/Prefabs/HeroRespawnBar");
+        ProgressBarShaderScript bar = prefab.AddComponent<ProgressBarShaderScript>();
+        bar.textBox = Child<CatlikeCoding.TextBox.TextBox>(prefab);
+        bar.foreground = new GameObject("Foreground");
+        bool respawned = false;
+        HeroRespawnBar respawn = new HeroRespawnBar(2);
+        respawn.OnCompleteMethod = () => respawned = true;
+        typeof(CoreScript).GetProperty("DynamicDelta").SetValue(null, 1f);
+
+        for (int i = 0; i < 3; i++)
+            AutoUpdater.Update();
+        typeof(CoreScript).GetProperty("DynamicDelta").SetValue(null, 0f);
+
+        Assert.True(respawned);
+        Assert.True(respawn.IsDestroyed());
+    }
+
+    // A moat's mesh: a second moat of the same sprite gets its white mesh after the first one was coloured.
+    [Fact]
+    public void SecondMoatGetsItsMeshAfterTheFirstIsColoured()
+    {
+        Sprite sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+        AnyMeshRenderer[] moats = new AnyMeshRenderer[2];
+        for (int i = 0; i < moats.Length; i++)
+        {
+            moats[i] = new GameObject("Moat").AddComponent<AnyMeshRenderer>();
+            moats[i].sprite = sprite;
+            moats[i].vertices = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(0, 0.5f, 0) };
+            moats[i].uvs = new[] { Vector2.zero, new Vector2(1, 0), new Vector2(0, 1) };
+            moats[i].triangles = new[] { 0, 1, 2 };
+            if (i == 0)
+                moats[i].SetColor(Color.red);
+        }
+
+        moats[1].SetColor(Color.white);
+
+        Assert.Equal((Color32)Color.white, moats[1].GetComponent<MeshFilter>().sharedMesh.colors32[0]);
+        Assert.Equal((Color32)Color.red, moats[0].GetComponent<MeshFilter>().sharedMesh.colors32[0]);
     }
 
     [Fact]

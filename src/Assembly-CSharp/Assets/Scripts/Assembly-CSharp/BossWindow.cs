@@ -82,21 +82,21 @@ public class BossWindow : GenericWindow
 
   private bool CheckHero()
   {
-    bool flag = false;
+    bool anyHeroReady = false;
     using (List<int>.Enumerator enumerator = HeroManager.GetHeroesSelectedOnPlatforms.GetEnumerator())
     {
       while (enumerator.MoveNext())
       {
         if (!HeroManager.DictionaryOfHeroes[enumerator.Current].IsRespawning)
         {
-          flag = true;
+          anyHeroReady = true;
           break;
         }
       }
     }
-    if (!flag)
-      DialogWindow.AddMessage(Translate.Simple("BossInfo.NoHeroesTitle"), Translate.Simple("BossInfo.NoHeroesDesc"), (SimpleDelegate) null, false, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
-    return flag;
+    if (!anyHeroReady)
+      DialogWindow.AddMessage(Translate.Simple("BossInfo.NoHeroesTitle"), Translate.Simple("BossInfo.NoHeroesDesc"), null, false, null, null, null);
+    return anyHeroReady;
   }
 
   public override void OnWindowManagerStart()
@@ -106,7 +106,7 @@ public class BossWindow : GenericWindow
     this.changeBossType.gameObject.SetActive(false);
     this.resurrectTxt.SetText(Translate.Simple("BossWindow.Resurrect") + ":");
     this.limitCounter.SetText(LimitManager.entryCost["BOSS"]);
-    this.attackNormal.OnClickMethod = (SimpleDelegate) (() =>
+    this.attackNormal.OnClickMethod = () =>
     {
                 if (EntryLimiter.AllowEntry("BOSS", 0))
                 {
@@ -115,104 +115,104 @@ public class BossWindow : GenericWindow
                 }
                 else
                 {
-                    SpeechBubble.ShowHelper((string) null, false, 0.5f, (Material) null);
+                    SpeechBubble.ShowHelper(null, false, 0.5f, null);
                     SpeechBubble.AddBubble(Translate.Simple("Limit.Boss"), false);
                     SpeechBubble.HideHelper(false);
                 }
-    });
-        this.attackPremium.OnClickMethod = (SimpleDelegate)(() =>
+    };
+        this.attackPremium.OnClickMethod = () =>
         {
             int premiumCost = this.GetPremiumCost(GameData.BossData[BossWindow.selectedBoss].chances);
             if (!this.CheckHero())
                 return;
             if (GameData.Premium >= premiumCost)
             {
-                DialogWindow.AddMessage(Translate.Simple("Dialog.BossEnter"), Translate.Simple("Dialog.ConfirmPurchase") + "\n" + (object)premiumCost + "<symbols>$</>", (SimpleDelegate)(() =>
+                DialogWindow.AddMessage(Translate.Simple("Dialog.BossEnter"), Translate.Simple("Dialog.ConfirmPurchase") + "\n" + premiumCost + "<symbols>$</>", () =>
                 {
                     AnalyticsManager.LogBattleNextChance(premiumCost, BossWindow.selectedBoss.ToString());
                     this.AttackBoss(BossWindow.selectedBoss, true);
-                }), true, (SimpleDelegate)null, (DialogSliderConfig)null, new Bottle?());
+                }, true, null, null, null);
             }
             else
-                DialogWindow.AddMessage(Translate.Simple("Dialog.NotEnough"), Translate.Simple("Dialog.VisitShop"), (SimpleDelegate)(() =>
+                DialogWindow.AddMessage(Translate.Simple("Dialog.NotEnough"), Translate.Simple("Dialog.VisitShop"), () =>
                 {
-                    DialogWindow.LastAction = (SimpleDelegate)(() =>
+                    DialogWindow.LastAction = () =>
                     {
                         WindowManager.OpenWindow(WindowType.BOSS, true);
                         this.attackPremium.OnClickMethod();
-                    });
+                    };
                     WindowManager.OpenShopAtPremium();
-                }), true, (SimpleDelegate)null, (DialogSliderConfig)null, new Bottle?());
-        });
-    this.resurrectButton.OnClickMethod = (SimpleDelegate) (() =>
+                }, true, null, null, null);
+        };
+    this.resurrectButton.OnClickMethod = () =>
     {
       IDictionary<string, object> dictionary = CacheManager.ReadMisc(MiscCache.BOSS_RESURRECT);
-      int cost = SpecialMath.ToInt(CacheManager.ReadMisc(MiscCache.BOSS_RESURRECT)["C" + (object) (Mathf.Min(GameData.BossResurrected, dictionary.Count - 1) + 1)], 0);
+      int cost = SpecialMath.ToInt(CacheManager.ReadMisc(MiscCache.BOSS_RESURRECT)["C" + (Mathf.Min(GameData.BossResurrected, dictionary.Count - 1) + 1)], 0);
       if (GameData.Premium < cost)
       {
         int remainingPremium = cost - GameData.Premium;
-        DialogWindow.AddMessage(Translate.Simple("Dialog.NoPremiumTitle"), Translate.VarMultiline("Dialog.NoPremiumBody", remainingPremium.ToString()), (SimpleDelegate) (() =>
+        DialogWindow.AddMessage(Translate.Simple("Dialog.NoPremiumTitle"), Translate.VarMultiline("Dialog.NoPremiumBody", remainingPremium.ToString()), () =>
         {
-          DialogWindow.LastAction = (SimpleDelegate) (() =>
+          DialogWindow.LastAction = () =>
           {
             WindowManager.OpenWindow(WindowType.BOSS, true);
             this.resurrectButton.OnClickMethod();
-          });
+          };
           WindowManager.OpenShopAtPremium();
-        }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
+        }, true, null, null, null);
       }
       else
-        DialogWindow.AddMessage(Translate.Simple("Dialog.ResurrectBossTitle"), Translate.Var("Dialog.ResurrectBossBody", SpecialIcons.GetPremium(cost)), (SimpleDelegate) (() =>
+        DialogWindow.AddMessage(Translate.Simple("Dialog.ResurrectBossTitle"), Translate.Var("Dialog.ResurrectBossBody", SpecialIcons.GetPremium(cost)), () =>
         {
           if (GameData.SpendPremium(cost))
           {
             GameData.BossResurrected = GameData.BossResurrected + 1;
             GameData.BossData[BossWindow.selectedBoss].remainingBossHealth = -1;
             GameData.SetBossCleared(BossWindow.selectedBoss, false);
-            GameData.SetBossChances(BossWindow.selectedBoss, 2);
+            GameData.SetBossChances(BossWindow.selectedBoss, BossWindow.ENTER_LIMIT);
             GameData.BossData[BossWindow.selectedBoss].button.OnClickMethod();
             AnalyticsManager.LogRessurect(cost, BossWindow.selectedBoss);
-            GS_Events.RequestEvent(new SimpleDelegate(GS_Events.BossResurrect), new object[1]{ (object) BossWindow.selectedBoss.ToString() });
+            GS_Events.RequestEvent(GS_Events.BossResurrect, BossWindow.selectedBoss.ToString());
           }
           else
-            DialogWindow.AddMessage(Translate.Simple("Dialog.HackedPremiumTitle"), Translate.Multiline("Dialog.HackedPremiumBody", "\n"), (SimpleDelegate) null, false, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
-        }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
-    });
-    this.attackUltraBoss.OnClickMethod = (SimpleDelegate) (() =>
+            DialogWindow.AddMessage(Translate.Simple("Dialog.HackedPremiumTitle"), Translate.Multiline("Dialog.HackedPremiumBody", "\n"), null, false, null, null, null);
+        }, true, null, null, null);
+    };
+    this.attackUltraBoss.OnClickMethod = () =>
     {
       if (GameData.UltraBossCounter >= 3 || !this.CheckHero())
         return;
       DungeonHelper.RequestEnterDungeonEvent(DungeonHelper.MapName.ULTRA_BOSS1.ToString(), "ULTRA_BOSS", true, false, false, false, true);
       GameData.UltraBossCounter = GameData.UltraBossCounter + 1;
-    });
-    this.changeBossType.OnClickMethod = (SimpleDelegate) (() =>
+    };
+    this.changeBossType.OnClickMethod = () =>
     {
       this.CurrentBossType = this.CurrentBossType != BossWindow.BossType.REGULAR ? BossWindow.BossType.REGULAR : BossWindow.BossType.SPECIAL;
       this.switchBossType(this.CurrentBossType);
-    });
+    };
     this.scrollManagerY = new ScrollingManagerY(this.shaderClippingArea, this.gameObject);
-    GameObject gameObject = Resources.Load<GameObject>("GUI/Prefabs/BossButton");
-    float num1 = ((BoxCollider2D) gameObject.GetComponent<Collider2D>()).size.x + 0.5f;
+    GameObject bossButtonPrefab = Resources.Load<GameObject>("GUI/Prefabs/BossButton");
+    float columnWidth = ((BoxCollider2D) bossButtonPrefab.GetComponent<Collider2D>()).size.x + 0.5f;
     this.bossButtonsList = new List<BossButtonScript>();
-    for (int index = 0; index < 14; ++index)
+    for (int index = 0; index < BossWindow.BOSS_NUMBER; ++index)
     {
-      BossButtonScript component = ((GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) gameObject)).GetComponent<BossButtonScript>();
-      component.transform.parent = this.NormalBossWindow.transform;
-      component.transform.localPosition = StaticDefinition.Vector3Zero;
-      component.transform.position = new Vector3(this.scrollManagerY.GetShaderAreaX - num1 / 2f + (index % 2 == 0 ? 0.0f : num1), component.transform.position.z, component.transform.position.z);
-      this.bossButtonsList.Add(component);
+      BossButtonScript bossButton = Instantiate(bossButtonPrefab).GetComponent<BossButtonScript>();
+      bossButton.transform.parent = this.NormalBossWindow.transform;
+      bossButton.transform.localPosition = StaticDefinition.Vector3Zero;
+      bossButton.transform.position = new Vector3(this.scrollManagerY.GetShaderAreaX - columnWidth / 2f + (index % 2 == 0 ? 0.0f : columnWidth), bossButton.transform.position.z, bossButton.transform.position.z);
+      this.bossButtonsList.Add(bossButton);
     }
     if (this.bossButtonsList.Count > 0)
     {
-      this.anyItemHeight = ((BoxCollider2D) gameObject.GetComponent<Collider2D>()).size.y;
-      this.totalItemHeight = this.anyItemHeight * (float) Mathf.CeilToInt((float) this.bossButtonsList.Count / 2f) + 0.2f * (float) (Mathf.CeilToInt((float) this.bossButtonsList.Count / 2f) - 1);
+      this.anyItemHeight = ((BoxCollider2D) bossButtonPrefab.GetComponent<Collider2D>()).size.y;
+      this.totalItemHeight = this.anyItemHeight * Mathf.CeilToInt(this.bossButtonsList.Count / 2f) + BossWindow.SPACE_BETWEEN_ITEMS * (Mathf.CeilToInt(this.bossButtonsList.Count / 2f) - 1);
     }
     else
     {
       this.anyItemHeight = 0.0f;
       this.totalItemHeight = 0.0f;
     }
-    if ((double) this.totalItemHeight < (double) this.scrollManagerY.GetShaderAreaHeight)
+    if (this.totalItemHeight < this.scrollManagerY.GetShaderAreaHeight)
       this.totalItemHeight = this.scrollManagerY.GetShaderAreaHeight;
     this.scrollManagerY.SetSoftScrollLimitTop = this.scrollManagerY.GetShaderAreaHeight / 2f - this.anyItemHeight / 2f + this.scrollManagerY.GetShaderAreaY;
     this.scrollManagerY.SetSoftScrollLimitBot = -this.scrollManagerY.GetShaderAreaHeight / 2f + this.totalItemHeight - this.anyItemHeight / 2f + this.scrollManagerY.GetShaderAreaY;
@@ -242,7 +242,7 @@ public class BossWindow : GenericWindow
         keyValue.Value.button.Create();
       }
     }
-    this.blitz1.OnClickMethod = (SimpleDelegate) (() => this.OnClickBlitz());
+    this.blitz1.OnClickMethod = () => this.OnClickBlitz();
   }
 
   private void OnClickBlitz()
@@ -250,21 +250,21 @@ public class BossWindow : GenericWindow
     if (GameData.Premium < this.currBlitzCost)
     {
       int remainingPremium = this.currBlitzCost - GameData.Premium;
-      DialogWindow.AddMessage(Translate.Simple("Blitz.DialogTitle"), Translate.VarMultiline("Dialog.NoPremiumBody", SpecialMath.FormatNumber(remainingPremium)), (SimpleDelegate) (() =>
+      DialogWindow.AddMessage(Translate.Simple("Blitz.DialogTitle"), Translate.VarMultiline("Dialog.NoPremiumBody", SpecialMath.FormatNumber(remainingPremium)), () =>
       {
-        DialogWindow.LastAction = (SimpleDelegate) (() =>
+        DialogWindow.LastAction = () =>
         {
           WindowManager.OpenWindow(WindowType.BOSS, true);
           this.OnClickBlitz();
-        });
+        };
         WindowManager.OpenShopAtPremium();
-      }), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
+      }, true, null, null, null);
     }
     else if (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST || EntryLimiter.AllowEntry("BOSS", 1))
-      DialogWindow.AddMessage(Translate.Simple("Blitz.ConfirmTitle"), Translate.WithParams("Blitz.ConfirmBody", (object) (this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty), (object) (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"]))), new SimpleDelegate(this.OnBlitzConfirmed), true, (SimpleDelegate) null, (DialogSliderConfig) null, new Bottle?());
+      DialogWindow.AddMessage(Translate.Simple("Blitz.ConfirmTitle"), Translate.WithParams("Blitz.ConfirmBody", this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty, this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"])), this.OnBlitzConfirmed, true, null, null, null);
     else
     {
-      SpeechBubble.ShowHelper((string) null, false, 0.5f, (Material) null);
+      SpeechBubble.ShowHelper(null, false, 0.5f, null);
       SpeechBubble.AddBubble(Translate.Simple("Limit.Boss"), false);
       SpeechBubble.HideHelper(false);
     }
@@ -279,23 +279,23 @@ public class BossWindow : GenericWindow
     shield.shieldColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
     shield.minimalTime = 0.0f;
     shield.showSnake = false;
-    List<int> intList = new List<int>();
+    List<int> platformHeroes = new List<int>();
     using (Dictionary<int, Hero>.Enumerator enumerator = HeroManager.DictionaryOfHeroes.GetEnumerator())
     {
       while (enumerator.MoveNext())
       {
         KeyValuePair<int, Hero> keyValuePair = enumerator.Current;
         if (keyValuePair.Value.IsOnPlatform)
-          intList.Add(keyValuePair.Key);
+          platformHeroes.Add(keyValuePair.Key);
       }
     }
     ElementManager.Get<BlitzDialog>("BlitzDialog").ClearIterator();
     if (TasksManager.ContainsTask(TasksManager.TaskID.TASK41) && TasksManager.GetTaskByID(TasksManager.TaskID.TASK41).parameters[0] == BossWindow.selectedBoss.ToString())
-      TasksManager.IncreaseProgress(TasksManager.TaskID.TASK41, 1, 0, true, (RewardHandler) null, true);
-    TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK42, 1, 0, (RewardHandler) null, true);
+      TasksManager.IncreaseProgress(TasksManager.TaskID.TASK41, 1, 0, true, null, true);
+    TasksManager.IncreaseProgressLocalyIfContains(TasksManager.TaskID.TASK42, 1, 0, null, true);
     LimitManager.IncreaseLimitTasksProgress(1 + LimitManager.entryCost["BOSS"]);
-    GS_Events.RequestEvent(new SimpleDelegate(GS_Events.FinishDungeon), new object[13]{ (object) BossWindow.selectedBoss.ToString(), (object) 0, (object) 0, (object) 3L, (object) intList, (object) 1f, (object) shield, (object) new Dictionary<string, object>(), (object) new List<int>(), (object) true, (object) true, (object) false, (object) string.Empty });
-    GS_Events.RequestEvent(new SimpleDelegate(GS_Events.HeroesLoad), new object[1]{ (object) false });
+    GS_Events.RequestEvent(GS_Events.FinishDungeon, BossWindow.selectedBoss.ToString(), 0, 0, 3L, platformHeroes, 1f, shield, new Dictionary<string, object>(), new List<int>(), true, true, false, string.Empty);
+    GS_Events.RequestEvent(GS_Events.HeroesLoad, false);
     AnalyticsManager.LogBattleBlitz(BossWindow.selectedBoss.ToString(), BlitzDialog.BLITZ_BOSS_COST, 1);
   }
 
@@ -327,7 +327,7 @@ public class BossWindow : GenericWindow
 
   public override void BeforeWindowIsShown()
   {
-    this.ultraBossCounterTextBox.SetText(Translate.Simple("BOSS.Attack") + (object) (3 - GameData.UltraBossCounter) + "/3");
+    this.ultraBossCounterTextBox.SetText(Translate.Simple("BOSS.Attack") + (3 - GameData.UltraBossCounter) + "/3");
     using (List<BossButtonScript>.Enumerator enumerator = this.bossButtonsList.GetEnumerator())
     {
       while (enumerator.MoveNext())
@@ -346,7 +346,7 @@ public class BossWindow : GenericWindow
   public override void OnWindowClose()
   {
     EntryLimiter.Hide();
-    this.currMapObj = (BossMapObjectScript) null;
+    this.currMapObj = null;
   }
 
   private void AttackBoss(DungeonHelper.MapName mapName, bool premiumEnter = false)
@@ -369,7 +369,7 @@ public class BossWindow : GenericWindow
     if (this.scrollManagerY.IsScrollChanged)
     {
       for (int index = 0; index < this.bossButtonsList.Count; ++index)
-        this.bossButtonsList[index].transform.localPosition = new Vector3(this.bossButtonsList[index].transform.localPosition.x, this.scrollManagerY.Scroll - (float) (index / 2) * (this.anyItemHeight + 0.2f), this.bossButtonsList[index].transform.localPosition.z);
+        this.bossButtonsList[index].transform.localPosition = new Vector3(this.bossButtonsList[index].transform.localPosition.x, this.scrollManagerY.Scroll - (index / 2) * (this.anyItemHeight + BossWindow.SPACE_BETWEEN_ITEMS), this.bossButtonsList[index].transform.localPosition.z);
     }
     if (this.scrollManagerY.IsClickBanChanged)
     {
@@ -389,12 +389,11 @@ public class BossWindow : GenericWindow
     DateTime now = DateTime.UtcNow;
     TimeSpan timeSpan = DateTime.UtcNow.AddDays(1.0).Date - now;
     int day = now.Day;
-    int? nullable = this.prevDay;
-    if (nullable.HasValue && (int) this.prevDay != day)
+    if (this.prevDay.HasValue && this.prevDay != day)
     {
       this.Unlock();
       LockItem li = GlobalLock.Create();
-      DelayDelegate.Add(2f, (SimpleDelegate) (() =>
+      DelayDelegate.Add(2f, () =>
       {
         li.Release();
         CyclicEventManager.CyclicData data = CyclicEventManager.FindEvent(RankingWindow.MiscType.FIGHT_NIDHOGG);
@@ -402,15 +401,15 @@ public class BossWindow : GenericWindow
         {
           GameData.UltraBossCounter = 0;
           this.switchBossType(this.CurrentBossType);
-          this.ultraBossCounterTextBox.SetText("Attack " + (object) (3 - GameData.UltraBossCounter) + "/3");
+          this.ultraBossCounterTextBox.SetText("Attack " + (3 - GameData.UltraBossCounter) + "/3");
         }
         else if (GameData.MaxMight >= GameData.ModeUnlocks["BOSS"])
           this.switchBossType(BossWindow.BossType.REGULAR);
         else
           WindowManager.OpenWindow(WindowType.ATTACK, false);
-      }));
+      });
     }
-    this.prevDay = new int?(day);
+    this.prevDay = day;
     this.timer.SetText(timeSpan.Hours.ToString("00") + ":" + timeSpan.Minutes.ToString("00") + ":" + timeSpan.Seconds.ToString("00"));
     this.timer.RenderText();
   }
@@ -418,19 +417,19 @@ public class BossWindow : GenericWindow
   public void SelectBoss(DungeonHelper.MapName bossMap, BossMapObjectScript mapObj = null)
   {
     GameData.BossData[BossWindow.selectedBoss].button.SetToLocked(!this.IsUnlocked(BossWindow.selectedBoss));
-    if ((UnityEngine.Object) this.currMapObj == (UnityEngine.Object) null || bossMap != this.currMapObj.level)
+    if (this.currMapObj == null || bossMap != this.currMapObj.level)
     {
-      if ((UnityEngine.Object) mapObj == (UnityEngine.Object) null)
+      if (mapObj == null)
       {
         mapObj = WorldMapScript.GetBossMapObject(bossMap);
-        if ((UnityEngine.Object) mapObj != (UnityEngine.Object) null && WorldMapScript.IsAvailable)
+        if (mapObj != null && WorldMapScript.IsAvailable)
           ElementManager.Get<WorldMapCameraScript>("WorldMapCamera").ScrollCameraToPosition(mapObj.transform.position, false);
       }
       this.currMapObj = mapObj;
     }
     BossWindow.selectedBoss = bossMap;
-    bool flag = GameData.BossData[bossMap].chances > 0;
-    this.attackPremium.gameObject.SetActive(!flag && !GameData.BossData[bossMap].cleared);
+    bool hasChances = GameData.BossData[bossMap].chances > 0;
+    this.attackPremium.gameObject.SetActive(!hasChances && !GameData.BossData[bossMap].cleared);
     this.attackNormal.gameObject.SetActive(this.IsUnlocked(BossWindow.selectedBoss) && !GameData.BossData[bossMap].cleared);
     this.resurrectButton.gameObject.SetActive(this.IsUnlocked(BossWindow.selectedBoss) && GameData.BossData[bossMap].cleared);
     this.blitz1.gameObject.SetActive(false);
@@ -440,13 +439,13 @@ public class BossWindow : GenericWindow
       if (!GameData.BossData[bossMap].cleared)
       {
         this.blitz1.gameObject.SetActive(true);
-        if (!flag)
+        if (!hasChances)
         {
           this.attackNormal.Disable(Color.white);
           this.attackNormal.GetComponent<Renderer>().sharedMaterial = ReferenceDictionary.GetMaterial(ReferenceDictionary.MATERIAL_KEY.DESATURATION);
           int premiumCost = this.GetPremiumCost(GameData.BossData[BossWindow.selectedBoss].chances);
           this.currBlitzCost += premiumCost;
-          this.attackPremiumTxt.SetText(Translate.Simple("BOSS.Attack") + " " + (object) premiumCost + "<symbols>$</>");
+          this.attackPremiumTxt.SetText(Translate.Simple("BOSS.Attack") + " " + premiumCost + "<symbols>$</>");
         }
         else
         {
@@ -457,41 +456,41 @@ public class BossWindow : GenericWindow
       else
       {
         IDictionary<string, object> dictionary = CacheManager.ReadMisc(MiscCache.BOSS_RESURRECT);
-        this.resurrectCostTxt.SetText(SpecialIcons.GetPremium(SpecialMath.ToInt(dictionary["C" + (object) (Mathf.Min(GameData.BossResurrected, dictionary.Count - 1) + 1)], 0)));
+        this.resurrectCostTxt.SetText(SpecialIcons.GetPremium(SpecialMath.ToInt(dictionary["C" + (Mathf.Min(GameData.BossResurrected, dictionary.Count - 1) + 1)], 0)));
       }
     }
     if (GameData.GetBossStars(bossMap) == 3)
     {
-      this.blitz1label.Text = Translate.WithParams("Blitz.Single", (object) (this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty), (object) (this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"])));
+      this.blitz1label.Text = Translate.WithParams("Blitz.Single", this.currBlitzCost > 0 ? SpecialIcons.GetPremium(this.currBlitzCost) : string.Empty, this.currBlitzCost > BlitzDialog.BLITZ_BOSS_COST ? string.Empty : SpecialIcons.GetEnergy(1 + LimitManager.entryCost["BOSS"]));
       this.blitz1.Enable(Color.white);
     }
     else
     {
-      this.blitz1label.Text = Translate.WithParams("Blitz.Disabled", (object) SpecialIcons.GetStar(3));
+      this.blitz1label.Text = Translate.WithParams("Blitz.Disabled", SpecialIcons.GetStar(3));
       this.blitz1.Disable(Color.white);
     }
-    this.selectedName.SetText(Translate.Simple(((object) bossMap).ToString() + ".Name"));
-    this.selectedDesc.SetText(Translate.Multiline(((object) bossMap).ToString() + ".Desc", "\n"));
+    this.selectedName.SetText(Translate.Simple(bossMap.ToString() + ".Name"));
+    this.selectedDesc.SetText(Translate.Multiline(bossMap.ToString() + ".Desc", "\n"));
     this.selectedDesc.RenderText();
-    this.attackTxt.SetText(Translate.Simple("BOSS.Attack") + "(" + (GameData.BossData[BossWindow.selectedBoss].chances >= 0 ? (object) GameData.BossData[BossWindow.selectedBoss].chances : (object) 0) + "/" + (object) 2 + ")");
+    this.attackTxt.SetText(Translate.Simple("BOSS.Attack") + "(" + (GameData.BossData[BossWindow.selectedBoss].chances >= 0 ? GameData.BossData[BossWindow.selectedBoss].chances : 0) + "/" + BossWindow.ENTER_LIMIT + ")");
     IDictionary<string, object> cache = CacheManager.GetCache(bossMap);
-    IDictionary<string, object> dictionary2 = (IDictionary<string, object>) cache["HEROES_DATA"];
-    int num = 0;
-    if (dictionary2.Count<KeyValuePair<string, object>>() > 0)
+    IDictionary<string, object> heroesData = (IDictionary<string, object>) cache["HEROES_DATA"];
+    int maxHealth = 0;
+    if (heroesData.Count > 0)
     {
-      IDictionary<string, object> dictionary1 = (IDictionary<string, object>) dictionary2.First<KeyValuePair<string, object>>().Value;
-      if (dictionary1.ContainsKey("CustomHealth"))
-        num = SpecialMath.ToInt(dictionary1["CustomHealth"], 0);
+      IDictionary<string, object> bossData = (IDictionary<string, object>) heroesData.First().Value;
+      if (bossData.ContainsKey("CustomHealth"))
+        maxHealth = SpecialMath.ToInt(bossData["CustomHealth"], 0);
     }
-    int a = num;
+    int health = maxHealth;
     if (GameData.BossData[bossMap].remainingBossHealth != -1)
-      a = GameData.BossData[bossMap].remainingBossHealth;
+      health = GameData.BossData[bossMap].remainingBossHealth;
     if (GameData.BossData[bossMap].cleared)
-      a = 0;
-    int num1 = Mathf.Clamp(a, 0, num);
-    this.bossHealthText.SetText(SpecialMath.BossHealthNotation(num1));
+      health = 0;
+    health = Mathf.Clamp(health, 0, maxHealth);
+    this.bossHealthText.SetText(SpecialMath.BossHealthNotation(health));
     this.bossHealthText.RenderText();
-    this.bossHealthBar.Percent = (float) num1 / (float) num;
+    this.bossHealthBar.Percent = (float) health / maxHealth;
   }
 
   private void switchBossType(BossWindow.BossType bossType)
@@ -551,7 +550,7 @@ public class BossWindow : GenericWindow
     public BossButton()
     {
       this.cleared = false;
-      this.chances = 2;
+      this.chances = BossWindow.ENTER_LIMIT;
       this.remainingBossHealth = -1;
     }
 

@@ -14,18 +14,18 @@ public class RewardEntryScript : MonoBehaviour
   public void BindRewards(IDictionary<string, object> entry, GameObject source, int prevPosLimit)
   {
     completedIcon.SetActive(false);
-    int num = SpecialMath.ToInt(entry["End"]);
-    positions.SetText(num == prevPosLimit ? "<clipY>#" + SpecialMath.FormatNumber(num) : "<clipY>#" + SpecialMath.FormatNumber(prevPosLimit) + " - #" + SpecialMath.FormatNumber(num));
+    int posLimit = SpecialMath.ToInt(entry["End"]);
+    positions.SetText(posLimit == prevPosLimit ? "<clipY>#" + SpecialMath.FormatNumber(posLimit) : "<clipY>#" + SpecialMath.FormatNumber(prevPosLimit) + " - #" + SpecialMath.FormatNumber(posLimit));
     DisplayRewards(entry, source);
   }
 
   public void BindProgressRewards(IDictionary<string, object> entry, GameObject source, int levelID)
   {
-    int num1 = SpecialMath.ToInt(entry["Req"]);
-    bool flag = EventInfoWindow.lastKnownMaxUserPoints >= num1;
-    int num2 = Mathf.Min(num1, EventInfoWindow.lastKnownMaxUserPoints);
-    string text = "<clipY>" + Translate.WithParams("RewardsWindow.ProgressLabel", (object) (levelID + 1), (object) SpecialMath.FormatNumber(num2), (object) SpecialMath.FormatNumber(num1), (object) Translate.Simple("EventPoints"));
-    if (flag)
+    int requiredPoints = SpecialMath.ToInt(entry["Req"]);
+    bool completed = EventInfoWindow.lastKnownMaxUserPoints >= requiredPoints;
+    int reachedPoints = Mathf.Min(requiredPoints, EventInfoWindow.lastKnownMaxUserPoints);
+    string text = "<clipY>" + Translate.WithParams("RewardsWindow.ProgressLabel", levelID + 1, SpecialMath.FormatNumber(reachedPoints), SpecialMath.FormatNumber(requiredPoints), Translate.Simple("EventPoints"));
+    if (completed)
       completedIcon.SetActive(true);
     positions.SetText(text);
     DisplayRewards(entry, source);
@@ -34,17 +34,17 @@ public class RewardEntryScript : MonoBehaviour
   private void DisplayRewards(IDictionary<string, object> entry, GameObject source)
   {
     RewardsUtil.Rewards model = new RewardsUtil.Rewards();
-    foreach (var keyValuePair in (IEnumerable<KeyValuePair<string, object>>) (IDictionary<string, object>) entry["Rewards"])
+    foreach (var keyValuePair in (IDictionary<string, object>) entry["Rewards"])
     {
       switch (keyValuePair.Key)
       {
         case "Bottles":
           IDictionary<string, object> dictionary = (IDictionary<string, object>) keyValuePair.Value;
-          model.RewardBottle = new EnumWithValue<Bottle>[((ICollection<KeyValuePair<string, object>>) dictionary).Count];
+          model.RewardBottle = new EnumWithValue<Bottle>[dictionary.Count];
           int index = 0;
-          foreach (KeyValuePair<string, object> keyValuePair2 in (IEnumerable<KeyValuePair<string, object>>) dictionary)
+          foreach (KeyValuePair<string, object> keyValuePair2 in dictionary)
           {
-            model.RewardBottle[index] = new EnumWithValue<Bottle>(SpecialMath.ToEnum<Bottle>((object) keyValuePair2.Key), SpecialMath.ToInt(keyValuePair2.Value));
+            model.RewardBottle[index] = new EnumWithValue<Bottle>(SpecialMath.ToEnum<Bottle>(keyValuePair2.Key), SpecialMath.ToInt(keyValuePair2.Value));
             ++index;
           }
           break;
@@ -65,11 +65,11 @@ public class RewardEntryScript : MonoBehaviour
           break;
       }
       IEnumerable<object> objects = SpecialOfferRewardSlot.GetRewards(model, en_ClipTypes.Vertical).Cast<object>();
-      rewardsPanel.ItemsSource.ReplaceWithBinding<SpecialOfferRewardSlot>((IEnumerable) objects, source);
-      float f = 0.7f + rewardsPanel.ElementsSize.y;
-      autoPanel.panelSize.y = f;
-      GetComponent<GUIConstSize>().Size = new Vector2(12f, f);
-      positionsGO.transform.localPosition = new Vector3(0.0f, f / 2f, -0.03f);
+      rewardsPanel.ItemsSource.ReplaceWithBinding<SpecialOfferRewardSlot>(objects, source);
+      float panelHeight = 0.7f + rewardsPanel.ElementsSize.y;
+      autoPanel.panelSize.y = panelHeight;
+      GetComponent<GUIConstSize>().Size = new Vector2(12f, panelHeight);
+      positionsGO.transform.localPosition = new Vector3(0.0f, panelHeight / 2f, -0.03f);
     }
   }
 }

@@ -44,8 +44,8 @@ public class RewardsWindow : GenericWindow
     {
       case RewardsWindow.EVENT_TYPE.ARENA:
         IEnumerable<object> objects = (IEnumerable<object>) CacheManager.ReadMisc(MiscCache.ARENA_REWARDS)["Season"];
-        int index = GameData.CurrentArenaSeason % objects.Count<object>();
-        SetRewards(objects.ElementAt<object>(index) as IEnumerable<object>);
+        int index = GameData.CurrentArenaSeason % objects.Count();
+        SetRewards(objects.ElementAt(index) as IEnumerable<object>);
         break;
       case RewardsWindow.EVENT_TYPE.CYCLIC_EVENTS:
         SetRewards(CacheManager.ReadMisc(MiscCache.CYCLIC_EVENTS_REWARDS)[CyclicEventManager.FindEvent(RankingWindow.SelectedMiscType)._id] as IEnumerable<object>);
@@ -60,46 +60,44 @@ public class RewardsWindow : GenericWindow
   private void SetRewards(IEnumerable<object> rewards, bool progressRewards = false)
   {
     List<GameObject> gameObjectList = new List<GameObject>();
-    GameObject original1 = Resources.Load<GameObject>("GUI/Prefabs/RewardEntry");
-    GameObject original2 = Resources.Load<GameObject>("GUI/Prefabs/BindableBottleSlot");
-    int count = rewards.Count<object>();
-    float? nullable1 = new float?();
+    GameObject entryPrefab = Resources.Load<GameObject>("GUI/Prefabs/RewardEntry");
+    GameObject bottleSlotPrefab = Resources.Load<GameObject>("GUI/Prefabs/BindableBottleSlot");
+    int count = rewards.Count();
+    float? completedHeight = null;
     for (int index = 0; index < count; ++index)
     {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(original1);
-      RewardEntryScript component = gameObject.GetComponent<RewardEntryScript>();
+      GameObject entryObject = Instantiate(entryPrefab);
+      RewardEntryScript entry = entryObject.GetComponent<RewardEntryScript>();
       if (progressRewards)
       {
-        component.BindProgressRewards(rewards.ElementAt<object>(index) as IDictionary<string, object>, original2, index);
-        if (component.completedIcon.activeInHierarchy)
+        entry.BindProgressRewards(rewards.ElementAt(index) as IDictionary<string, object>, bottleSlotPrefab, index);
+        if (entry.completedIcon.activeInHierarchy)
         {
-          nullable1 = new float?(nullable1.GetValueOrDefault() + component.autoPanel.panelSize.y + scrollBehaviour.Target.SpaceBetweenElements.y);
+          completedHeight = completedHeight.GetValueOrDefault() + entry.autoPanel.panelSize.y + scrollBehaviour.Target.SpaceBetweenElements.y;
         }
       }
       else
       {
         int prevPosLimit = 1;
         if (index > 0)
-          prevPosLimit = 1 + SpecialMath.ToInt((rewards.ElementAt<object>(index - 1) as IDictionary<string, object>)["End"]);
-        component.BindRewards(rewards.ElementAt<object>(index) as IDictionary<string, object>, original2, prevPosLimit);
+          prevPosLimit = 1 + SpecialMath.ToInt((rewards.ElementAt(index - 1) as IDictionary<string, object>)["End"]);
+        entry.BindRewards(rewards.ElementAt(index) as IDictionary<string, object>, bottleSlotPrefab, prevPosLimit);
       }
-      rewardsEntries.Add(component);
-      gameObjectList.Add(gameObject);
+      rewardsEntries.Add(entry);
+      gameObjectList.Add(entryObject);
     }
     rewardsEntriesStackPanel.LockRefreshFromEvents = true;
-    rewardsEntriesStackPanel.ItemsSource.ReplaceWith((IEnumerable<GameObject>) gameObjectList);
-    if (nullable1.HasValue)
+    rewardsEntriesStackPanel.ItemsSource.ReplaceWith(gameObjectList);
+    if (completedHeight.HasValue)
     {
-      float? nullable2 = new float?(scrollBehaviour.ScrollManager.SoftScrollLimit.Top + nullable1.Value - scrollBehaviour.WorkingArea.height / 2f);
-      float? nullable3 = nullable2.HasValue ? new float?(Mathf.Clamp(nullable2.GetValueOrDefault(), scrollBehaviour.ScrollManager.SoftScrollLimit.Top, scrollBehaviour.ScrollManager.SoftScrollLimit.Bottom)) : new float?();
-      scrollBehaviour.SetScrollY(nullable3.Value);
+      scrollBehaviour.SetScrollY(Mathf.Clamp(scrollBehaviour.ScrollManager.SoftScrollLimit.Top + completedHeight.Value - scrollBehaviour.WorkingArea.height / 2f, scrollBehaviour.ScrollManager.SoftScrollLimit.Top, scrollBehaviour.ScrollManager.SoftScrollLimit.Bottom));
     }
     this.StartCoroutine("Refresherer");
   }
 
   public IEnumerator Refresherer()
   {
-    yield return (object) new WaitForSeconds(0.6f);
+    yield return new WaitForSeconds(0.6f);
     rewardsEntriesStackPanel.Refresh();
   }
 

@@ -445,12 +445,12 @@ public class QuestManager
 				}
 			}
 		}
-		for (int num = instance.allActiveQuests.Count - 1; num >= 0; num--)
+		for (int i = instance.allActiveQuests.Count - 1; i >= 0; i--)
 		{
-			instance.allActiveQuests[num].Update();
-			if (instance.allActiveQuests[num].IsCollected)
+			instance.allActiveQuests[i].Update();
+			if (instance.allActiveQuests[i].IsCollected)
 			{
-				instance.allActiveQuests.RemoveAt(num);
+				instance.allActiveQuests.RemoveAt(i);
 			}
 		}
 	}
@@ -521,15 +521,15 @@ public class QuestManager
 
 	public static int CountCollectableQuests()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (ActiveQuest allActiveQuest in instance.allActiveQuests)
 		{
 			if (allActiveQuest.CanCollect)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public static bool CheckRequirements(Hero hero, QuestName questName)

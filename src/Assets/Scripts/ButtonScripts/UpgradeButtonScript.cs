@@ -95,21 +95,21 @@ public class UpgradeButtonScript : BBSButton, IAutoUpdatable
 		{
 			OnClickMethod = delegate
 			{
-				int num = Map.GetSelectedBuildingInfo().CurrentUpgradeLevel + 1;
+				int nextLevel = Map.GetSelectedBuildingInfo().CurrentUpgradeLevel + 1;
 				int maxUpgradeLevel = Map.GetMaxUpgradeLevel(Map.GetSelectedBuildingInfo().Type);
-				if (num > maxUpgradeLevel)
+				if (nextLevel > maxUpgradeLevel)
 				{
-					int num2 = Map.FindFirstBuildingByType(Building.BUILDING_TYPE.MAIN_BUILDING).UpgradeLevel;
-					while (maxUpgradeLevel < num)
+					int mainBuildingLevel = Map.FindFirstBuildingByType(Building.BUILDING_TYPE.MAIN_BUILDING).UpgradeLevel;
+					while (maxUpgradeLevel < nextLevel)
 					{
-						num2++;
-						maxUpgradeLevel = Map.GetMaxUpgradeLevel(Map.GetSelectedBuildingInfo().Type, num2);
+						mainBuildingLevel++;
+						maxUpgradeLevel = Map.GetMaxUpgradeLevel(Map.GetSelectedBuildingInfo().Type, mainBuildingLevel);
 					}
 					string text = Translate.Simple("Dialog.UpgradeMainTitle");
-					string text2 = Translate.Var("Dialog.UpgradeMain", num2.ToString());
+					string text2 = Translate.Var("Dialog.UpgradeMain", mainBuildingLevel.ToString());
 					DialogWindow.AddMessage(text, text2);
 				}
-				else if (Map.GetSelectedBuildingInfo().CanUseWorker(num))
+				else if (Map.GetSelectedBuildingInfo().CanUseWorker(nextLevel))
 				{
 					Upgrade();
 				}
@@ -123,8 +123,8 @@ public class UpgradeButtonScript : BBSButton, IAutoUpdatable
 						Upgrade();
 					};
 					Building building2 = Map.FindFastestUpgradingBuilding();
-					bool flag = building2 != null && UsePremiumButtonScript.IsFreeUpgrade(building2.TimeToFinish);
-					if (GameData.WorkerLimit >= 10 || flag)
+					bool freeUpgrade = building2 != null && UsePremiumButtonScript.IsFreeUpgrade(building2.TimeToFinish);
+					if (GameData.WorkerLimit >= 10 || freeUpgrade)
 					{
 						if (building2 != null)
 						{
@@ -162,9 +162,9 @@ public class UpgradeButtonScript : BBSButton, IAutoUpdatable
 	{
 		string text = string.Empty;
 		Building building = fastestToUpgrade ?? Map.FindFastestUpgradingBuilding();
-		bool flag = building != null && UsePremiumButtonScript.IsFreeUpgrade(building.TimeToFinish);
-		bool needWorkers = GameData.WorkerLimit < 10 && !flag;
-		if (flag)
+		bool freeUpgrade = building != null && UsePremiumButtonScript.IsFreeUpgrade(building.TimeToFinish);
+		bool needWorkers = GameData.WorkerLimit < 10 && !freeUpgrade;
+		if (freeUpgrade)
 		{
 			Map.SelectBuildingViaCode(building);
 			UsePremiumButtonScript.Click(afterUsePremium, false);
@@ -223,24 +223,24 @@ public class UpgradeButtonScript : BBSButton, IAutoUpdatable
 
 	private void LogBuildingBuyAnaliics(int realcost, int resourceTMP)
 	{
-		float num = 0f;
-		int num2 = 0;
+		float levelSum = 0f;
+		int upgradableBuildings = 0;
 		foreach (Building getBuilding in Map.GetSelectedBuildingInfo().GetBuildings)
 		{
 			if (getBuilding.CanBeUpgraded)
 			{
-				num += (float)(getBuilding.UpgradeLevel + 1);
-				num2++;
+				levelSum += getBuilding.UpgradeLevel + 1;
+				upgradableBuildings++;
 			}
 		}
-		int level = Mathf.RoundToInt(num / (float)num2);
+		int level = Mathf.RoundToInt(levelSum / upgradableBuildings);
 		if (Map.GetSelectedBuildingInfo().CostType == Building.COST_TYPE.PRIMARY_RESOURCE)
 		{
-			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, num2, realcost, (resourceTMP != 0) ? new int?(resourceTMP) : null, null);
+			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, upgradableBuildings, realcost, (resourceTMP != 0) ? new int?(resourceTMP) : null, null);
 		}
 		else
 		{
-			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, num2, realcost, null, (resourceTMP != 0) ? new int?(resourceTMP) : null);
+			AnalyticsManager.LogBuildingBuy(Map.GetSelectedBuildingInfo().Type, level, upgradableBuildings, realcost, null, (resourceTMP != 0) ? new int?(resourceTMP) : null);
 		}
 	}
 }

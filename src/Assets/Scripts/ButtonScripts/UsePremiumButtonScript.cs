@@ -78,16 +78,16 @@ public class UsePremiumButtonScript : BBSButton, IAutoUpdatable
 				{
 					if (Map.IsBuildingSelected() && Map.GetSelectedBuildingInfo().IsBarVisible)
 					{
-						int num = GameData.TimeExchange(Map.GetSelectedBuildingInfo().TimeToFinish);
-						if (GameData.SpendPremium(num))
+						int premiumCost = GameData.TimeExchange(Map.GetSelectedBuildingInfo().TimeToFinish);
+						if (GameData.SpendPremium(premiumCost))
 						{
 							if (!Map.GetSelectedBuildingInfo().IsEnvironmentObstacle && !Map.GetSelectedBuildingInfo().IsUnderConstruction)
 							{
-								AnalyticsManager.LogBuildingFinish(Map.GetSelectedBuildingInfo().Type, Map.GetSelectedBuildingInfo().CurrentUpgradeLevel + 1, num);
+								AnalyticsManager.LogBuildingFinish(Map.GetSelectedBuildingInfo().Type, Map.GetSelectedBuildingInfo().CurrentUpgradeLevel + 1, premiumCost);
 							}
 							else
 							{
-								AnalyticsManager.LogBuildingFinish(Map.GetSelectedBuildingInfo().Type, Map.GetSelectedBuildingInfo().CurrentUpgradeLevel, num);
+								AnalyticsManager.LogBuildingFinish(Map.GetSelectedBuildingInfo().Type, Map.GetSelectedBuildingInfo().CurrentUpgradeLevel, premiumCost);
 							}
 							Map.GetSelectedBuildingInfo().ForceCompleteWithPremium();
 							if (afterUsePremium != null)
@@ -124,11 +124,11 @@ public class UsePremiumButtonScript : BBSButton, IAutoUpdatable
 			}
 			else
 			{
-				int num = GameData.TimeExchange(timeToFinish);
-				if (num != prevValue)
+				int premiumCost = GameData.TimeExchange(timeToFinish);
+				if (premiumCost != prevValue)
 				{
 					costLabel.SetText(SpecialIcons.GetPremium(GameData.TimeExchange(timeToFinish)));
-					prevValue = num;
+					prevValue = premiumCost;
 				}
 			}
 		}

@@ -926,7 +926,7 @@ public class CacheManager {
 		}break;
 		case MiscCache.EVO_COST: {
 			Hero.EvoTiers.Clear();
-			int num = 1;
+			int tierNumber = 1;
 			foreach (KeyValuePair<string, object> tier in ReadMisc(MiscCache.EVO_COST)) {
 				var packed = (IDictionary<string, object>)tier.Value;
 				int level = packed["NewMax"].ToInt(0);
@@ -934,8 +934,8 @@ public class CacheManager {
 					Hero.MaxPossibleEvoLevel = level;
 				}
 
-				Hero.EvoTiers.Add(level, num);
-				num++;
+				Hero.EvoTiers.Add(level, tierNumber);
+				tierNumber++;
 			}
 		} break;
 		case MiscCache.RARITY_UPGRADE: {

@@ -134,7 +134,7 @@ public class UnitCounter : ButtonScript
 			return;
 		}
 
-		int num = 2;
+		int unitCount = 2;
 
 		if (allowUpdates)
 		{
@@ -165,17 +165,17 @@ public class UnitCounter : ButtonScript
 				{
 					if (!Portal.IsOpen)
 					{
-						bool flag = true;
+						bool allDead = true;
 						foreach (Unit unit in UnitManager.Instance.GetTeamFriendly)
 						{
 							if (unit.Type == uType && unit.IsAlive)
 							{
-								flag = false;
+								allDead = false;
 								break;
 							}
 						}
 
-						miniatureScript.SetDead(flag);
+						miniatureScript.SetDead(allDead);
 					}
 					miniatureScript.SetSelected(false, null, true);
 				}
@@ -186,15 +186,15 @@ public class UnitCounter : ButtonScript
 				if (isHero)
 				{
 					if (!secondButtonMode)
-						num = UnitManager.availableHeroesToSpawn.Contains(hero) ? 1 : 0;
+						unitCount = UnitManager.availableHeroesToSpawn.Contains(hero) ? 1 : 0;
 				}
 				else
-					num = UnitManager.Instance.NumberOfAvailableUnitsToSpawn(uType);
+					unitCount = UnitManager.Instance.NumberOfAvailableUnitsToSpawn(uType);
 
-				if (num <= 0)
+				if (unitCount <= 0)
 				{
 					ComplexDisable(Color.gray);
-					num = 0;
+					unitCount = 0;
 				}
 				else if (UnitManager.Instance.unitSelected == uType && UnitManager.Instance.unitSelected != Unit.UnitType.HERO)
 				{
@@ -322,10 +322,10 @@ public class UnitCounter : ButtonScript
 			}
 		else
 			{
-				if (prevNum != num)
+				if (prevNum != unitCount)
 				{
-					miniatureScript.SetUnitCount(num);
-					prevNum = num;
+					miniatureScript.SetUnitCount(unitCount);
+					prevNum = unitCount;
 				}
 			}
 		}

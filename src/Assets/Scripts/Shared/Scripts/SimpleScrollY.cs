@@ -211,14 +211,14 @@ public class SimpleScrollY : MonoBehaviour
         }
         if (scrollManager != null)
         {
-            float num = (float)scrollStartAt / 2f;
-            scrollManager.SetSoftScrollLimitTop = (0f - num) * totalScrollAreaSize;
-            scrollManager.SetSoftScrollLimitBot = (1f - num) * totalScrollAreaSize;
+            float startOffset = (float)scrollStartAt / 2f;
+            scrollManager.SetSoftScrollLimitTop = -startOffset * totalScrollAreaSize;
+            scrollManager.SetSoftScrollLimitBot = (1f - startOffset) * totalScrollAreaSize;
             if (autoDisable)
             {
                 isDisabled = totalScrollAreaSize == 0f;
             }
-            scrollManager.Scroll = Mathf.Clamp(scrollManager.Scroll, (0f - num) * totalScrollAreaSize, (1f - num) * totalScrollAreaSize);
+            scrollManager.Scroll = Mathf.Clamp(scrollManager.Scroll, -startOffset * totalScrollAreaSize, (1f - startOffset) * totalScrollAreaSize);
         }
     }
 
@@ -231,17 +231,17 @@ public class SimpleScrollY : MonoBehaviour
 
     private void RepositionChildren()
     {
-        float num = 0f;
+        float scroll = 0f;
         if (scrollManager != null && !isDisabled)
         {
-            num = scrollManager.Scroll;
+            scroll = scrollManager.Scroll;
         }
-        num += totalScrollAreaSize * ((float)scrollStartAt / 2f);
-        int num2 = 0;
+        scroll += totalScrollAreaSize * ((float)scrollStartAt / 2f);
+        int index = 0;
         foreach (Transform item in base.transform)
         {
-            item.localPosition = new Vector3(0f, (0f - ((float)num2 * (elementSize + spacing) + elementSize / 2f + elementOffset)) + shaderClippingArea.height / 2f - marginTop + num, 0f);
-            num2++;
+            item.localPosition = new Vector3(0f, -(index * (elementSize + spacing) + elementSize / 2f + elementOffset) + shaderClippingArea.height / 2f - marginTop + scroll, 0f);
+            index++;
         }
     }
 }

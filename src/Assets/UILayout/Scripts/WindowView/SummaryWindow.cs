@@ -1293,12 +1293,12 @@ public class SummaryWindow: GenericWindow {
 			}
 			
 			foreach (Unit.UnitType type in Enum.GetValues(typeof(Unit.UnitType))){
-				int num = CountDeadUnits(true, type);
-				numOfUnits += num;
+				int deadCount = CountDeadUnits(true, type);
+				numOfUnits += deadCount;
 
-				if (num > 0) {
+				if (deadCount > 0) {
 					UnitCounter clone = CloneCounter (counterPrefab, counterContainer.transform);
-					clone.InitializeForSummary (type, num, true);
+					clone.InitializeForSummary (type, deadCount, true);
 					myUnitIcons.Add (clone);
 					clone.HideName ();
 					clone.gameObject.transform.localScale = scale;

@@ -123,20 +123,20 @@ public class RankingPanelScript : MonoBehaviour
 
     private SelectListItem CreateListItem(RankingWindow.RankingType rankingType, string translation, SelectList.UpdateBubbleDelegate updateDelegate = null, bool alternativeView = false)
     {
-        bool flag = RankingWindow.IsOpen(rankingType);
+        bool isOpen = RankingWindow.IsOpen(rankingType);
         return new SelectListItem(delegate
         {
             RankingWindow.Open(rankingType, false, alternativeView);
-        }, translation, flag, flag, updateDelegate, false);
+        }, translation, isOpen, isOpen, updateDelegate, false);
     }
 
     private SelectListItem CreateListItem(RankingWindow.MiscType miscType, string translation, SelectList.UpdateBubbleDelegate updateDelegate = null, bool alternativeView = false)
     {
-        bool flag = RankingWindow.IsOpen(miscType);
+        bool isOpen = RankingWindow.IsOpen(miscType);
         return new SelectListItem(delegate
         {
             RankingWindow.Open(miscType, false, alternativeView);
-        }, translation, flag, flag, updateDelegate, false);
+        }, translation, isOpen, isOpen, updateDelegate, false);
     }
 
     private string CreateUpdateText(RewardsWindow.EVENT_TYPE eventType, RankingWindow.MiscType miscType, ButtonScript buttonScript, CyclicEventManager.CyclicData evtData)
@@ -157,14 +157,14 @@ public class RankingPanelScript : MonoBehaviour
                 SpecialMath.SetChildAndParentMaterials(buttonScript.gameObject, ReferenceDictionary.GetMaterial(ReferenceDictionary.MATERIAL_KEY.DEFAULT));
             }
         }
-        bool flag;
-        DateTime? dateTime2;
-        EventTimerScript.GetEndTime(eventType, miscType, out flag, out dateTime2);
-        if (!flag)
+        bool isValid;
+        DateTime? endTime;
+        EventTimerScript.GetEndTime(eventType, miscType, out isValid, out endTime);
+        if (!isValid)
         {
             return "<near>" + Translate.Multiline("RewardsWindow.EventEnded", "\n");
         }
-        return SpecialMath.Format(Mathf.Max(0, (int)(dateTime2.Value - DateTime.UtcNow).TotalSeconds));
+        return SpecialMath.Format(Mathf.Max(0, (int)(endTime.Value - DateTime.UtcNow).TotalSeconds));
     }
 
     public void Show(bool show, bool alternative = false)

@@ -241,27 +241,24 @@ public class ShopWindow : GenericWindow
     private void RefreshCounters()
     {
         Dictionary<Building.BUILDING_TYPE, int> counters = Map.GetCounters();
-        int num = 0;
-        Building.BUILDING_TYPE[] array = resourcesCategoryBuildings;
-        foreach (Building.BUILDING_TYPE bType in array)
+        int resourcesCount = 0;
+        foreach (Building.BUILDING_TYPE bType in resourcesCategoryBuildings)
         {
-            num += GetCountByType(bType, counters);
+            resourcesCount += GetCountByType(bType, counters);
         }
-        FillCounter(resourcesCounter, num);
-        int num2 = 0;
-        array = attackCategoryBuildings;
-        foreach (Building.BUILDING_TYPE bType2 in array)
+        FillCounter(resourcesCounter, resourcesCount);
+        int attackCount = 0;
+        foreach (Building.BUILDING_TYPE bType in attackCategoryBuildings)
         {
-            num2 += GetCountByType(bType2, counters);
+            attackCount += GetCountByType(bType, counters);
         }
-        FillCounter(attackCounter, num2);
-        int num3 = 0;
-        array = defenseCategoryBuildings;
-        foreach (Building.BUILDING_TYPE bType3 in array)
+        FillCounter(attackCounter, attackCount);
+        int defenseCount = 0;
+        foreach (Building.BUILDING_TYPE bType in defenseCategoryBuildings)
         {
-            num3 += GetCountByType(bType3, counters);
+            defenseCount += GetCountByType(bType, counters);
         }
-        FillCounter(defenseCounter, num3);
+        FillCounter(defenseCounter, defenseCount);
     }
 
     private void FillCounter(TextBoxWidthScript counter, int value)
@@ -382,10 +379,10 @@ public class ShopWindow : GenericWindow
         if (currentCategory != null)
         {
             HideButtons();
-            int num = currentCategory.PrepareScrollManager(scrollingMangerX);
-            if (num != 0 && scrollToColumn != 0)
+            int columns = currentCategory.PrepareScrollManager(scrollingMangerX);
+            if (columns != 0 && scrollToColumn != 0)
             {
-                scrollingMangerX.Scroll = scrollingMangerX.GetSoftScrollLimitLeft * ((float)scrollToColumn / (float)num);
+                scrollingMangerX.Scroll = scrollingMangerX.GetSoftScrollLimitLeft * ((float)scrollToColumn / columns);
                 scrollingMangerX.ResetForce();
             }
             currentCategory.Open();

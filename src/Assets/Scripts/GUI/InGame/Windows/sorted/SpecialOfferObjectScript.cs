@@ -51,8 +51,8 @@ public class SpecialOfferObjectScript : GUIBinder
 	{
 		ExpiresText = "{0}";
 		CooldownText = "{0}";
-		bool flag = Offer.Discount.ToLower() == "unique";
-		lbDiscount.SetText(flag ? (UniqueTxtStyle + Translate.Simple("SpecialOffers.UniqueTxt")) : Offer.Discount);
+		bool isUnique = Offer.Discount.ToLower() == "unique";
+		lbDiscount.SetText(isUnique ? (UniqueTxtStyle + Translate.Simple("SpecialOffers.UniqueTxt")) : Offer.Discount);
 		lbTitle.SetText("<clipY>" + Offer.Title.GetText());
         lbCount.SetTextWithRender("<clipY>x" + (Offer.MaxUsedCount - Offer.UsedCount));
 		lbCount.gameObject.SetActive(Offer.MaxUsedCount != 0);
@@ -83,7 +83,7 @@ public class SpecialOfferObjectScript : GUIBinder
 				skinsMat.Add(component.metaMaterial);
 			}
 		}
-		if (flag)
+		if (isUnique)
 		{
 			UniqueAnim.Play(lbDiscount);
 		}

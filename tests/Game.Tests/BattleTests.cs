@@ -364,23 +364,31 @@ public class BattleTests : GameTest
         Assert.True(tower == null);
     }
 
+    // A spell of SpellHealth's kind cast over a position: its object as the prefab holds it (a 2x2 area, its sound player), shown.
+    static GameObject CastSpellHealth(MagicManager.MAGIC_TYPE type, SpellItem.SpellTarget target, Vector3 position, MagicLevelConfig level)
+    {
+        GameObject spellObject = new GameObject("Spell" + type);
+        spellObject.SetActive(false);
+        spellObject.transform.position = new Vector3(position.x, position.y, 0f);
+        spellObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+        MagicSoundPlayer sound = spellObject.AddComponent<MagicSoundPlayer>();
+        sound.SfxArrowsHit = sound.SfxHealingHit = new AudioClip[0];
+        SpellHealth spell = spellObject.AddComponent<SpellHealth>();
+        spell.magicType = type;
+        spell.spellTarget = target;
+        spell.LoadSpells(new[] { level });
+        spellObject.SetActive(true);
+        return spellObject;
+    }
+
     [Fact]
     public void BallistaSpellHurtsTheEnemiesInItsAreaEachHalfSecond()
     {
         TestUnit inside = Spawn(Unit.UnitType.VIKING, false, 10, 10);
         TestUnit outside = Spawn(Unit.UnitType.VIKING, false, 20, 10);
         TestUnit friend = Spawn(Unit.UnitType.VIKING, true, 10, 10);
-        GameObject spellObject = new GameObject("SpellBalista");
-        spellObject.SetActive(false);
-        spellObject.transform.position = new Vector3(inside.position.x, inside.position.y, 0f);
-        spellObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
-        spellObject.AddComponent<MagicSoundPlayer>().SfxArrowsHit = new AudioClip[0];
-        SpellHealth spell = spellObject.AddComponent<SpellHealth>();
-        spell.magicType = MagicManager.MAGIC_TYPE.BALLISTA;
-        spell.spellTarget = SpellItem.SpellTarget.enemy;
-        spell.LoadSpells(new[] { new MagicLevelConfig { effect = -10, secondaryEffect = -5 } });
+        GameObject spellObject = CastSpellHealth(MagicManager.MAGIC_TYPE.BALLISTA, SpellItem.SpellTarget.enemy, inside.position, new MagicLevelConfig { effect = -10, secondaryEffect = -5 });
 
-        spellObject.SetActive(true);
         RunFrames(6, 0.25f);
 
         Assert.Equal(100 - 2 * 15, inside.CurrentHealth);
@@ -395,17 +403,8 @@ public class BattleTests : GameTest
     {
         TestUnit friend = Spawn(Unit.UnitType.VIKING, true);
         friend.Hit(50, null, Unit.DAMAGE_SOURCE_FLAG.TRUE_DAMAGE);
-        GameObject spellObject = new GameObject("SpellHealing");
-        spellObject.SetActive(false);
-        spellObject.transform.position = new Vector3(friend.position.x, friend.position.y, 0f);
-        spellObject.AddComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
-        spellObject.AddComponent<MagicSoundPlayer>().SfxHealingHit = new AudioClip[0];
-        SpellHealth spell = spellObject.AddComponent<SpellHealth>();
-        spell.magicType = MagicManager.MAGIC_TYPE.HEALING;
-        spell.spellTarget = SpellItem.SpellTarget.friendly;
-        spell.LoadSpells(new[] { new MagicLevelConfig { effect = 10, secondaryEffect = 0 } });
+        CastSpellHealth(MagicManager.MAGIC_TYPE.HEALING, SpellItem.SpellTarget.friendly, friend.position, new MagicLevelConfig { effect = 10, secondaryEffect = 0 });
 
-        spellObject.SetActive(true);
         RunFrames(2, 0.25f);
 
         Assert.Equal(60, friend.CurrentHealth);

@@ -447,6 +447,15 @@ public class ItemsTests : GameTest
 		return window;
 	}
 
+	// The GUI's references and the dialog's placeholder that shows the bottle's slot, as a bottle's use dialog has them.
+	void ShowBottleSlotInDialog()
+	{
+		LoadReferences();
+		dialog.replacePlaceholderScript = Child<ReplacePlaceholderScript>(dialog.gameObject);
+		dialog.replacePlaceholderScript.executeTime = ReplacePlaceholderScript.ExecuteTime.MANUAL;
+		dialog.replacePlaceholderScript.replaceWith = BottleSlot();
+	}
+
 	// The queue goes on: the next request is sent.
 	static void AssertTheQueueGoesOn()
 	{
@@ -575,10 +584,7 @@ public class ItemsTests : GameTest
 	{
 		LoadDominator("'Level':1,'SkillLevel':0,'TalentType':0,'TalentLevel':1");
 		LoadBottles("{\"DOMINATOR\":{}}", "{\"DOMINATOR\":1}", 10);
-		LoadReferences();
-		dialog.replacePlaceholderScript = Child<ReplacePlaceholderScript>(dialog.gameObject);
-		dialog.replacePlaceholderScript.executeTime = ReplacePlaceholderScript.ExecuteTime.MANUAL;
-		dialog.replacePlaceholderScript.replaceWith = BottleSlot();
+		ShowBottleSlotInDialog();
 
 		BottleManager.UseBottleWithAction(Bottle.DOMINATOR);
 		Assert.Equal(Translate.Simple("Bottle.Hero") + " " + Translate.Simple("Hero.DOMINATOR"), NextMessage());
@@ -595,10 +601,7 @@ public class ItemsTests : GameTest
 	public void UsingAUnitBottleAsksTheServer()
 	{
 		LoadBottles("{\"VIKING\":{}}", "{\"VIKING\":1}", 10);
-		LoadReferences();
-		dialog.replacePlaceholderScript = Child<ReplacePlaceholderScript>(dialog.gameObject);
-		dialog.replacePlaceholderScript.executeTime = ReplacePlaceholderScript.ExecuteTime.MANUAL;
-		dialog.replacePlaceholderScript.replaceWith = BottleSlot();
+		ShowBottleSlotInDialog();
 
 		BottleManager.UseBottleWithAction(Bottle.VIKING);
 		Assert.Equal(Translate.Simple("Bottle.Unit") + " " + Translate.Simple("Unit.VIKING"), NextMessage());

@@ -51,6 +51,8 @@ namespace StoryboardSystem
 
     public void Update()
     {
+			ToRemoves.Clear ();
+
       UpdateStoryboards(en_StoryboardUpdateType.Update , UpdateList_Update);
     } 
 
@@ -72,8 +74,6 @@ namespace StoryboardSystem
 
     private void UpdateStoryboards(en_StoryboardUpdateType t_UpdateType , List<Storyboard> t_List)
     {
-			ToRemoves.Clear ();
-
       var l_f_DeltaTime = Time.deltaTime * 1000f;
 
 			var l_i_Count = t_List.Count;

@@ -151,7 +151,7 @@ namespace StoryboardSystem
         public void Play(GameObject t_Master, en_OverridePlayMode t_OverridePlayMode = en_OverridePlayMode.Ignore)
         {
             //Onafter manualy call !
-            OnAfterDeserialize();
+            if(!string.IsNullOrEmpty(PropertiesStore)) { OnAfterDeserialize(); }
 
             
             Properties.DefaultReferencesHost = this;

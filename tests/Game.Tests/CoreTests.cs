@@ -130,6 +130,20 @@ public class CoreTests : GameTest
 		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), sprite.color);
 	}
 
+	// A storyboard made from its type and played unsaved keeps that type; one run in Update, as a Multi is, is pooled by the core once done.
+	[Fact]
+	public void UnsavedStoryboardKeepsItsTypeAndIsPooledOnceDoneInUpdate()
+	{
+		StoryboardDefinition definition = new StoryboardDefinition(typeof(Storyboard_Multi));
+
+		definition.Play(new GameObject("Master"));
+		Storyboard played = definition.StoryboardInstance;
+		RunFrames(3);
+
+		Assert.IsType<Storyboard_Multi>(played);
+		Assert.Null(played.Master);
+	}
+
 	// A storyboard's GameObject property is saved as a reference of its definition and found again when played.
 	[Fact]
 	public void SpawnStoryboardFindsItsSavedObjectReference()

@@ -305,8 +305,8 @@ public class QuestGiverScript : ButtonScript {
 
 		if (requestedQuestGiver != animatingQuestGiver) {
 			if (giverAnimations.Count==0 && leftMinionAnimations.Count==0 && rightMinionAnimations.Count==0) {
-				animatingQuestGiver = requestedQuestGiver;
 				CreateAnimations();
+				animatingQuestGiver = requestedQuestGiver;
 			}
 		}
 

@@ -379,11 +379,11 @@ public class Element
 		Element newElement = new Element ();
 		newElement.Name = original.Name;
 
-		newElement.CopyComponent(original.GetSpriteRenderer);
+		newElement.spriteRenderer = newElement.CopyComponent(original.GetSpriteRenderer);
 		if(original.GetButtonScript != null)
 		{
 			newElement.CopyComponent(original.GetComponent<BoxCollider2D>());
-			newElement.CopyComponent(original.GetButtonScript);
+			newElement.buttonScript = newElement.CopyComponent(original.GetButtonScript);
 		}
 
 		newElement.Position = original.Position;
